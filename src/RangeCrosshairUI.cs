@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Drives crosshair parts toward their locked layout each frame while aim is locked; UnLockAim
+/// snaps them back to their start layout at once.
+/// </summary>
+public class RangeCrosshairUI : MonoBehaviour
+{
+    [SerializeField] private Color _normalColor;
+    [SerializeField] private Color _lockedColor;
+    [SerializeField] private List<CrosshairPart> _crossHairParts;
+
+    private bool _isCanHit;
+    private bool _isLocked;
+
+    public void LockAim()
+    {
+        if (_isLocked == true) {
+            return;
+        }
+        _isLocked = true;
+    }
+
+    public void CanHit(bool isCanHit)
+    {
+        _isCanHit = isCanHit;
+    }
+
+    void Update()
+    {
+        if (_isLocked == false) {
+            return;
+        }
+        
+        foreach (var part in _crossHairParts) {
+            part.CrosshairPartTransform.anchoredPosition = Vector2.Lerp(part.CrosshairPartTransform.anchoredPosition, part.FinalPos, Time.deltaTime * 10f);
+            part.CrosshairImage.color = Color.Lerp(part.CrosshairImage.color, _lockedColor, Time.deltaTime * 2f);
+            // Overwrites the lerped colour, so the colour is set to the locked colour right away;
+            // only alpha varies, full when a hit is possible and half otherwise.
+            part.CrosshairImage.color = new Color(_lockedColor.r, _lockedColor.g, _lockedColor.b, _isCanHit ? 1.0f : 0.5f);
+        }
+
+        // Adds a small rotation every frame while locked, built from the forward vector's
+        // components read as Euler degrees, so it spins at a frame-rate dependent speed.
+        transform.rotation *= Quaternion.Euler(transform.forward);
+    }
+
+    public void UnLockAim()
+    {
+        _isLocked = false;
+
+        foreach (var part in _crossHairParts) {
+            part.CrosshairPartTransform.anchoredPosition = part.StartPos;
+            part.CrosshairImage.color = _normalColor;
+        }
+
+        transform.rotation = Quaternion.identity;
+    }
+}
+
+[System.Serializable]
+class CrosshairPart
+{
+    public string Name;
+    public RectTransform CrosshairPartTransform;
+    public Image CrosshairImage;
+
+    public Vector2 StartPos;
+    public Vector2 FinalPos;
+}
