@@ -36,15 +36,14 @@ public class RangeCrosshairUI : MonoBehaviour
         
         foreach (var part in _crossHairParts) {
             part.CrosshairPartTransform.anchoredPosition = Vector2.Lerp(part.CrosshairPartTransform.anchoredPosition, part.FinalPos, Time.deltaTime * 10f);
-            part.CrosshairImage.color = Color.Lerp(part.CrosshairImage.color, _lockedColor, Time.deltaTime * 2f);
-            // Overwrites the lerped colour, so the colour is set to the locked colour right away;
-            // only alpha varies, full when a hit is possible and half otherwise.
-            part.CrosshairImage.color = new Color(_lockedColor.r, _lockedColor.g, _lockedColor.b, _isCanHit ? 1.0f : 0.5f);
+            // The colour eases toward the locked colour; alpha is full when a hit is possible and
+            // half otherwise.
+            var color = Color.Lerp(part.CrosshairImage.color, _lockedColor, Time.deltaTime * 2f);
+            part.CrosshairImage.color = new Color(color.r, color.g, color.b, _isCanHit ? 1.0f : 0.5f);
         }
 
-        // Adds a small rotation every frame while locked, built from the forward vector's
-        // components read as Euler degrees, so it spins at a frame-rate dependent speed.
-        transform.rotation *= Quaternion.Euler(transform.forward);
+        // Spins about the forward axis at 60 degrees a second while locked.
+        transform.rotation *= Quaternion.Euler(transform.forward * (60f * Time.deltaTime));
     }
 
     public void UnLockAim()

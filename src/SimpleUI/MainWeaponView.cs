@@ -41,7 +41,6 @@ namespace SimpleUI
 
         private void Update()
         {
-            _imageCircle.enabled = true;
             _imageCircle.fillAmount = _equipModule.GetMainWeaponDurabilityNormalized();
         }
         

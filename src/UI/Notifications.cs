@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ConcreteSharedLogic.Modules;
 using DarkTonic.MasterAudio;
-using Purchasing.Common;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 

@@ -48,11 +48,11 @@ namespace SimpleUI.Inventory
             _cachedImageColor = _attackImage.color;
             _cachedTextColor = _attack.color;
             _equipmentModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<EquipmentModule>();
-            // Seeded at start so the first Update does not pulse. The speed seed leaves out
-            // _defaultUISpeed, so the first frame shows a change whenever that base is non-zero.
+            // Seeded at start, with the same base the displayed speed has, so the first Update does
+            // not pulse.
             _cachedAttack = _equipmentModule.GetAttackStat();
             _cachedArmor = _equipmentModule.GetArmorStat();
-            _cachedPlayerSpeed = _equipmentModule.GetPlayerSpeedStat();
+            _cachedPlayerSpeed = _defaultUISpeed + _equipmentModule.GetPlayerSpeedStat();
             _cachedAttackSpeed = _equipmentModule.GetAttackSpeedStat();
         }
 

@@ -110,8 +110,9 @@ namespace ConcreteSharedLogic.src.Items
             {
                 throw new System.ArgumentOutOfRangeException("index");
             }
+            var itemId = stack.ItemId;
             stack.RemoveOne();
-            OnItemRemoved(stack.ItemId, 1);
+            OnItemRemoved(itemId, 1);
             OnStorageChange();
         }
 

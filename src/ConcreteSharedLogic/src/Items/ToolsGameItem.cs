@@ -33,7 +33,7 @@ namespace ConcreteSharedLogic.src.Items
         /// </summary>
         public int GetDurability()
         {
-            return 100;
+            return Durability;
         }
     }
 }

@@ -69,7 +69,7 @@ namespace SharedLogic.ConcreteSharedLogic.Items
         [IgnoreMember]
         public int Durability
         {
-            get { return 100; }
+            get { return DurabilityValue; }
             set
             {
                 // The byte copy and DurabilityValue are always written together. If they differ
@@ -156,7 +156,7 @@ namespace SharedLogic.ConcreteSharedLogic.Items
             // toward the target.
             while (Count - cachedStartCount != count)
             {
-                if (!((IGameItemStackInternal)this).Push(collectedCount-- > 0))
+                if (!((IGameItemStackInternal)this).Push(collectedCount > 0 && collectedCount-- > 0))
                 {
                     break;
                 }

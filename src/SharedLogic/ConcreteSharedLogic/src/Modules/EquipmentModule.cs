@@ -4,13 +4,11 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
     using System.Collections.Generic;
     using System.Linq;
     using ConcreteSharedLogic.src.Items;
-    using ConcreteSharedLogic.src.Items.Inventories;
     using global::ConcreteSharedLogic.src.Items;
     using global::ConcreteSharedLogic.src.Modules;
     using global::SharedLogic.ConcreteSharedLogic.Items;
     using global::SharedLogic.Core;
     using global::SharedLogic.SharedLogic.src.Core;
-    using global::SharedLogic.SharedLogic.src.Items;
     using global::ConcreteSharedLogic.Modules;
 
     /// <summary>
@@ -74,11 +72,10 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         internal void EquipWeapon(int inventorySource, int slotIndex)
         {
             StoragesModule storages = SharedLogic.Get<StoragesModule>();
-            storages.Swap(inventorySource, EquipModuleStorageIndex, slotIndex, (byte) EquipType.weapon);
-            // After the swap, the source slot holds what was in the weapon slot before, so the
-            // statistic is recorded for the item that was taken out of the weapon slot.
+            // Read before the swap, so the statistic is recorded for the item being equipped.
             GameItemsStack eq = storages.GetAt(inventorySource, slotIndex);
             string itmId = eq.IsEmpty() ? string.Empty : eq.ItemId;
+            storages.Swap(inventorySource, EquipModuleStorageIndex, slotIndex, (byte) EquipType.weapon);
             RecalcStats();
             if (itmId != string.Empty)
                 SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Equip, itmId, 1);

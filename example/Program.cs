@@ -1,0 +1,139 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// Plays the engine's part: builds the scene, runs frames and passes the player's input, read
+    /// one command a line: show, tap PATH, drag FROM TO, wait SECONDS, quit.
+    /// </summary>
+    public static class Program
+    {
+        public const float FrameTime = 1f / 30f;
+
+        public static void Main()
+        {
+            Scene.RebuildOnSceneLoad();
+            Scene.Build();
+            PlayerLoop.Step(FrameTime);
+            string line;
+            while ((line = Console.ReadLine()) != null && Run(line))
+            {
+            }
+            Application.Quit();
+        }
+
+        /// <summary>
+        /// Runs one command and then a frame; false once the player quits.
+        /// </summary>
+        public static bool Run(string line)
+        {
+            var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return true;
+            }
+            switch (words[0])
+            {
+                case "quit":
+                    return false;
+                case "show":
+                    Console.Write(Show());
+                    break;
+                case "tap":
+                    PlayerLoop.Press(Find(words[1]));
+                    break;
+                case "drag":
+                    PlayerLoop.Drag(Find(words[1]), Find(words[2]));
+                    break;
+                case "wait":
+                    Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    break;
+                default:
+                    Console.WriteLine("unknown command: " + words[0]);
+                    break;
+            }
+            PlayerLoop.Step(FrameTime);
+            return true;
+        }
+
+        public static void Wait(float seconds)
+        {
+            for (var time = 0f; time < seconds; time += FrameTime)
+            {
+                PlayerLoop.Step(FrameTime);
+            }
+        }
+
+        public static GameObject Find(string path)
+        {
+            var names = path.Split('/');
+            var root = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.parent == null && t.name == names[0]);
+            var found = names.Length == 1 ? root : root?.Find(string.Join("/", names.Skip(1)));
+            if (found == null)
+            {
+                throw new ArgumentException("no object at " + path);
+            }
+            return found.gameObject;
+        }
+
+        /// <summary>
+        /// Every active object by path, with what the player sees on it.
+        /// </summary>
+        public static string Show()
+        {
+            var text = new StringBuilder();
+            foreach (var root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).OrderBy(t => t.name))
+            {
+                Show(root, root.name, text);
+            }
+            return text.ToString();
+        }
+
+        private static void Show(Transform transform, string path, StringBuilder text)
+        {
+            if (!transform.gameObject.activeSelf)
+            {
+                return;
+            }
+            text.Append(path);
+            foreach (var component in transform.GetComponents<Component>())
+            {
+                text.Append(Describe(component));
+            }
+            text.AppendLine();
+            foreach (Transform child in transform)
+            {
+                Show(child, path + "/" + child.name, text);
+            }
+        }
+
+        private static string Describe(Component component)
+        {
+            switch (component)
+            {
+                case TMP_Text tmp:
+                    return " text=\"" + tmp.text + "\"";
+                case Text uiText:
+                    return " text=\"" + uiText.text + "\"";
+                case Image image:
+                    return " image=" + (image.sprite != null ? image.sprite.name : "none") +
+                           (image.enabled ? "" : "(hidden)") +
+                           (image.fillAmount < 1f ? " fill=" + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : "");
+                case Toggle toggle:
+                    return " toggle=" + (toggle.isOn ? "on" : "off");
+                case Slider slider:
+                    return " slider=" + slider.value.ToString("0.##", CultureInfo.InvariantCulture);
+                case Button _:
+                    return " [button]";
+                default:
+                    return "";
+            }
+        }
+    }
+}

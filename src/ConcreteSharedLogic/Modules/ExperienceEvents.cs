@@ -1,0 +1,10 @@
+namespace ConcreteSharedLogic.Modules
+{
+    public struct XPUpdateEvent
+    {
+    }
+
+    public struct LevelUpEvent
+    {
+    }
+}

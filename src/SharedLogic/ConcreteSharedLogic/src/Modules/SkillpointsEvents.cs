@@ -1,0 +1,6 @@
+namespace SharedLogic.ConcreteSharedLogic.src.Modules
+{
+    public struct SkillPointsUpdateEvent
+    {
+    }
+}

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ConcreteSharedLogic.src.Items;
+using MessagePack;
+using SharedLogic.ConcreteSharedLogic.Items;
+using SharedLogic.Core;
+using PlayerInventoryModule = global::ConcreteSharedLogic.src.Modules.PlayerInventoryModule;
+
+namespace SharedLogic.ConcreteSharedLogic.src.Modules
+{
+    [MessagePackObject]
+    public class StoragesModuleState
+    {
+        /// <summary>
+        /// Containers by storage id; the player's inventory and the equipment are modules of their
+        /// own and are not kept here.
+        /// </summary>
+        [Key(0)]
+        public Dictionary<int, GameItemStorage> Storages;
+    }
+
+    /// <summary>
+    /// Reaches every storage by id: PlayerInventoryModule.PlayerInventoryId is the player's pocket
+    /// and bag, EquipmentModule.EquipModuleStorageIndex the equipment, higher ids the registered
+    /// containers.
+    /// </summary>
+    public class StoragesModule : ModuleBase<StoragesModuleState>
+    {
+        public StoragesModule(SharedLogicCore sharedLogic) : base(sharedLogic)
+        {
+        }
+
+        private IStorage GetStorage(int storageId)
+        {
+            switch (storageId)
+            {
+                case PlayerInventoryModule.PlayerInventoryId:
+                    return SharedLogic.Get<PlayerInventoryModule>();
+                case EquipmentModule.EquipModuleStorageIndex:
+                    return SharedLogic.Get<EquipmentModule>();
+                default:
+                    return State.Storages[storageId];
+            }
+        }
+
+        public GameItemsStack GetAt(int storageId, int index)
+        {
+            return GetStorage(storageId).GetAt(index);
+        }
+
+        public List<GameItemsStack> GetAllElements(int storageId)
+        {
+            return GetStorage(storageId).GetAllElements();
+        }
+
+        public int GetFreeStacksCount(int storageId)
+        {
+            return GetStorage(storageId).GetFreeStacksCount();
+        }
+
+        public bool IsEmpty(int storageId)
+        {
+            return GetStorage(storageId).GetAllElements().All(s => s.IsEmpty());
+        }
+
+        [SharedLogicCommand]
+        internal int Add(int storageId, string itemId, int count)
+        {
+            return GetStorage(storageId).Add(itemId, count, 0);
+        }
+
+        [SharedLogicCommand]
+        internal void RemoveAt(int storageId, int index, bool silence = false)
+        {
+            GetStorage(storageId).RemoveAt(index, silence);
+        }
+
+        [SharedLogicCommand]
+        internal void RemoveOneAt(int storageId, int index)
+        {
+            GetStorage(storageId).RemoveOneAt(index);
+        }
+
+        [SharedLogicCommand]
+        internal void Separate(int storageId, int index)
+        {
+            GetStorage(storageId).Separate(index);
+        }
+
+        /// <summary>
+        /// Swaps two slots, of one storage or of two; each stack keeps its count, durability and
+        /// collected count.
+        /// </summary>
+        [SharedLogicCommand]
+        internal void Swap(int fromStorageId, int toStorageId, int fromIndex, int toIndex)
+        {
+            var from = GetStorage(fromStorageId);
+            var to = GetStorage(toStorageId);
+            var fromStacks = from.GetAllElements();
+            var toStacks = to.GetAllElements();
+            var moved = fromStacks[fromIndex];
+            fromStacks[fromIndex] = toStacks[toIndex];
+            toStacks[toIndex] = moved;
+            from.InvokeChange();
+            if (to != from)
+            {
+                to.InvokeChange();
+            }
+        }
+
+        [SharedLogicCommand]
+        internal int RegisterStorage(int capacity)
+        {
+            var id = EquipmentModule.EquipModuleStorageIndex + 1;
+            while (State.Storages.ContainsKey(id))
+            {
+                id++;
+            }
+            State.Storages.Add(id, GameItemStorage.CreateByCapacity(capacity));
+            return id;
+        }
+
+        [SharedLogicCommand]
+        internal void UnRegisterStorage(int storageId)
+        {
+            State.Storages.Remove(storageId);
+        }
+
+        public void SubscribeToChange(Action action, int storageId)
+        {
+            GetStorage(storageId).AddListener(action);
+        }
+
+        public void UnsubscribeToChange(Action action, int storageId)
+        {
+            GetStorage(storageId).RemoveListener(action);
+        }
+
+        protected override void MakeDefaultStateProtected()
+        {
+            State = new StoragesModuleState {Storages = new Dictionary<int, GameItemStorage>()};
+        }
+    }
+}

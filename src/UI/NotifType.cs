@@ -1,0 +1,8 @@
+namespace UI
+{
+    public enum NotifType
+    {
+        Default,
+        QuestCompleted
+    }
+}

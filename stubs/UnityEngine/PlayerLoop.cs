@@ -1,0 +1,214 @@
+// Stand-in for the engine's frame loop and touch input (not Unity's code): how the host runs a frame, presses, drags and pauses.
+using System;
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine;
+
+public static class PlayerLoop
+{
+    public static void Step(float deltaTime)
+    {
+        Lifecycle.step++;
+        Lifecycle.gameDepth++;
+        try
+        {
+            Time.Advance(deltaTime);
+            SceneManagement.SceneManager.LoadPending();
+            Lifecycle.RunStarts();
+            Lifecycle.Broadcast("Update", mb => mb._started && mb.isActiveAndEnabled);
+            Lifecycle.RunInvokes();
+            Lifecycle.ResumeCoroutines(false);
+            Lifecycle.Broadcast("LateUpdate", mb => mb._started && mb.isActiveAndEnabled);
+            DG.Tweening.TweenManager.Update(Time.deltaTime, Time.unscaledDeltaTime);
+            Lifecycle.inEndOfFrame = true;
+            Lifecycle.ResumeCoroutines(true);
+        }
+        finally
+        {
+            Lifecycle.inEndOfFrame = false;
+            Lifecycle.gameDepth--;
+        }
+        Lifecycle.FlushDestroys();
+        Time.frameCount++;
+    }
+
+    public static void Pause(bool paused) => Lifecycle.Broadcast("OnApplicationPause", mb => mb._awoken, paused);
+
+    public static void Press(GameObject target)
+    {
+        PointerEventData data = Begin(target);
+        if (data == null)
+        {
+            return;
+        }
+        try
+        {
+            Chain<IPointerEnterHandler>(target, h => h.OnPointerEnter(data));
+            GameObject down = ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            GameObject click = HandlerOf<IPointerClickHandler>(target);
+            data.pointerPress = down ?? click;
+            ExecuteHierarchy<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+            if (click != null && click == data.pointerPress)
+            {
+                Execute<IPointerClickHandler>(click, h => h.OnPointerClick(data));
+            }
+            Chain<IPointerExitHandler>(target, h => h.OnPointerExit(data));
+        }
+        finally
+        {
+            EventSystem.s_pointerTarget = null;
+        }
+    }
+
+    public static void Drag(GameObject from, GameObject to)
+    {
+        PointerEventData data = Begin(from);
+        if (data == null || to == null)
+        {
+            EventSystem.s_pointerTarget = null;
+            return;
+        }
+        try
+        {
+            Chain<IPointerEnterHandler>(from, h => h.OnPointerEnter(data));
+            GameObject down = ExecuteHierarchy<IPointerDownHandler>(from, h => h.OnPointerDown(data));
+            data.pointerPress = down ?? HandlerOf<IPointerClickHandler>(from);
+            GameObject dragged = HandlerOf<IDragHandler>(from);
+            data.pointerDrag = dragged;
+            data.eligibleForClick = false;
+            Execute<IInitializePotentialDragHandler>(dragged, h => h.OnInitializePotentialDrag(data));
+            data.dragging = true;
+            Execute<IBeginDragHandler>(dragged, h => h.OnBeginDrag(data));
+            Chain<IPointerExitHandler>(from, h => h.OnPointerExit(data));
+            Vector2 start = data.position;
+            EventSystem.s_pointerTarget = to;
+            data.position = ScreenPoint(to);
+            data.delta = data.position - start;
+            data.pointerCurrentRaycast = Hit(to, data.position);
+            data.pointerEnter = to;
+            Chain<IPointerEnterHandler>(to, h => h.OnPointerEnter(data));
+            Execute<IDragHandler>(dragged, h => h.OnDrag(data));
+            data.delta = Vector2.zero;
+            ExecuteHierarchy<IDropHandler>(to, h => h.OnDrop(data));
+            Execute<IEndDragHandler>(dragged, h => h.OnEndDrag(data));
+            data.dragging = false;
+            ExecuteHierarchy<IPointerUpHandler>(from, h => h.OnPointerUp(data));
+            Chain<IPointerExitHandler>(to, h => h.OnPointerExit(data));
+        }
+        finally
+        {
+            EventSystem.s_pointerTarget = null;
+        }
+    }
+
+    private static PointerEventData Begin(GameObject target)
+    {
+        if (target == null || !target.activeInHierarchy)
+        {
+            Debug.LogWarning("PlayerLoop: cannot press " + (target == null ? "a missing object" : target.name + ", it is inactive"));
+            return null;
+        }
+        for (Transform t = target.transform; t != null; t = t.parent)
+        {
+            foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
+            {
+                if (g.enabled && !g.blocksRaycasts)
+                {
+                    Debug.LogWarning("PlayerLoop: " + target.name + " does not take pointer events (CanvasGroup.blocksRaycasts is off)");
+                    return null;
+                }
+            }
+        }
+        EventSystem.s_pointerTarget = target;
+        Vector2 p = ScreenPoint(target);
+        RaycastResult hit = Hit(target, p);
+        return new PointerEventData(EventSystem.current)
+        {
+            position = p,
+            pressPosition = p,
+            pointerCurrentRaycast = hit,
+            pointerPressRaycast = hit,
+            pointerEnter = target,
+            rawPointerPress = target,
+            eligibleForClick = true,
+            clickCount = 1,
+        };
+    }
+
+    private static Vector2 ScreenPoint(GameObject go)
+    {
+        Camera cam = Camera.main;
+        if (go.transform is RectTransform || cam == null)
+        {
+            return go.transform.position;
+        }
+        return cam.WorldToScreenPoint(go.transform.position);
+    }
+
+    private static RaycastResult Hit(GameObject go, Vector2 p) => new RaycastResult { gameObject = go, screenPosition = p, worldPosition = go.transform.position };
+
+    private static List<T> Handlers<T>(GameObject go)
+    {
+        var list = new List<T>();
+        foreach (T h in go.GetComponents<T>())
+        {
+            if (!(h is Behaviour b) || b.isActiveAndEnabled)
+            {
+                list.Add(h);
+            }
+        }
+        return list;
+    }
+
+    private static GameObject HandlerOf<T>(GameObject from)
+    {
+        for (Transform t = from.transform; t != null; t = t.parent)
+        {
+            if (Handlers<T>(t.gameObject).Count > 0)
+            {
+                return t.gameObject;
+            }
+        }
+        return null;
+    }
+
+    private static void Execute<T>(GameObject go, Action<T> call)
+    {
+        if (go == null)
+        {
+            return;
+        }
+        foreach (T h in Handlers<T>(go))
+        {
+            Lifecycle.gameDepth++;
+            try
+            {
+                call(h);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+            finally
+            {
+                Lifecycle.gameDepth--;
+            }
+        }
+    }
+
+    private static GameObject ExecuteHierarchy<T>(GameObject from, Action<T> call)
+    {
+        GameObject go = HandlerOf<T>(from);
+        Execute(go, call);
+        return go;
+    }
+
+    private static void Chain<T>(GameObject from, Action<T> call)
+    {
+        for (Transform t = from.transform; t != null; t = t.parent)
+        {
+            Execute(t.gameObject, call);
+        }
+    }
+}
