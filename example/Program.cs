@@ -38,25 +38,32 @@ namespace Example
             {
                 return true;
             }
-            switch (words[0])
+            try
             {
-                case "quit":
-                    return false;
-                case "show":
-                    Console.Write(Show());
-                    break;
-                case "tap":
-                    PlayerLoop.Press(Find(words[1]));
-                    break;
-                case "drag":
-                    PlayerLoop.Drag(Find(words[1]), Find(words[2]));
-                    break;
-                case "wait":
-                    Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
-                    break;
-                default:
-                    Console.WriteLine("unknown command: " + words[0]);
-                    break;
+                switch (words[0])
+                {
+                    case "quit":
+                        return false;
+                    case "show":
+                        Console.Write(Show());
+                        break;
+                    case "tap":
+                        PlayerLoop.Press(Find(words[1]));
+                        break;
+                    case "drag":
+                        PlayerLoop.Drag(Find(words[1]), Find(words[2]));
+                        break;
+                    case "wait":
+                        Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+                        break;
+                    default:
+                        Console.WriteLine("unknown command: " + words[0]);
+                        break;
+                }
+            }
+            catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
+            {
+                Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
             }
             PlayerLoop.Step(FrameTime);
             return true;

@@ -95,15 +95,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void QuitSavesAndTheNextStartShowsTheSavedState()
+        public void PauseAndQuitSaveAndTheNextStartShowsTheSavedState()
         {
             StartGame(false);
             UnitySharedLogic.Instance.SharedLogic.Get<BlackMarkModule>().AddMark(2);
-            Assert.False(Program.Run("quit"));
-            Application.Quit();
-
+            PlayerLoop.Pause(true);
             StartGame(true);
             Assert.Contains("UI/HUDView/BlackMarks/_moneyCount text=\"3\"", Program.Show());
+
+            UnitySharedLogic.Instance.SharedLogic.Get<BlackMarkModule>().AddMark(1);
+            Assert.False(Program.Run("quit"));
+            Application.Quit();
+            StartGame(true);
+            Assert.Contains("UI/HUDView/BlackMarks/_moneyCount text=\"4\"", Program.Show());
         }
 
         [Fact]
