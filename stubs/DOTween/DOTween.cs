@@ -8,57 +8,23 @@ namespace DG.Tweening;
 
 public delegate void TweenCallback();
 
-public enum LoopType
-{
-    Restart,
-    Yoyo,
-    Incremental,
-}
-
-public enum Ease
-{
-    Unset,
-    Linear,
-    InQuad,
-    OutQuad,
-    InOutQuad,
-}
-
 public abstract class Tween
 {
     internal object target;
     internal object id;
     internal float delay;
     internal float duration;
-    internal int loops = 1;
-    internal LoopType loopType;
-    internal Ease ease = Ease.OutQuad;
-    internal bool independentUpdate;
-    internal bool autoKill = true;
-    internal TweenCallback onStart, onUpdate, onComplete, onKill;
+    internal TweenCallback onUpdate, onComplete;
     internal Func<Action<float>> begin;
     private Action<float> _apply;
     private float _elapsed;
-    private bool _playing = true;
-    private bool _started;
-    private bool _completed;
     private bool _killed;
 
     internal bool Matches(object targetOrId) => Equals(target, targetOrId) || Equals(id, targetOrId);
 
-    private void EnsureStarted()
-    {
-        if (!_started)
-        {
-            _started = true;
-            _apply = begin();
-            onStart?.Invoke();
-        }
-    }
-
     internal void Update(float dt)
     {
-        if (_killed || !_playing)
+        if (_killed)
         {
             return;
         }
@@ -72,46 +38,25 @@ public abstract class Tween
         {
             return;
         }
-        EnsureStarted();
+        _apply ??= begin();
         float t = _elapsed - delay;
-        if (loops >= 0 && t >= duration * Math.Max(loops, 1))
+        if (t >= duration)
         {
             Finish();
             return;
         }
-        int loop = duration > 0f ? (int)(t / duration) : 0;
-        float p = duration > 0f ? (t - loop * duration) / duration : 1f;
-        if (loopType == LoopType.Yoyo && loop % 2 == 1)
-        {
-            p = 1f - p;
-        }
-        _apply(Evaluate(ease, p));
+        float p = t / duration;
+        _apply(1f - (1f - p) * (1f - p));
         onUpdate?.Invoke();
     }
 
     private void Finish()
     {
-        EnsureStarted();
-        _apply(loopType == LoopType.Yoyo && Math.Max(loops, 1) % 2 == 0 ? 0f : 1f);
+        _apply ??= begin();
+        _apply(1f);
         onUpdate?.Invoke();
-        _completed = true;
-        _playing = false;
         onComplete?.Invoke();
-        if (autoKill)
-        {
-            Kill(false);
-        }
-    }
-
-    internal static float Evaluate(Ease ease, float t)
-    {
-        switch (ease)
-        {
-            case Ease.Linear: return t;
-            case Ease.InQuad: return t * t;
-            case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - (2f - 2f * t) * (2f - 2f * t) / 2f;
-            default: return 1f - (1f - t) * (1f - t);
-        }
+        Kill(false);
     }
 
     public void Kill(bool complete = false)
@@ -120,26 +65,13 @@ public abstract class Tween
         {
             return;
         }
-        if (complete && !_completed)
+        if (complete)
         {
             Finish();
-            if (_killed)
-            {
-                return;
-            }
+            return;
         }
         _killed = true;
-        _playing = false;
         TweenManager.tweens.Remove(this);
-        onKill?.Invoke();
-    }
-
-    public void Complete()
-    {
-        if (!_killed && !_completed)
-        {
-            Finish();
-        }
     }
 
     public void Restart(bool includeDelay = true)
@@ -148,27 +80,8 @@ public abstract class Tween
         {
             return;
         }
-        if (_started)
-        {
-            _apply(0f);
-        }
+        _apply?.Invoke(0f);
         _elapsed = includeDelay ? 0f : delay;
-        _completed = false;
-        _playing = true;
-    }
-
-    public bool IsActive() => !_killed;
-
-    public bool IsPlaying() => !_killed && _playing;
-
-    public bool IsComplete() => _completed;
-
-    internal void SetPlaying(bool playing)
-    {
-        if (!_killed && !_completed)
-        {
-            _playing = playing;
-        }
     }
 }
 
@@ -187,11 +100,11 @@ internal static class TweenManager
 {
     internal static readonly List<Tween> tweens = new List<Tween>();
 
-    internal static void Update(float deltaTime, float unscaledDeltaTime)
+    internal static void Update(float deltaTime)
     {
         foreach (Tween t in tweens.ToArray())
         {
-            t.Update(t.independentUpdate ? unscaledDeltaTime : deltaTime);
+            t.Update(deltaTime);
         }
     }
 
@@ -200,7 +113,7 @@ internal static class TweenManager
         int n = 0;
         foreach (Tween t in tweens.ToArray())
         {
-            if (targetOrId == null || t.Matches(targetOrId))
+            if (t.Matches(targetOrId))
             {
                 action(t);
                 n++;
@@ -215,11 +128,6 @@ public static class DOTween
     public static int Kill(object targetOrId, bool complete = false)
     {
         return targetOrId == null ? 0 : TweenManager.Each(targetOrId, t => t.Kill(complete));
-    }
-
-    public static int KillAll(bool complete = false)
-    {
-        return TweenManager.Each(null, t => t.Kill(complete));
     }
 
     public static Tweener ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)

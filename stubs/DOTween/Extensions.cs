@@ -17,37 +17,6 @@ public static class TweenSettingsExtensions
         return t;
     }
 
-    public static T SetEase<T>(this T t, Ease ease) where T : Tween
-    {
-        t.ease = ease;
-        return t;
-    }
-
-    public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
-    {
-        t.loops = loops;
-        t.loopType = loopType;
-        return t;
-    }
-
-    public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-    {
-        t.independentUpdate = isIndependentUpdate;
-        return t;
-    }
-
-    public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
-    {
-        t.autoKill = autoKillOnCompletion;
-        return t;
-    }
-
-    public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-    {
-        t.onStart = action;
-        return t;
-    }
-
     public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
     {
         t.onUpdate = action;
@@ -57,24 +26,6 @@ public static class TweenSettingsExtensions
     public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
     {
         t.onComplete = action;
-        return t;
-    }
-
-    public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-    {
-        t.onKill = action;
-        return t;
-    }
-
-    public static T Play<T>(this T t) where T : Tween
-    {
-        t.SetPlaying(true);
-        return t;
-    }
-
-    public static T Pause<T>(this T t) where T : Tween
-    {
-        t.SetPlaying(false);
         return t;
     }
 }

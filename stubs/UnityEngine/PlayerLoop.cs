@@ -20,7 +20,7 @@ public static class PlayerLoop
             Lifecycle.RunInvokes();
             Lifecycle.ResumeCoroutines(false);
             Lifecycle.Broadcast("LateUpdate", mb => mb._started && mb.isActiveAndEnabled);
-            DG.Tweening.TweenManager.Update(Time.deltaTime, Time.unscaledDeltaTime);
+            DG.Tweening.TweenManager.Update(Time.deltaTime);
             Lifecycle.inEndOfFrame = true;
             Lifecycle.ResumeCoroutines(true);
         }
