@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Example
@@ -19,7 +20,7 @@ namespace Example
         public static void Main()
         {
             Scene.RebuildOnSceneLoad();
-            Scene.Build();
+            SceneManager.LoadScene(Scene.MapScene);
             PlayerLoop.Step(FrameTime);
             string line;
             while ((line = Console.ReadLine()) != null && Run(line))
@@ -77,16 +78,28 @@ namespace Example
             }
         }
 
+        /// <summary>
+        /// An object by the path show prints; NAME[i] is the i-th of the siblings named NAME.
+        /// </summary>
         public static GameObject Find(string path)
         {
             var names = path.Split('/');
-            var root = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.parent == null && t.name == names[0]);
-            var found = names.Length == 1 ? root : root?.Find(string.Join("/", names.Skip(1)));
+            var found = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.parent == null && t.name == names[0]);
+            foreach (var name in names.Skip(1))
+            {
+                found = found?.Cast<Transform>().Where(c => c.gameObject.activeSelf).FirstOrDefault(c => Segment(c) == name);
+            }
             if (found == null)
             {
                 throw new ArgumentException("no object at " + path);
             }
             return found.gameObject;
+        }
+
+        private static string Segment(Transform transform)
+        {
+            var namesakes = transform.parent.Cast<Transform>().Where(c => c.name == transform.name && c.gameObject.activeSelf).ToList();
+            return namesakes.Count == 1 ? transform.name : transform.name + "[" + namesakes.IndexOf(transform) + "]";
         }
 
         /// <summary>
@@ -116,7 +129,10 @@ namespace Example
             text.AppendLine();
             foreach (Transform child in transform)
             {
-                Show(child, path + "/" + child.name, text);
+                if (child.gameObject.activeSelf)
+                {
+                    Show(child, path + "/" + Segment(child), text);
+                }
             }
         }
 
@@ -125,13 +141,20 @@ namespace Example
             switch (component)
             {
                 case TMP_Text tmp:
-                    return " text=\"" + tmp.text + "\"";
+                    return " text=\"" + tmp.text + "\"" + (tmp.enabled ? "" : "(hidden)");
                 case Text uiText:
-                    return " text=\"" + uiText.text + "\"";
+                    return " text=\"" + uiText.text + "\"" + (uiText.enabled ? "" : "(hidden)");
                 case Image image:
                     return " image=" + (image.sprite != null ? image.sprite.name : "none") +
                            (image.enabled ? "" : "(hidden)") +
-                           (image.fillAmount < 1f ? " fill=" + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : "");
+                           (image.fillAmount < 1f ? " fill=" + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : "") +
+                           (image.color.a < 1f ? " alpha=" + image.color.a.ToString("0.0", CultureInfo.InvariantCulture) : "");
+                case LineRenderer line:
+                    return " route=" + line.positionCount;
+                case RectTransform _:
+                    return "";
+                case Transform world when world.position != Vector3.zero:
+                    return " pos=" + world.position;
                 case Toggle toggle:
                     return " toggle=" + (toggle.isOn ? "on" : "off");
                 case Slider slider:

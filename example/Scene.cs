@@ -1,27 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Items;
+using Core.GlobalMap;
+using IslandGeneration;
+using SharedLogic.ConcreteSharedLogic.src.Items;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using SimpleUI;
+using SimpleUI.HintShower;
 using SimpleUI.Inventory;
+using SimpleUI.Inventory.Fabriques;
+using SimpleUI.Inventory.Trading;
 using SimpleUI.Money;
+using SimpleUI.Recipies;
 using UI.PlayerControls;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Example
 {
     /// <summary>
-    /// The game scene as the editor would lay it out: the shared logic's object, the UI root with
-    /// the HUD, and the pop-up with the buttons wired to it.
+    /// The game's scenes as the editor would lay them out: the global map, where the game starts,
+    /// and an island's scene; both hold the shared logic's object and the UI root with the HUD, the
+    /// pop-up, the inventory and the dialogs. Prefabs lie under an inactive Prefabs object.
     /// </summary>
     public static class Scene
     {
-        public static void Build()
+        public const string MapScene = "globalMap_1";
+
+        private static readonly Dictionary<string, Vector3> IslandPositions = new Dictionary<string, Vector3>
+        {
+            {"region1_home", new Vector3(0, 0, -15)},
+            {"region1_forest", new Vector3(-10, 0, 5)},
+            {"region1_lighthouse", new Vector3(10, 0, 10)},
+            {"region1_trader", new Vector3(12, 0, -8)},
+        };
+
+        private static Transform _prefabs;
+
+        public static void RebuildOnSceneLoad()
+        {
+            SceneManager.sceneLoaded += (scene, mode) => Build(scene.name);
+        }
+
+        public static void Build(string sceneName = MapScene)
         {
             if (Object.FindObjectOfType<UnitySharedLogic>() == null)
             {
                 new GameObject("SharedLogic").AddComponent<UnitySharedLogic>();
             }
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            _prefabs = prefabs.transform;
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            new GameObject("DelayedActionManager").AddComponent<DelayedActionManager>();
+            var ui = BuildUI();
+            if (sceneName == MapScene)
+            {
+                BuildMap(ui);
+            }
+            else
+            {
+                new GameObject("Island").AddComponent<IslandGenerator>();
+            }
+        }
 
+        private static Transform BuildUI()
+        {
             var ui = new GameObject("UI", typeof(RectTransform));
             ui.AddComponent<Canvas>();
             var simpleUI = ui.AddComponent<SimpleUI.SimpleUI>();
@@ -43,24 +93,196 @@ namespace Example
             Add<Button>(popUp.transform, "ClosePopUp").onClick.AddListener(popUp.DisableWindow);
             var restarter = Add<Restarter>(ui.transform, "Restarter");
             Add<Button>(popUp.transform, "Restart").onClick.AddListener(restarter.RestartScene);
+
+            BuildInventory(ui.transform);
+            Window<SimpleUI.YesNoDialog.YesNoDialog>(ui.transform);
+            Window<FadeView>(ui.transform);
+            Window<EventIslandShow>(ui.transform);
+            Window<HintView>(ui.transform);
+            Window<ReciepesView>(ui.transform);
+            return ui.transform;
         }
 
-        public static void RebuildOnSceneLoad()
+        private static void BuildInventory(Transform ui)
         {
-            SceneManager.sceneLoaded += (scene, mode) => Build();
+            var view = Window<InventoryView>(ui);
+            var cell = Add<InventoryElement>(_prefabs, "Cell");
+            Nest(cell, "_activeState", "_icon", "_count", "_durabilityGo");
+            Field(cell, "_touchHandler", cell.gameObject.AddComponent<UIGameItemTouchHandler>());
+            Field(view, "_pocketInventory", Grid(view.transform, "Pocket", cell));
+            Field(view, "_bugInventory", Grid(view.transform, "Bag", cell));
+
+            var doll = ((GameObject) Field(view, "_playerDollGameObject")).transform;
+            foreach (EquipType type in Enum.GetValues(typeof(EquipType)))
+            {
+                var slot = Add<EquipmentSlot>(doll, type.ToString());
+                Field(slot, "_type", type);
+                Field(slot, "_touchHandler", slot.gameObject.AddComponent<UIGameItemTouchHandler>());
+            }
+            Add<EquipStatsView>(doll, "Stats");
+
+            var other = Add<OtherInventory>(view.transform, "OtherInventory");
+            Field(other, "_inventoryElementsController", Grid(other.transform, "Storage", cell));
+            Field(other, "_notif", Add<NotificationView>(other.transform, "Notification"));
+            Field(view, "_otherInventory", other);
+
+            var fabrique = Add<FabriqueView>(view.transform, "FabriqueView");
+            foreach (var slotName in new[] {"_fabriqueSlotOne", "_fireSlot", "_resultSlot"})
+            {
+                var slot = Add<FabriqueSlot>(fabrique.transform, slotName);
+                slot.SlotType = slotName == "_fireSlot" ? FabriqueSlotType.Fire : slotName == "_resultSlot" ? FabriqueSlotType.Result : FabriqueSlotType.Item;
+                Field(slot, "_touchHandler", slot.gameObject.AddComponent<UIGameItemTouchHandler>());
+                Field(fabrique, slotName, slot);
+            }
+            Field(view, "_fabriqueView", fabrique);
+
+            var row = Row();
+            var trading = Add<TradingView>(view.transform, "TradingView");
+            Field(trading, "_itemPrefab", row);
+            Field(view, "_tradingView", trading);
+            var commonTrade = Add<CommonTrade>(view.transform, "CommonTrade");
+            Field(commonTrade, "_itemPrefab", row);
+            Field(view, "_commonTradeView", commonTrade);
+        }
+
+        private static void BuildMap(Transform ui)
+        {
+            var camera = new GameObject("MapCamera");
+            camera.transform.position = new Vector3(0, 50, 0);
+            camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+            camera.AddComponent<Camera>().orthographicSize = 30;
+            camera.AddComponent<CameraMover>();
+            new GameObject("EnergyManager").AddComponent<EnergyManager>();
+            new GameObject("Raft").AddComponent<RaftMover>();
+            Field(new GameObject("DeathIndicator").AddComponent<DeathIndicator>(), "_icon", Resources.Load<Sprite>("UI/pointer_death"));
+            var pointer = Add<GlobalMapObjectPointer>(_prefabs, "GlobalMapObjectPointer");
+            Field(pointer, "_aimOnComponent", Add<AimOnGlobalMapUnit>(((GameObject) Field(pointer, "_root")).transform, "Aim"));
+            PlayerLoop.SetResource("UI/GlobalMapObjectPointer", pointer.gameObject);
+
+            var mapUi = Window<GlobalMapUI>(ui);
+            var recovery = Add<EnergyRecovery>(mapUi.transform, "EnergyRecovery");
+            recovery.gameObject.SetActive(false);
+            var trip = Add<StartTripUI>(mapUi.transform, "StartTrip");
+            Field(trip, "_startTripPanel", trip.gameObject);
+            Field(trip, "_islandRequirementPrefab", Row().gameObject);
+            Field(trip, "_energyRecoveryPanel", recovery);
+            for (var i = 1; i <= 3; i++)
+            {
+                Add<DifficultImage>(((GameObject) Field(trip, "_difficultContent")).transform, "Star" + i).gameObject.AddComponent<Image>();
+            }
+            var islandButton = Add<OnIslandButtonUI>(mapUi.transform, "IslandButton");
+            Nest(islandButton, "_button", "_energyPanel", "_enterPanel");
+            Nest(islandButton, "_energyPanel", "_textEnergyCounter");
+            Nest(islandButton, "_enterPanel", "_travelEnterText");
+            Field(islandButton, "_energyRecoveryPanel", recovery);
+            Field(mapUi, "_startTripUi", trip);
+            Field(mapUi, "_buttonOnIsland", islandButton);
+            Add<EnergyUI>(mapUi.transform, "Energy");
+            Add<DestinationTitleUI>(mapUi.transform, "DestinationTitle");
+            Add<OnPlayerBoatUI>(mapUi.transform, "RaftButton");
+            mapUi.gameObject.SetActive(true);
+
+            var map = new GameObject("Map");
+            map.SetActive(false);
+            Field(map.AddComponent<TravelManager>(), "_randomIslandGenerator", map.AddComponent<RandomIslandGenerator>());
+            foreach (var config in Definitions.GetAll<Island>())
+            {
+                var island = new GameObject(config.Id).AddComponent<AreaIsland>();
+                island.transform.SetParent(map.transform, false);
+                island.transform.position = IslandPositions[config.Id];
+                island.nameKey = config.Id;
+                island.IsRandomIsland = Definitions.GetAll<RandomIslandConfig>().Any(r => r.IslandName == config.Id);
+                Field(island, "_iconPrefab", IslandIcon(config.Id, island.IsRandomIsland).gameObject);
+                Field(island, "_timerPrefab", Add<OnIslandTimer>(_prefabs, config.Id + "_timer"));
+            }
+            var home = map.transform.Find("region1_home");
+            Field(Add<GlobalMapPointerReciever>(home, "Pointer"), "_icon", Resources.Load<Sprite>("UI/pointer_home"));
+            home.gameObject.AddComponent<IslandPointerModifier>();
+            map.transform.Find("region1_lighthouse").gameObject.AddComponent<LightHouseIsland>();
+            map.SetActive(true);
+        }
+
+        private static Component IslandIcon(string islandId, bool special)
+        {
+            var icon = special ? (Component) Add<OnSpecialIslandIcon>(_prefabs, islandId + "_icon") : Add<OnIslandIcon>(_prefabs, islandId + "_icon");
+            icon.gameObject.AddComponent<Image>();
+            icon.gameObject.AddComponent<Button>();
+            if (special)
+            {
+                Field(icon, "_sprite", Resources.Load<Sprite>("UI/island_icon_special"));
+            }
+            else
+            {
+                Field(icon, "_images", new[] {1, 2, 3}.Select(i => Resources.Load<Sprite>("UI/island_icon_" + i)).ToArray());
+            }
+            return icon;
+        }
+
+        private static InventoryElementsController Grid(Transform parent, string name, InventoryElement cell)
+        {
+            var grid = Add<InventoryElementsController>(parent, name);
+            Field(grid, "_elementPrefab", cell);
+            return grid;
         }
 
         /// <summary>
-        /// Reads, or with a value sets, a serialised field as the scene file would.
+        /// An item with a counter, as the trip panel and the trades list them.
+        /// </summary>
+        private static ResourceUIElement Row()
+        {
+            var row = Add<ResourceUIElement>(_prefabs, "ItemRow");
+            row.gameObject.AddComponent<Image>();
+            return row;
+        }
+
+        /// <summary>
+        /// A window of the UI root, hidden until the game shows it.
+        /// </summary>
+        private static T Window<T>(Transform ui) where T : Component
+        {
+            var window = new GameObject(typeof(T).Name, typeof(RectTransform));
+            window.SetActive(false);
+            window.transform.SetParent(ui, false);
+            return window.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// Reads, or with a value sets, a serialised field as the scene file would; a set reference
+        /// replaces the placeholder object the stand-in made for the field.
         /// </summary>
         private static object Field(object target, string name, object value = null)
         {
-            var field = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            FieldInfo field = null;
+            for (var type = target.GetType(); field == null && type != null; type = type.BaseType)
+            {
+                field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            }
             if (value != null)
             {
+                var placeholder = field.GetValue(target) as GameObject ?? (field.GetValue(target) as Component)?.gameObject;
+                if (placeholder != null && !ReferenceEquals(placeholder, value) && placeholder != (value as Component)?.gameObject)
+                {
+                    Object.Destroy(placeholder);
+                }
                 field.SetValue(target, value);
             }
             return field.GetValue(target);
+        }
+
+        /// <summary>
+        /// Puts the objects of the owner's child fields under the object of its parent field.
+        /// </summary>
+        private static void Nest(Component owner, string parent, params string[] children)
+        {
+            foreach (var child in children)
+            {
+                TransformOf(Field(owner, child)).SetParent(TransformOf(Field(owner, parent)), false);
+            }
+        }
+
+        private static Transform TransformOf(object value)
+        {
+            return (value as GameObject)?.transform ?? ((Component) value).transform;
         }
 
         private static T Add<T>(Transform parent, string name) where T : Component

@@ -127,12 +127,12 @@ public class OnIslandButtonUI : MonoBehaviour
     {
         if (_travelModule.GetIsTravel() && !_travelModule.GetIsFastTravel ())
         {
-            // Recomputed without the minimum of 1, so the charged cost can be 0 while the panel
-            // showed 1.
+            // Recomputed with the same minimum of 1 that the panel shows.
             float value = (float)_travelModule.GetTimeLeft() / TravelManager.instance.GetRoute().Distance;
             int energy = TravelManager.instance.GetRoute().EnergyNeeded;
             Debug.Log(energy * value);
             _needEnergyToTravelFast = Mathf.RoundToInt(energy * value);
+            _needEnergyToTravelFast = _needEnergyToTravelFast < 1 ? 1 : _needEnergyToTravelFast;
             // Too little energy opens the recovery panel and leaves the trip unchanged.
             if (_needEnergyToTravelFast > EnergyManager.instance.GetEnergyCount())
             {

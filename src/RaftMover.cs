@@ -7,7 +7,6 @@ using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using DG.Tweening;
 using Pathfinding;
-using SharedLogic.ConcreteSharedLogic.src.Protocol;
 using UnityEngine;
 
 /// <summary>
@@ -131,7 +130,7 @@ public class RaftMover : MonoBehaviour
                 else break;
             }
             
-            if (startPoint != _path.vectorPath.Count)
+            if (startPoint < _path.vectorPath.Count - 1)
             {
                 transform.position = _path.vectorPath[startPoint];
                 transform.LookAt(_path.vectorPath[startPoint + 1]);

@@ -1,9 +1,7 @@
 using ConcreteSharedLogic.src;
-using ConcreteSharedLogic.src.Action;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using DG.Tweening;
-using SharedLogic.ConcreteSharedLogic.src.Protocol;
 using SimpleUI.HintShower;
 using TMPro;
 using UnityEngine;

@@ -9,7 +9,6 @@ using DG.Tweening;
 using MiniMap;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using SharedLogic.ConcreteSharedLogic.src.Wallet;
 using SimpleUI;
 using SimpleUI.HintShower;
 using SimpleUI.YesNoDialog;
@@ -230,11 +229,10 @@ public class StartTripUI : MonoBehaviour
 
         foreach (var res in _currentIslandConfig.Resources)
         {
-            // Spaces are stripped into this value, but the sprite lookup below uses the original
-            // string.
+            // Sprite names have no spaces, so they are stripped before the lookup.
             var resource = res.Replace(" ", string.Empty);
             var resourceIcon = Instantiate(_islandRequirementPrefab, _islandResContent.transform, false);
-            resourceIcon.GetComponent<ResourceUIElement>().Init(MiniMapReceiver.GetMiniMapSprite(res));
+            resourceIcon.GetComponent<ResourceUIElement>().Init(MiniMapReceiver.GetMiniMapSprite(resource));
         }
         
         for(int i = 0; i < _islandRequirementsContent.transform.childCount; i++)

@@ -16,5 +16,31 @@ namespace Anal
             eventParams.AddParam("lvl", lvl);
             Analytics.CustomEvent("MailObjectAdded", eventParams);
         }
+
+        public static void OnFastTravel(string from, string to, int energySpent, int currentEnergy)
+        {
+            var eventParams = new CustomEventParams();
+            eventParams.AddParam("from", from);
+            eventParams.AddParam("to", to);
+            eventParams.AddParam("energySpent", energySpent);
+            eventParams.AddParam("currentEnergy", currentEnergy);
+            Analytics.CustomEvent("FastTravel", eventParams);
+        }
+
+        public static void OnInteracted(string objectId, string itemId, int count, int lvl, string scene)
+        {
+            var eventParams = new CustomEventParams();
+            eventParams.AddParam("objectId", objectId);
+            eventParams.AddParam("itemId", itemId);
+            eventParams.AddParam("count", count);
+            eventParams.AddParam("lvl", lvl);
+            eventParams.AddParam("scene", scene);
+            Analytics.CustomEvent("Interacted", eventParams);
+        }
+
+        public static void InAppPurchase(string purchaseId, string purchaseType, int purchaseAmount, int purchasePrice, string purchaseCurrency)
+        {
+            Analytics.InAppPurchase(purchaseId, purchaseType, purchaseAmount, purchasePrice, purchaseCurrency);
+        }
     }
 }

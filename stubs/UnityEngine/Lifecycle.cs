@@ -183,12 +183,13 @@ internal static class Lifecycle
             return;
         }
         GameObject root = obj as GameObject;
-        List<GameObject> all = root != null ? Subtree(root, false) : new List<GameObject> { ((Component)obj).gameObject };
+        bool whole = root is not null;
+        List<GameObject> all = whole ? Subtree(root, false) : new List<GameObject> { ((Component)obj).gameObject };
         foreach (GameObject go in all)
         {
             foreach (Component c in go._components.ToArray())
             {
-                if ((root != null || c == obj) && c is MonoBehaviour mb && go.activeInHierarchy)
+                if ((whole || c == obj) && c is MonoBehaviour mb && go.activeInHierarchy)
                 {
                     Deactivate(mb);
                 }
@@ -198,7 +199,7 @@ internal static class Lifecycle
         {
             foreach (Component c in go._components.ToArray())
             {
-                if (root == null && c != obj)
+                if (!whole && c != obj)
                 {
                     continue;
                 }
@@ -213,18 +214,18 @@ internal static class Lifecycle
                     }
                 }
                 c._destroyed = true;
-                if (root == null)
+                if (!whole)
                 {
                     go._components.Remove(c);
                 }
             }
-            if (root != null)
+            if (whole)
             {
                 go._destroyed = true;
                 gameObjects.Remove(go);
             }
         }
-        if (root != null && root._transform._parent != null)
+        if (whole && root._transform._parent is not null)
         {
             root._transform._parent._children.Remove(root._transform);
             root._transform._parent = null;

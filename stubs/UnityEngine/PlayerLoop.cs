@@ -1,4 +1,4 @@
-// Stand-in for the engine's frame loop and touch input (not Unity's code): how the host runs a frame, presses, drags and pauses.
+// Stand-in for the engine's frame loop and touch input (not Unity's code): how the host runs a frame, presses, drags, pauses and fills the Resources folder with prefabs.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -32,6 +32,12 @@ public static class PlayerLoop
         Lifecycle.FlushDestroys();
         Time.frameCount++;
     }
+
+    /// <summary>
+    /// Puts a prefab (or any asset) where Resources.Load finds it, as the project's Resources
+    /// folder would hold it.
+    /// </summary>
+    public static void SetResource(string path, Object asset) => Resources.s_assets[path] = asset;
 
     public static void Pause(bool paused) => Lifecycle.Broadcast("OnApplicationPause", mb => mb._awoken, paused);
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's cameras, renderers, materials, LOD groups, quality settings, canvases and screen capture (not Unity's code): they hold their values.
+// Stand-in for UnityEngine's cameras, renderers, line renderers, materials, LOD groups, quality settings, canvases and screen capture (not Unity's code): they hold their values.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,6 +83,8 @@ public class Material : Object
 
     public Color color { get; set; } = Color.white;
 
+    public Vector2 mainTextureOffset { get; set; }
+
     public void SetFloat(string propertyName, float value) => _floats[propertyName] = value;
 
     public float GetFloat(string propertyName) => _floats.TryGetValue(propertyName, out float v) ? v : 0f;
@@ -98,10 +100,49 @@ public class Renderer : Component
         get => sharedMaterial ??= new Material { name = "Default-Material" };
         set => sharedMaterial = value;
     }
+
+    public Material[] materials
+    {
+        get => new[] { material };
+        set => material = value[0];
+    }
 }
 
 public class MeshRenderer : Renderer
 {
+}
+
+public class LineRenderer : Renderer
+{
+    private readonly List<Vector3> _positions = new List<Vector3>();
+
+    public int positionCount
+    {
+        get => _positions.Count;
+        set
+        {
+            while (_positions.Count > value)
+            {
+                _positions.RemoveAt(_positions.Count - 1);
+            }
+            while (_positions.Count < value)
+            {
+                _positions.Add(Vector3.zero);
+            }
+        }
+    }
+
+    public Vector3 GetPosition(int index) => _positions[index];
+
+    public void SetPosition(int index, Vector3 position) => _positions[index] = position;
+
+    public void SetPositions(Vector3[] positions)
+    {
+        for (int i = 0; i < positions.Length && i < _positions.Count; i++)
+        {
+            _positions[i] = positions[i];
+        }
+    }
 }
 
 public struct LOD

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Resources, TextAsset, Texture2D and Sprite (not Unity's code): assets read from the Resources folder beside the program.
+// Stand-in for UnityEngine's Resources, TextAsset, Texture2D and Sprite (not Unity's code): assets read from the Resources folder beside the program, and prefabs the host puts there.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,8 +56,14 @@ public static class Resources
         return Load(path, typeof(T)) as T;
     }
 
+    internal static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
+
     public static Object Load(string path, Type systemTypeInstance)
     {
+        if (s_assets.TryGetValue(path.Trim('/'), out Object set) && set && systemTypeInstance.IsInstanceOfType(set))
+        {
+            return set;
+        }
         string dir = Path.Combine(Root, Path.GetDirectoryName(path.Trim('/')) ?? "");
         string file = Path.GetFileName(path.Trim('/'));
         if (!Directory.Exists(dir))

@@ -4,6 +4,7 @@ using ConcreteSharedLogic.src.Items;
 using MessagePack;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Items;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.SharedLogic.src.Core;
 using UnityEngine;
 
@@ -80,6 +81,7 @@ namespace ConcreteSharedLogic.Modules
             // Cleared after the state event is pushed, so listeners of that event still see the
             // fast flag.
             State.IsFastTravel = false;
+            SharedLogic.Get<StatisticModule>().StoreTempStats(TemporaryStats.LastIsland, State.To);
             OnIslandReached(State.To);
         }
 
@@ -97,10 +99,10 @@ namespace ConcreteSharedLogic.Modules
             {
                 // multy by 1000, because it stored in ms in othe but calculated in secs
                 var multyBy1000 = (GetRoute(GetFromTravel(), GetToTravel()).Distance - GetTimeLeft()) * 1000;
-                // Both shifts move the start time forward so the remaining time, measured against
-                // the shorter fast total, lines up with what was already travelled.
+                // The start time moves so that the time left, measured against the shorter fast
+                // total, is the normal time left divided by the multiplier.
                 State.StartTime += multyBy1000;
-                State.StartTime += multyBy1000 / FAST_TRAVEL_MULTIPLIER;
+                State.StartTime -= multyBy1000 / FAST_TRAVEL_MULTIPLIER;
             }
             State.IsFastTravel = true;
         }

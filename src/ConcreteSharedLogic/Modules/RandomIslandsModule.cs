@@ -3,11 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ConcreteSharedLogic.src.Items;
-using StartTripUI;
+using static StartTripUI;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.SharedLogic.src.Core;
+using UnityEngine;
 
 namespace ConcreteSharedLogic.Modules
 {

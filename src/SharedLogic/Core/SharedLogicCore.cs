@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core.Exceptions;
 using SharedLogic.Extensions;
 
@@ -29,6 +30,9 @@ namespace SharedLogic.Core
                 _modules[type] = (ISharedModule) Activator.CreateInstance(type,
                     BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] {this}, null);
             }
+
+            // A save from an older version is migrated before any other module reads its state.
+            Get<SavesMigrationModule>().Migrate(SerializedState);
 
             foreach (var type in moduleTypes)
             {

@@ -1,8 +1,10 @@
 using System;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
+using ConcreteSharedLogic.src.Modules;
 using DarkTonic.MasterAudio;
 using SharedLogic.ConcreteSharedLogic.Items;
+using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
-using Modules.GameSource.Scripts.GlobalStates.Analytics;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.SharedLogic.src.Core;

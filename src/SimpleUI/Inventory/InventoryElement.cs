@@ -7,7 +7,6 @@ using DG.Tweening;
 using SharedLogic.ConcreteSharedLogic.Items;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using SharedLogic.ConcreteSharedLogic.src.Shared.Modules;
 using SimpleUI.Inventory.Fabriques;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
-using ConcreteSharedLogic.Modules.StoragesComponent;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
-using ConcreteSharedLogic.src.Modules.StoragesComponent;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 
 namespace SimpleUI.Inventory

@@ -8,7 +8,6 @@ using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using SharedLogic.ConcreteSharedLogic.src.Shared.Modules;
 using SharedLogic.SharedLogic.src.Core;
 
 namespace SimpleUI.Inventory.Fabriques

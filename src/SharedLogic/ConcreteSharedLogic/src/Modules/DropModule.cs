@@ -70,6 +70,14 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 .Where(b => !string.IsNullOrEmpty(b.Id));
         }
 
+        /// <summary>
+        /// The item of the drop's heaviest item row.
+        /// </summary>
+        public string GetMostPossibleItemIdInDrop(string dropId)
+        {
+            return GetAllPossibleDrop(dropId).OrderByDescending(b => b.Weight).First().Id;
+        }
+
         private static IEnumerable<BlockDiceDef> BlockRows(string blockId)
         {
             return Definitions.GetAll<BlockDiceDef>().Where(b => b.BlockId == blockId);

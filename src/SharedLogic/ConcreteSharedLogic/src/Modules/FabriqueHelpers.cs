@@ -2,12 +2,10 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {
     using System.Collections.Generic;
     using System.Linq;
-    using Generated.src.MessageSystem.Requests;
     using SharedLogic;
     using MessagePack;
     using global::SharedLogic.ConcreteSharedLogic.Items;
     using global::SharedLogic.ConcreteSharedLogic.src.Items;
-    using global::SharedLogic.ConcreteSharedLogic.src.Items.Inventories;
     using global::SharedLogic.SharedLogic.src.Core;
     using global::ConcreteSharedLogic.src.Items;
     using ConcreteSharedLogic.src.Modules;

@@ -6,6 +6,7 @@ using ConcreteSharedLogic.src.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
 using SharedLogic.SharedLogic.src.Core;
+using UnityEngine;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

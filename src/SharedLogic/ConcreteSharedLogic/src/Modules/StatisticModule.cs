@@ -32,6 +32,16 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         EventIslandCounter
     }
 
+    /// <summary>
+    /// Facts that hold until they are stored again, such as the last island reached.
+    /// </summary>
+    public enum TemporaryStats
+    {
+        None,
+        LastIsland,
+        IsDeadLastTime
+    }
+
     [MessagePackObject]
     public class StatisticState
     {
@@ -40,6 +50,9 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         /// </summary>
         [Key(0)]
         public Dictionary<ActionType, Dictionary<string, int>> Counters;
+
+        [Key(1)]
+        public Dictionary<TemporaryStats, string> TempStats;
     }
 
     public class StatisticModule : ModuleBase<StatisticState>
@@ -65,9 +78,33 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             return State.Counters.TryGetValue(action, out var counters) && counters.TryGetValue(id, out var count) ? count : 0;
         }
 
+        [SharedLogicCommand]
+        internal void StoreTempStats(TemporaryStats stat, string value)
+        {
+            State.TempStats[stat] = value;
+        }
+
+        /// <summary>
+        /// True when the stat was last stored with this value.
+        /// </summary>
+        public bool GetTempStats(TemporaryStats stat, string value)
+        {
+            return State.TempStats.TryGetValue(stat, out var stored) && stored == value;
+        }
+
+        protected override void AfterSetState()
+        {
+            // Saves written before the temporary stats existed have none.
+            State.TempStats ??= new Dictionary<TemporaryStats, string>();
+        }
+
         protected override void MakeDefaultStateProtected()
         {
-            State = new StatisticState {Counters = new Dictionary<ActionType, Dictionary<string, int>>()};
+            State = new StatisticState
+            {
+                Counters = new Dictionary<ActionType, Dictionary<string, int>>(),
+                TempStats = new Dictionary<TemporaryStats, string>()
+            };
         }
     }
 }

@@ -121,6 +121,59 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             return id;
         }
 
+        /// <summary>
+        /// Adds count of the item to the slot, which is empty or holds that item.
+        /// </summary>
+        [SharedLogicCommand]
+        internal void SetAt(int storageId, int index, string itemId, byte count, int durability)
+        {
+            GetStorage(storageId).SetAt(index, itemId, count, 0, durability);
+        }
+
+        /// <summary>
+        /// Moves what fits of one stack into another storage; the rest stays where it was. A tool
+        /// keeps its wear.
+        /// </summary>
+        [SharedLogicCommand]
+        internal void AddFrom(int fromStorageId, int toStorageId, int index)
+        {
+            var from = GetStorage(fromStorageId);
+            var stack = from.GetAt(index);
+            if (stack.IsEmpty())
+            {
+                return;
+            }
+            var durabilityMult = stack.Item is IDurabityble durable && durable.GetDurability() > 0
+                ? (stack.Durability + 0.5f) / durable.GetDurability()
+                : 1f;
+            var added = GetStorage(toStorageId).Add(stack.ItemId, stack.Count, stack.CollectedCount, durabilityMult);
+            for (var i = 0; i < added; i++)
+            {
+                from.RemoveOneAt(index);
+            }
+        }
+
+        [SharedLogicCommand]
+        internal void TakeAllFromConcreteStackToPlayerInventory(int storageId, int index)
+        {
+            AddFrom(storageId, PlayerInventoryModule.PlayerInventoryId, index);
+        }
+
+        [SharedLogicCommand]
+        internal void TakeAllFromToPlayerInventory(int storageId)
+        {
+            for (var i = 0; i < GetStorage(storageId).GetAllElements().Count; i++)
+            {
+                AddFrom(storageId, PlayerInventoryModule.PlayerInventoryId, i);
+            }
+        }
+
+        [SharedLogicCommand]
+        internal void Resize(int storageId, int capacity)
+        {
+            State.Storages[storageId].Resize(capacity);
+        }
+
         [SharedLogicCommand]
         internal void UnRegisterStorage(int storageId)
         {

@@ -1,5 +1,5 @@
 using System.Collections.Concurrent;
-using ConcreteSharedLogic.ConcreteSLCreater;
+using static ConcreteSharedLogic.ConcreteSLCreater;
 using UnityEngine;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData

@@ -7,7 +7,7 @@ using ConcreteSharedLogic.src.Items;
 using MessagePack;
 using SharedLogic.Core;
 using UnityEngine;
-using ConcretHashMaps = ConcreteSharedLogic.ConcreteSLCreater.ConcretHashMaps;
+using static ConcreteSharedLogic.ConcreteSLCreater;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData
 {
@@ -185,7 +185,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData
             {
                 // The fast slot is the only slot that keeps its stack count, and that count is
                 // passed for both count arguments.
-                newState.Equips.SetAt((byte)EquipType.FastItem,
+                newState.Equips.SetAt((byte)EquipType.fastslot,
                     oldState.FastUsagSlot.Id,
                     oldState.FastUsagSlot.Count,
                     oldState.FastUsagSlot.Count,
@@ -196,7 +196,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData
             if (oldState.MainWeapon != null && !String.IsNullOrEmpty(oldState.MainWeapon.Id) &&
                 !oldState.MainWeapon.Id.Equals("weapon_hand"))
             {
-                newState.Equips.SetAt((byte)EquipType.MainWeapon,
+                newState.Equips.SetAt((byte)EquipType.weapon,
                     oldState.MainWeapon.Id,
                     1,
                     1,
@@ -206,7 +206,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData
             // The bag carries only an id in the old format, so its durability is set to 0.
             if (!String.IsNullOrEmpty(oldState.BugSlot))
             {
-                newState.Equips.SetAt((byte)EquipType.Bag,
+                newState.Equips.SetAt((byte)EquipType.bag,
                     oldState.BugSlot,
                     1,
                     1,

@@ -1,0 +1,12 @@
+using UnityEngine.SceneManagement;
+
+namespace Core
+{
+    public static class SceneLoader
+    {
+        public static void Load(string sceneName)
+        {
+            SceneManager.LoadScene(sceneName);
+        }
+    }
+}

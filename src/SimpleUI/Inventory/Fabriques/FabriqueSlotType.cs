@@ -1,0 +1,9 @@
+namespace SimpleUI.Inventory.Fabriques
+{
+    public enum FabriqueSlotType
+    {
+        Item,
+        Fire,
+        Result
+    }
+}
