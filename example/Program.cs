@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -11,11 +12,15 @@ namespace Example
 {
     /// <summary>
     /// Plays the engine's part: builds the scene, runs frames and passes the player's input, read
-    /// one command a line: show, tap PATH, drag FROM TO, wait SECONDS, quit.
+    /// one command a line: show, tap PATH, double PATH, drag FROM TO, wait SECONDS, quit.
     /// </summary>
     public static class Program
     {
         public const float FrameTime = 1f / 30f;
+
+        private const int DoubleTapMilliseconds = 350;
+
+        private static DateTime _lastPress = DateTime.Now;
 
         public static void Main()
         {
@@ -49,9 +54,16 @@ namespace Example
                         Console.Write(Show());
                         break;
                     case "tap":
+                        Pace();
+                        PlayerLoop.Press(Find(words[1]));
+                        break;
+                    case "double":
+                        Pace();
+                        PlayerLoop.Press(Find(words[1]));
                         PlayerLoop.Press(Find(words[1]));
                         break;
                     case "drag":
+                        Pace();
                         PlayerLoop.Drag(Find(words[1]), Find(words[2]));
                         break;
                     case "wait":
@@ -68,6 +80,20 @@ namespace Example
             }
             PlayerLoop.Step(FrameTime);
             return true;
+        }
+
+        /// <summary>
+        /// Lets a finger's pace pass since the last press, so that two presses make a double tap
+        /// only when the input asks for one.
+        /// </summary>
+        private static void Pace()
+        {
+            var left = _lastPress.AddMilliseconds(DoubleTapMilliseconds) - DateTime.Now;
+            if (left > TimeSpan.Zero)
+            {
+                Thread.Sleep(left);
+            }
+            _lastPress = DateTime.Now;
         }
 
         public static void Wait(float seconds)

@@ -106,9 +106,16 @@ namespace Example
         private static void BuildInventory(Transform ui)
         {
             var view = Window<InventoryView>(ui);
+            foreach (var button in new[] {"_useButton", "_separateButton", "_deleteButton"})
+            {
+                ((Button) Field(view, button)).gameObject.AddComponent<Image>();
+            }
+            Field(view, "_greenButtonBg", Resources.Load<Sprite>("UI/button_green"));
+            Field(view, "_grayButtonBg", Resources.Load<Sprite>("UI/button_gray"));
             var cell = Add<InventoryElement>(_prefabs, "Cell");
             Nest(cell, "_activeState", "_icon", "_count", "_durabilityGo");
-            Field(cell, "_touchHandler", cell.gameObject.AddComponent<UIGameItemTouchHandler>());
+            Nest(cell, "_durabilityGo", "_durabilityImage");
+            Field(cell, "_touchHandler", TouchHandler(cell));
             Field(view, "_pocketInventory", Grid(view.transform, "Pocket", cell));
             Field(view, "_bugInventory", Grid(view.transform, "Bag", cell));
 
@@ -117,7 +124,8 @@ namespace Example
             {
                 var slot = Add<EquipmentSlot>(doll, type.ToString());
                 Field(slot, "_type", type);
-                Field(slot, "_touchHandler", slot.gameObject.AddComponent<UIGameItemTouchHandler>());
+                Nest(slot, "_durabilityGo", "_durabilityImage");
+                Field(slot, "_touchHandler", TouchHandler(slot));
             }
             Add<EquipStatsView>(doll, "Stats");
 
@@ -131,7 +139,7 @@ namespace Example
             {
                 var slot = Add<FabriqueSlot>(fabrique.transform, slotName);
                 slot.SlotType = slotName == "_fireSlot" ? FabriqueSlotType.Fire : slotName == "_resultSlot" ? FabriqueSlotType.Result : FabriqueSlotType.Item;
-                Field(slot, "_touchHandler", slot.gameObject.AddComponent<UIGameItemTouchHandler>());
+                Field(slot, "_touchHandler", TouchHandler(slot));
                 Field(fabrique, slotName, slot);
             }
             Field(view, "_fabriqueView", fabrique);
@@ -216,6 +224,18 @@ namespace Example
                 Field(icon, "_images", new[] {1, 2, 3}.Select(i => Resources.Load<Sprite>("UI/island_icon_" + i)).ToArray());
             }
             return icon;
+        }
+
+        /// <summary>
+        /// The slot's touch handler, dragging the slot's own image.
+        /// </summary>
+        private static UIGameItemTouchHandler TouchHandler(Component slot)
+        {
+            var handler = slot.gameObject.AddComponent<UIGameItemTouchHandler>();
+            Object.Destroy(handler.CustomProxyTransfrom.gameObject);
+            handler.CustomProxyTransfrom = null;
+            Field(handler, "_draggableImage", slot.GetComponent<Image>());
+            return handler;
         }
 
         private static InventoryElementsController Grid(Transform parent, string name, InventoryElement cell)

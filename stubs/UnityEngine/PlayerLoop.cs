@@ -89,7 +89,8 @@ public static class PlayerLoop
             Chain<IPointerExitHandler>(from, h => h.OnPointerExit(data));
             Vector2 start = data.position;
             EventSystem.s_pointerTarget = to;
-            data.position = ScreenPoint(to);
+            // Nothing lays UI out here, so two objects may share a point; the finger still travels.
+            data.position = ScreenPoint(to) == start ? start + new Vector2(100f, 0f) : ScreenPoint(to);
             data.delta = data.position - start;
             data.pointerCurrentRaycast = Hit(to, data.position);
             data.pointerEnter = to;

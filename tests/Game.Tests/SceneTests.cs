@@ -17,37 +17,13 @@ namespace Game.Tests
     /// <summary>
     /// The game as the example starts it: the scene, frames and taps, one test at a time.
     /// </summary>
+    [Collection(GameScene.Name)]
     public class SceneTests
     {
-        static SceneTests()
-        {
-            Scene.RebuildOnSceneLoad();
-        }
-
-        private static void StartGame(bool keepSave)
-        {
-            foreach (var root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
-            {
-                Object.Destroy(root.gameObject);
-            }
-            PlayerLoop.Step(Program.FrameTime);
-            if (!keepSave)
-            {
-                File.Delete("PlayerPrefs.json");
-            }
-            Scene.Build();
-            PlayerLoop.Step(Program.FrameTime);
-        }
-
-        private static T Get<T>(string path) where T : Component
-        {
-            return Program.Find(path).GetComponent<T>();
-        }
-
         [Fact]
         public void NewGameStartsWithDefaultStatesAndTheHudShowsThem()
         {
-            StartGame(false);
+            GameScene.StartGame(false);
             var sl = UnitySharedLogic.Instance.SharedLogic;
             Assert.Equal(30, sl.Get<MoneyModule>().GetMoneyAmount());
             Assert.Equal(1, sl.Get<BlackMarkModule>().GetMarksAmount());
@@ -63,14 +39,14 @@ namespace Game.Tests
             Assert.Contains("UI/HUDView/EquipStats/_attack text=\"5\"", screen);
             Assert.Contains("UI/HUDView/EquipStats/_playerSpeed text=\"60\"", screen);
             Assert.Contains("UI/HUDView/EquipStats/_attackSpeed text=\"1.0\"", screen);
-            Assert.Equal(Get<TextMeshProUGUI>("UI/HUDView/EquipStats/_armor").color,
-                Get<TextMeshProUGUI>("UI/HUDView/EquipStats/_playerSpeed").color);
+            Assert.Equal(GameScene.Get<TextMeshProUGUI>("UI/HUDView/EquipStats/_armor").color,
+                GameScene.Get<TextMeshProUGUI>("UI/HUDView/EquipStats/_playerSpeed").color);
         }
 
         [Fact]
         public void HudFollowsTheStateAfterTheNextFrames()
         {
-            StartGame(false);
+            GameScene.StartGame(false);
             var sl = UnitySharedLogic.Instance.SharedLogic;
             sl.Get<BlackMarkModule>().AddMark(4);
             sl.Get<PlayerStatsModule>().AddThirst(-40);
@@ -87,8 +63,8 @@ namespace Game.Tests
             Assert.Contains("UI/HUDView/EquipStats/_attack text=\"20\"", screen);
             Assert.Contains("UI/HUDView/EquipStats/_attackSpeed text=\"2.0\"", screen);
 
-            var thirst = Get<TextMeshProUGUI>("UI/HUDView/ThirstAndHunger/_thirst");
-            var hunger = Get<TextMeshProUGUI>("UI/HUDView/ThirstAndHunger/_hunger");
+            var thirst = GameScene.Get<TextMeshProUGUI>("UI/HUDView/ThirstAndHunger/_thirst");
+            var hunger = GameScene.Get<TextMeshProUGUI>("UI/HUDView/ThirstAndHunger/_hunger");
             Assert.Equal(RaftColors.Red, thirst.color);
             Program.Wait(1f);
             Assert.Equal(hunger.color, thirst.color);
@@ -97,23 +73,23 @@ namespace Game.Tests
         [Fact]
         public void PauseAndQuitSaveAndTheNextStartShowsTheSavedState()
         {
-            StartGame(false);
+            GameScene.StartGame(false);
             UnitySharedLogic.Instance.SharedLogic.Get<BlackMarkModule>().AddMark(2);
             PlayerLoop.Pause(true);
-            StartGame(true);
+            GameScene.StartGame(true);
             Assert.Contains("UI/HUDView/BlackMarks/_moneyCount text=\"3\"", Program.Show());
 
             UnitySharedLogic.Instance.SharedLogic.Get<BlackMarkModule>().AddMark(1);
             Assert.False(Program.Run("quit"));
             Application.Quit();
-            StartGame(true);
+            GameScene.StartGame(true);
             Assert.Contains("UI/HUDView/BlackMarks/_moneyCount text=\"4\"", Program.Show());
         }
 
         [Fact]
         public void TapsOpenAndCloseThePopUpAndRestartReloadsTheScene()
         {
-            StartGame(false);
+            GameScene.StartGame(false);
             var sharedLogic = UnitySharedLogic.Instance;
             Program.Run("tap UI/HUDView/OpenPopUp");
             Program.Wait(0.5f);

@@ -430,8 +430,8 @@ namespace SimpleUI.Inventory
             }
 
             // Slot-to-slot drops can happen in three cases: a tool or an empty fast slot dropped
-            // onto the weapon slot, anything dropped onto an empty fast slot, or the weapon slot
-            // dropped onto a slot currently holding a tool.
+            // onto the weapon slot, the weapon slot dropped onto an empty fast slot, or the weapon
+            // slot dropped onto a slot currently holding a tool.
             if (sender is EquipmentSlot slot)
             {
                 var localType = GetEquipTypeOfSlot();
@@ -439,7 +439,7 @@ namespace SimpleUI.Inventory
                 return localType == EquipType.weapon
                        && slot.GetEquipTypeOfSlot() == EquipType.fastslot
                        && (slot.Item == null || slot.Item is ToolsGameItem)
-                       || localType == EquipType.fastslot && Item == null
+                       || localType == EquipType.fastslot && Item == null && slot.GetEquipTypeOfSlot() == EquipType.weapon
                        || Item is ToolsGameItem
                        && slot.GetEquipTypeOfSlot() == EquipType.weapon;
             }

@@ -106,6 +106,8 @@ namespace SimpleUI.Inventory
 
         private void ProceedDragStarted(IGameItemReciever sender, ConcreteSharedLogic.src.Items.GameItem item)
         {
+            // A drag is no tap, so the next tap on the cell selects it.
+            _sender = null;
             _inventoryView.DeselectAll();
             _inventoryView.ColoriseRecievers(sender);
         }

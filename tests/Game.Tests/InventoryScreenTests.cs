@@ -1,0 +1,272 @@
+using System.Linq;
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src.Modules;
+using Example;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using SimpleUI.Inventory;
+using UI;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The inventory screen in its modes, the crafting stations, the trades and the island-object
+    /// resolver.
+    /// </summary>
+    [Collection(GameScene.Name)]
+    public class InventoryScreenTests
+    {
+        private const string Pocket = "UI/InventoryView/Pocket/Cell(Clone)";
+        private const string Doll = "UI/InventoryView/_playerDollGameObject/";
+
+        private static PlayerInventoryModule Inventory => GameScene.SharedLogic.Get<PlayerInventoryModule>();
+
+        private static void OpenWith(params string[] items)
+        {
+            GameScene.StartGameWith(sl =>
+            {
+                foreach (var item in items)
+                {
+                    sl.Get<PlayerInventoryModule>().Add(item.Split(' ')[0], int.Parse(item.Split(' ')[1]));
+                }
+            });
+            Program.Run("tap UI/GlobalMapUI/_backpackButton");
+            PlayerLoop.Step(Program.FrameTime);
+        }
+
+        [Fact]
+        public void TheMapsBackpackOpensThePocketsTheDollAndTheStats()
+        {
+            OpenWith("food_water 3", "tool_axe 1");
+            var screen = Program.Show();
+            Assert.Contains(Pocket + "[0]/_activeState/_icon image=food_water_icon", screen);
+            Assert.Contains(Pocket + "[0]/_activeState/_count text=\"3\"", screen);
+            Assert.Contains(Pocket + "[1]/_activeState/_durabilityGo/_durabilityImage image=none", screen);
+            Assert.Contains(Pocket + "[9]/_inActiveState", screen);
+            Assert.Contains(Doll + "weapon/_defaultImage image=none", screen);
+            Assert.Contains(Doll + "Stats/_attack text=\"5\"", screen);
+            Assert.DoesNotContain("UI/InventoryView/Bag/", screen);
+        }
+
+        [Fact]
+        public void DragsMoveAndSwapStacksAndTheButtonsSplitAndDeleteThroughTheDialog()
+        {
+            OpenWith("res_wood 6", "food_water 2");
+            Program.Run("drag " + Pocket + "[0] " + Pocket + "[5]");
+            Program.Run("drag " + Pocket + "[1] " + Pocket + "[5]");
+            Assert.Equal("food_water", Inventory.GetAt(5).Item.Id);
+            Assert.Equal(6, Inventory.GetAt(1).Count);
+            Assert.True(Inventory.GetAt(0).IsEmpty());
+
+            Program.Run("tap " + Pocket + "[1]");
+            Assert.Contains("UI/InventoryView/_separateButton [button] image=button_green", Program.Show());
+            Program.Run("tap UI/InventoryView/_separateButton");
+            Assert.Equal(new[] {3, 3}, Inventory.GetAllElements().Where(s => !s.IsEmpty() && s.Item.Id == "res_wood").Select(s => (int) s.Count));
+
+            Program.Run("tap " + Pocket + "[5]");
+            Program.Run("tap UI/InventoryView/_deleteButton");
+            Assert.Contains("UI/YesNoDialog/_descriptionText text=\"Throw the item away?\"", Program.Show());
+            Program.Run("tap UI/YesNoDialog/_yesButton");
+            Assert.Equal(0, Inventory.Count("food_water"));
+        }
+
+        [Fact]
+        public void DraggingOntoTheDollEquipsWhatFitsAndDraggingBackUnequips()
+        {
+            OpenWith("tool_axe 1", "food_water 2", "armor_helm 1");
+            Program.Run("drag " + Pocket + "[0] " + Doll + "weapon");
+            Program.Run("drag " + Pocket + "[1] " + Doll + "helm");
+            Program.Run("drag " + Pocket + "[2] " + Doll + "helm");
+            Program.Run("drag " + Pocket + "[1] " + Doll + "fastslot");
+            var equipment = GameScene.SharedLogic.Get<EquipmentModule>().GetInfo();
+            Assert.Equal("tool_axe", equipment.GetEquip(EquipType.weapon).Item.Id);
+            Assert.Equal("armor_helm", equipment.GetEquip(EquipType.helm).Item.Id);
+            Assert.Equal("food_water", equipment.GetEquip(EquipType.fastslot).Item.Id);
+            Assert.Contains("UI/HUDView/EquipStats/_attack text=\"10\"", Program.Show());
+
+            Program.Run("drag " + Doll + "fastslot " + Pocket + "[4]");
+            Program.Run("drag " + Doll + "helm " + Doll + "fastslot");
+            Assert.Equal("armor_helm", equipment.GetEquip(EquipType.helm).Item.Id);
+            Assert.Equal("tool_axe", equipment.GetEquip(EquipType.weapon).Item.Id);
+            Program.Run("drag " + Doll + "weapon " + Doll + "fastslot");
+            Assert.Equal("tool_axe", equipment.GetEquip(EquipType.fastslot).Item.Id);
+            Program.Run("drag " + Doll + "helm " + Pocket + "[3]");
+            Assert.True(equipment.GetEquip(EquipType.helm).IsEmpty());
+            Assert.Equal(1, Inventory.Count("armor_helm"));
+        }
+
+        [Fact]
+        public void UseSpendsTheSelectedFood()
+        {
+            OpenWith("food_water 2");
+            GameScene.SharedLogic.Get<PlayerStatsModule>().AddThirst(-50);
+            Program.Run("tap " + Pocket + "[0]");
+            Program.Run("tap UI/InventoryView/_useButton");
+            Assert.Equal(80, GameScene.SharedLogic.Get<PlayerStatsModule>().GetThirst());
+            Assert.Equal(1, Inventory.Count("food_water"));
+        }
+
+        [Fact]
+        public void AContainerShowsBothStoragesAndTakeAllEmptiesItOrSaysTheInventoryIsFull()
+        {
+            OpenWith("res_grass 1");
+            var storages = GameScene.SharedLogic.Get<StoragesModule>();
+            var box = storages.RegisterStorage(3);
+            storages.Add(box, "res_wood", 3);
+            storages.Add(box, "food_coconut", 2);
+            SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithOtherStorage(box, "");
+            PlayerLoop.Step(Program.FrameTime);
+            var screen = Program.Show();
+            Assert.Contains("UI/InventoryView/_otherInventoryName text=\"Container\"", screen);
+            Assert.Contains("UI/InventoryView/OtherInventory/Storage/Cell(Clone)[1]/_activeState/_icon image=food_coconut_icon", screen);
+
+            Program.Run("drag UI/InventoryView/OtherInventory/Storage/Cell(Clone)[1] " + Pocket + "[3]");
+            Assert.Equal(2, Inventory.Count("food_coconut"));
+            Program.Run("tap UI/InventoryView/OtherInventory/_takeAllButton");
+            Assert.True(storages.IsEmpty(box));
+            Assert.Equal(3, Inventory.Count("res_wood"));
+            Program.Wait(0.3f);
+            Assert.DoesNotContain("UI/InventoryView", Program.Show());
+
+            Inventory.Add("res_grass", 200);
+            storages.Add(box, "amulet", 1);
+            SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithOtherStorage(box, "");
+            Program.Run("tap UI/InventoryView/OtherInventory/_takeAllButton");
+            Assert.Contains("OtherInventory/Notification/_label text=\"The inventory is full\"", Program.Show());
+        }
+
+        [Fact]
+        public void AnOvenCooksOnlyWhileFuelBurnsAndTheScreenShowsItsCountdown()
+        {
+            OpenWith("res_fish 2", "res_wood 1");
+            var sl = GameScene.SharedLogic;
+            var stations = sl.Get<FabriquesModule>();
+            var oven = stations.RegisterFabrique("furniture_oven", false);
+            var state = stations.GetConcreteFabriqueinfo(oven);
+            SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithFabrique(oven);
+            Program.Run("double " + Pocket + "[0]");
+            sl.Get<StoragesModule>().Swap(0, state.InventoryId, 1, FabriquesModule.FuelStack);
+            Program.Wait(10.5f);
+            var screen = Program.Show();
+            Assert.Contains("UI/InventoryView/FabriqueView/_remainingTimeText text=\"0:9\"", screen);
+            Assert.Contains("UI/InventoryView/FabriqueView/_progressImage image=none fill=0.5", screen);
+            Assert.Contains("UI/InventoryView/FabriqueView/_speedUpText text=\"Speed up: 1\"", screen);
+            Assert.True(sl.Get<StoragesModule>().GetAt(state.InventoryId, FabriquesModule.FuelStack).IsEmpty());
+
+            Program.Wait(10);
+            Assert.Equal(1, sl.Get<StoragesModule>().GetAt(state.InventoryId, FabriquesModule.ProductStack).Count);
+            Assert.Equal(1, sl.Get<StatisticModule>().GetStatisticCount(ActionType.Smelt, "food_fish_cooked"));
+            Program.Wait(30);
+            Assert.Equal(1, sl.Get<StoragesModule>().GetAt(state.InventoryId, FabriquesModule.ProductStack).Count);
+            Assert.True(state.IsProgressStoped);
+            Assert.Equal(10000, stations.GetMsToEnd(state));
+
+            Program.Run("double UI/InventoryView/FabriqueView/_resultSlot");
+            Assert.Equal(1, Inventory.Count("food_fish_cooked"));
+        }
+
+        [Fact]
+        public void AFactoryMakesItsProductWhenTimeIsUpAndSpeedUpCostsCoins()
+        {
+            GameScene.StartGame(false);
+            var sl = GameScene.SharedLogic;
+            var stations = sl.Get<FabriquesModule>();
+            var storages = sl.Get<StoragesModule>();
+            var bench = stations.RegisterFabrique("furniture_workbench", false);
+            var state = stations.GetConcreteFabriqueinfo(bench);
+            storages.SetAt(state.InventoryId, FabriquesModule.IngredientsStack, "res_grass", 7, 0);
+            stations.UpdateState();
+            PlayerLoop.Step(30.5f);
+            stations.UpdateState();
+            Assert.Equal("res_rope", storages.GetAt(state.InventoryId, FabriquesModule.ProductStack).Item.Id);
+            Assert.Equal(1, storages.GetAt(state.InventoryId, FabriquesModule.IngredientsStack).Count);
+
+            Assert.Equal(1, stations.SpeedUpCurReciepe(bench));
+            Assert.Equal(2, storages.GetAt(state.InventoryId, FabriquesModule.ProductStack).Count);
+            Assert.Equal(29, sl.Get<MoneyModule>().GetMoneyAmount());
+            Assert.Equal(-1, stations.SpeedUpCurReciepe(bench));
+
+            storages.SetAt(state.InventoryId, FabriquesModule.IngredientsStack, "res_grass", 2, 0);
+            stations.UpdateState();
+            sl.Get<MoneyModule>().SpendMoney(29);
+            Assert.Equal(-1, stations.SpeedUpCurReciepe(bench));
+            Assert.Equal(2, storages.GetAt(state.InventoryId, FabriquesModule.ProductStack).Count);
+        }
+
+        [Fact]
+        public void ABrokenStationWorksOnlyOnceItsRepairTradeIsCompleted()
+        {
+            OpenWith("res_wood 3", "res_fish 1");
+            var sl = GameScene.SharedLogic;
+            var stations = sl.Get<FabriquesModule>();
+            var oven = stations.RegisterFabrique("furniture_oven", true);
+            var state = stations.GetConcreteFabriqueinfo(oven);
+            sl.Get<StoragesModule>().Swap(0, state.InventoryId, 1, FabriquesModule.IngredientsStack);
+            sl.Get<StoragesModule>().Add(state.InventoryId, "res_wood", 1);
+            stations.UpdateState();
+            Assert.Null(state.CurrentReciepeInProgress);
+
+            var trade = sl.Get<BrokenFabriquesModule>().GetTradeIdByFabrique(oven);
+            SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithTrade(trade, "furniture_oven_key");
+            PlayerLoop.Step(Program.FrameTime);
+            Assert.Contains("UI/InventoryView/CommonTrade/_content/ItemRow(Clone)/_counterText text=\"<color=#FF0000>0<color=#E2DBC8>/3\"", Program.Show());
+            Program.Run("double " + Pocket + "[0]");
+            Assert.Equal(FabriqueState.Normal, state.StateOfFabrique);
+            Assert.False(sl.Get<ItemsTradeModule>().Exist(trade));
+            stations.UpdateState();
+            Assert.Equal("recipe_fish_cooked", state.CurrentReciepeInProgress);
+        }
+
+        [Fact]
+        public void TheTradersTradeTakesItemsFromThePocketsAndItsRewardGoesToMail()
+        {
+            OpenWith("amulet 2", "res_wood 3");
+            var sl = GameScene.SharedLogic;
+            var islands = sl.Get<RandomIslandsGeneratorModule>();
+            islands.SetIsland("region1_trader");
+            islands.StartRandomIsland("region1_trader", 300, 0);
+            SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithTrade();
+            PlayerLoop.Step(Program.FrameTime);
+            Assert.Contains("UI/InventoryView/TradingView/_content/ItemRow(Clone)[0]/_counterText text=\"<color=#FF0000>0<color=#E2DBC8>/2\"", Program.Show());
+
+            Program.Run("double " + Pocket + "[0]");
+            Assert.Contains("UI/InventoryView/TradingView/_content/ItemRow(Clone)[0]/_counterText text=\"<color=#FFFFFF>2<color=#E2DBC8>/2\"", Program.Show());
+            Assert.Equal(0, sl.Get<MailStorageModule>().GetItemCountByID("bag_small"));
+            Program.Run("double " + Pocket + "[1]");
+            Assert.Equal(1, sl.Get<MailStorageModule>().GetItemCountByID("bag_small"));
+            Assert.Empty(sl.Get<TradeIslandModule>().GetInfo());
+            Assert.Equal(0, islands.GetTimeLeft("region1_trader"));
+        }
+
+        [Fact]
+        public void TheResolverHandsAnObjectsDropToThePocketsAndAStorageToMailWithANoticeEach()
+        {
+            GameScene.StartGame(false);
+            var sl = GameScene.SharedLogic;
+            Notifications.Queue.Clear();
+            sl.Get<IslandObjectsInteractionResolver>().OnFinishInteractWith("palm_tree");
+            Assert.Equal(2, Inventory.Count("food_coconut"));
+            Assert.Equal(3, Inventory.Count("res_wood"));
+            Assert.Equal(1, sl.Get<StatisticModule>().GetStatisticCount(ActionType.Interact, "palm_tree"));
+            Assert.Equal(new[] {"+2 Coconut", "+3 Wood"}, Notifications.Queue.Select(n => n.Text));
+
+            Inventory.Add("food_coconut", 8);
+            Inventory.Add("res_wood", 17);
+            Inventory.Add("res_grass", 160);
+            Notifications.Queue.Clear();
+            sl.Get<IslandObjectsInteractionResolver>().OnFinishInteractWith("palm_tree");
+            Assert.Contains("2 Coconut did not fit", Notifications.Queue.Select(n => n.Text));
+
+            var storages = sl.Get<StoragesModule>();
+            var chest = storages.RegisterStorage(3);
+            storages.Add(chest, "amulet", 2);
+            storages.Add(chest, "food_water", 1);
+            Notifications.Queue.Clear();
+            sl.Get<IslandObjectsInteractionResolver>().DropFromObjectStorageToMailStorage(chest);
+            Assert.Equal(2, sl.Get<MailStorageModule>().GetItemCountByID("amulet"));
+            Assert.Equal(2, Notifications.Queue.Count);
+            Assert.Equal("amulet_icon", Notifications.Queue.First().Sprite.name);
+        }
+    }
+}
