@@ -70,7 +70,7 @@ namespace Example
             }
         }
 
-        private static Transform BuildUI()
+        private static SimpleUI.SimpleUI BuildUI()
         {
             var ui = new GameObject("UI", typeof(RectTransform));
             ui.AddComponent<Canvas>();
@@ -94,18 +94,18 @@ namespace Example
             var restarter = Add<Restarter>(ui.transform, "Restarter");
             Add<Button>(popUp.transform, "Restart").onClick.AddListener(restarter.RestartScene);
 
-            BuildInventory(ui.transform);
-            Window<SimpleUI.YesNoDialog.YesNoDialog>(ui.transform);
-            Window<FadeView>(ui.transform);
-            Window<EventIslandShow>(ui.transform);
-            Window<HintView>(ui.transform);
-            Window<ReciepesView>(ui.transform);
-            return ui.transform;
+            BuildInventory(simpleUI);
+            simpleUI.GetOrCreate<SimpleUI.YesNoDialog.YesNoDialog>();
+            simpleUI.GetOrCreate<FadeView>();
+            simpleUI.GetOrCreate<EventIslandShow>();
+            simpleUI.GetOrCreate<HintView>();
+            simpleUI.GetOrCreate<ReciepesView>();
+            return simpleUI;
         }
 
-        private static void BuildInventory(Transform ui)
+        private static void BuildInventory(SimpleUI.SimpleUI ui)
         {
-            var view = Window<InventoryView>(ui);
+            var view = ui.GetOrCreate<InventoryView>();
             foreach (var button in new[] {"_useButton", "_separateButton", "_deleteButton"})
             {
                 ((Button) Field(view, button)).gameObject.AddComponent<Image>();
@@ -153,7 +153,7 @@ namespace Example
             Field(view, "_commonTradeView", commonTrade);
         }
 
-        private static void BuildMap(Transform ui)
+        private static void BuildMap(SimpleUI.SimpleUI ui)
         {
             var camera = new GameObject("MapCamera");
             camera.transform.position = new Vector3(0, 50, 0);
@@ -167,7 +167,7 @@ namespace Example
             Field(pointer, "_aimOnComponent", Add<AimOnGlobalMapUnit>(((GameObject) Field(pointer, "_root")).transform, "Aim"));
             PlayerLoop.SetResource("UI/GlobalMapObjectPointer", pointer.gameObject);
 
-            var mapUi = Window<GlobalMapUI>(ui);
+            var mapUi = ui.GetOrCreate<GlobalMapUI>();
             var recovery = Add<EnergyRecovery>(mapUi.transform, "EnergyRecovery");
             recovery.gameObject.SetActive(false);
             var trip = Add<StartTripUI>(mapUi.transform, "StartTrip");
@@ -253,17 +253,6 @@ namespace Example
             var row = Add<ResourceUIElement>(_prefabs, "ItemRow");
             row.gameObject.AddComponent<Image>();
             return row;
-        }
-
-        /// <summary>
-        /// A window of the UI root, hidden until the game shows it.
-        /// </summary>
-        private static T Window<T>(Transform ui) where T : Component
-        {
-            var window = new GameObject(typeof(T).Name, typeof(RectTransform));
-            window.SetActive(false);
-            window.transform.SetParent(ui, false);
-            return window.AddComponent<T>();
         }
 
         /// <summary>
