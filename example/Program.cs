@@ -3,6 +3,9 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using Core.Character.FirstPersonHands;
+using Core.Environments;
+using Core.Interactions.Concrete;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -187,6 +190,14 @@ namespace Example
                     return " slider=" + slider.value.ToString("0.##", CultureInfo.InvariantCulture);
                 case Button _:
                     return " [button]";
+                case FPTargetFinder finder:
+                    return " target=" + (finder.Target != null ? finder.Target.name : "none");
+                case InteractableIslandObject resource:
+                    return " chops=" + resource.GetRemainingChopCount();
+                case AbstractMob mob:
+                    return " health=" + mob.GetHealth();
+                case BoxInteraction box:
+                    return box.AlreadyInteracted ? " opened" : "";
                 default:
                     return "";
             }

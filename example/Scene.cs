@@ -4,7 +4,15 @@ using System.Linq;
 using System.Reflection;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
+using Core.Audio;
+using Core.Character;
+using Core.Character.AI;
+using Core.Character.FirstPersonHands;
+using Core.Character.InputSpace;
+using Core.Environments;
 using Core.GlobalMap;
+using Core.Interactions.Concrete;
+using CustomInput;
 using IslandGeneration;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
@@ -66,7 +74,7 @@ namespace Example
             }
             else
             {
-                new GameObject("Island").AddComponent<IslandGenerator>();
+                BuildIsland(ui);
             }
         }
 
@@ -208,6 +216,79 @@ namespace Example
             home.gameObject.AddComponent<IslandPointerModifier>();
             map.transform.Find("region1_lighthouse").gameObject.AddComponent<LightHouseIsland>();
             map.SetActive(true);
+        }
+
+        /// <summary>
+        /// An island: its generator with the prefabs its maps name, the player facing +z, and on
+        /// the HUD the action buttons, the stick, the touch pad, the sit button, the damage pop-up
+        /// and, in the pop-up, the way back to the map.
+        /// </summary>
+        private static void BuildIsland(SimpleUI.SimpleUI ui)
+        {
+            var palm = Prefab<InteractableIslandObject>("PalmTree");
+            palm.gameObject.AddComponent<ChopInteraction>();
+            Field(palm.gameObject.AddComponent<IslandObjectSoundController>(), "_clips", new[] {new AudioClip {name = "chop"}});
+            Prefab<InteractableIslandObject>("Bush").gameObject.AddComponent<PickupInteraction>();
+            var vfx = Prefab<IslandBox>("Chest").gameObject.AddComponent<ChestVFX>();
+            Field(vfx, "_effects", Enum.GetNames(typeof(IslandChests.VisualEffects)).Select(n => Child(vfx.transform, n)).ToArray());
+            Field(vfx.GetComponent<IslandBox>(), "_chestVFX", vfx);
+            var crab = Prefab<AggroIslandMob>("Crab");
+            crab.tag = AggroIslandMob.IgnoredTag;
+            foreach (var part in new[] {typeof(Animator), typeof(HumanoidInput), typeof(DieController)})
+            {
+                crab.gameObject.AddComponent(part);
+            }
+            var generator = new GameObject("Island").AddComponent<IslandGenerator>();
+            Field(generator, "_prefabs", _prefabs.Cast<Transform>().Select(t => t.gameObject).ToList());
+
+            var player = new GameObject("Player") {tag = Tags.Player};
+            player.AddComponent<FirstPersonControl>();
+            player.AddComponent<FPTargetFinder>();
+            Child(player.transform, "AutoHarvester").AddComponent<PlayerAutoHarvester>().enabled = false;
+
+            var hud = ui.GetOrCreate<HUDView>().transform;
+            foreach (var button in new[] {"Interact", "Attack", "AutoHarvest"})
+            {
+                Add<CustomButton>(hud, button);
+            }
+            var sit = Add<SitStandButton>(hud, "Sit");
+            sit.gameObject.AddComponent<CustomButton>();
+            var controls = new GameObject("Controls", typeof(RectTransform));
+            controls.SetActive(false);
+            controls.transform.SetParent(hud, false);
+            Axes(Add<Image>(controls.transform, "Stick"), true, "Horizontal", "Vertical");
+            Axes(Add<Image>(controls.transform, "Look"), false, "Mouse X", "Mouse Y");
+            controls.SetActive(true);
+            var damage = Add<DamageShower>(hud, "DamageShower");
+            Nest(damage, "_panel", "_name", "_damage", "_health");
+
+            var popUp = ui.GetComponentInChildren<PopUp>(true).transform;
+            Add<Button>(popUp, "ToMap").onClick.AddListener(() => Core.SceneLoader.Load(MapScene));
+        }
+
+        private static T Prefab<T>(string name) where T : Component
+        {
+            var prefab = Child(_prefabs, name);
+            prefab.AddComponent<Collider>();
+            return prefab.AddComponent<T>();
+        }
+
+        private static GameObject Child(Transform parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent, false);
+            return child;
+        }
+
+        private static void Axes(Component control, bool isStick, string horizontal, string vertical)
+        {
+            foreach (var axisName in new[] {horizontal, vertical})
+            {
+                var axis = control.gameObject.AddComponent<CustomAxis>();
+                Field(axis, "_axisName", axisName);
+                Field(axis, "_isVertical", axisName == vertical);
+                Field(axis, "_isStick", isStick);
+            }
         }
 
         private static Component IslandIcon(string islandId, bool special)

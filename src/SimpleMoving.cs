@@ -41,7 +41,7 @@ public class SimpleMoving : MonoBehaviour
             _charMovers[i].SetMoveInputs(inputs, _selfTrans.position + _selfTrans.forward * 10f + Vector3.up, true);
         }
         for (int i = 0; i < _anims.Length; i++) {
-            _anims[i].SetFloat(AnimatorHashes.MoveSpeed, _speed);
+            _anims[i].SetFloat(AnimatorHashes.MoveSpeed, inputs.magnitude);
         }
 
         _selfTrans.position += _selfTrans.forward * _speed * Time.deltaTime * Input.GetAxis("Vertical");

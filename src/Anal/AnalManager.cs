@@ -38,6 +38,15 @@ namespace Anal
             Analytics.CustomEvent("Interacted", eventParams);
         }
 
+        public static void MobDie(int lvl, string scene, string mobId)
+        {
+            var eventParams = new CustomEventParams();
+            eventParams.AddParam("lvl", lvl);
+            eventParams.AddParam("scene", scene);
+            eventParams.AddParam("mobId", mobId);
+            Analytics.CustomEvent("MobDie", eventParams);
+        }
+
         public static void InAppPurchase(string purchaseId, string purchaseType, int purchaseAmount, int purchasePrice, string purchaseCurrency)
         {
             Analytics.InAppPurchase(purchaseId, purchaseType, purchaseAmount, purchasePrice, purchaseCurrency);

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Items;
+using Core.Environments;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
@@ -7,10 +10,13 @@ namespace IslandGeneration
 {
     /// <summary>
     /// The island scene's start and end: entering registers the island's map state in
-    /// IslandObjectsModule, leaving the scene exits the island.
+    /// IslandObjectsModule and places each object of the map from the prefab its definition names,
+    /// with its saved info; leaving the scene exits the island.
     /// </summary>
     public class IslandGenerator : MonoBehaviour
     {
+        [SerializeField] private List<GameObject> _prefabs = new List<GameObject>();
+
         private string _islandName;
 
         private IslandObjectsModule IslandObjects => UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>();
@@ -18,8 +24,41 @@ namespace IslandGeneration
         private void Start()
         {
             _islandName = SceneNames.CurrentScene;
+            var map = InslandsMapping.GetMap(_islandName);
             IslandObjects.EnterIsland(_islandName);
-            IslandObjects.RegisterIslandState(_islandName, InslandsMapping.GetMap(_islandName).Hash);
+            IslandObjects.RegisterIslandState(_islandName, map.Hash);
+
+            foreach (var config in map.Objects.Values)
+            {
+                if (config.IsActive)
+                {
+                    Place(config, map.Hash);
+                }
+            }
+        }
+
+        private void Place(IslandObjectConfig config, int mapHash)
+        {
+            var spawnable = Definitions.GetIIslandSpawnable(config.ConfigID);
+            var prefab = _prefabs.Find(p => p.name == spawnable.GetPrefabName());
+            var spawned = Instantiate(prefab, config.SpawnPosition.ToVector3(), Quaternion.Euler(config.SpawnRotation.ToVector3()), transform);
+
+            var info = IslandObjects.GetIslandObjectInfo(_islandName, config.ObjectID);
+            if (info == null)
+            {
+                info = IslandObject.CreateById(config.ObjectID, config.ComputeHash());
+                IslandObjects.RegisterObjectInfo(_islandName, config.ObjectID, info, mapHash);
+            }
+
+            foreach (var islandObject in spawned.GetComponents<IIslandObject>())
+            {
+                islandObject.SetState(config, info);
+            }
+
+            if (spawnable is MobsDef mob)
+            {
+                spawned.GetComponent<AggroIslandMob>().SetMob(mob);
+            }
         }
 
         private void OnDestroy()

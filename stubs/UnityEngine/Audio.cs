@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's AudioSource, AudioClip and Animator (not Unity's code): they record what is played and set.
+// Stand-in for UnityEngine's AudioSource, AudioClip and Animator (not Unity's code): they print what is played and record what is set.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -22,21 +22,20 @@ public class AudioSource : Behaviour
 
     public bool isPlaying => _playing && (loop || clip == null || clip.length <= 0f || Time.time - _startedAt < clip.length);
 
-    public void Play()
+    public void Play() => Start(clip);
+
+    private void Start(AudioClip played)
     {
         _playing = true;
         _startedAt = Time.time;
+        System.Console.Out.WriteLine("[sound] " + (played != null ? played.name : "none"));
     }
 
     public void Stop() => _playing = false;
 
-    public void PlayOneShot(AudioClip clip)
-    {
-    }
+    public void PlayOneShot(AudioClip clip) => Start(clip);
 
-    public void PlayOneShot(AudioClip clip, float volumeScale)
-    {
-    }
+    public void PlayOneShot(AudioClip clip, float volumeScale) => Start(clip);
 }
 
 public class AnimatorControllerParameter

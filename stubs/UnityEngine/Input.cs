@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine's Screen and Input (not Unity's code): screen size and input state that the host sets.
+// Stand-in for UnityEngine's Screen and Input (not Unity's code): screen size and input state that the host sets (axes through PlayerLoop.SetAxis).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine;
 
@@ -38,5 +39,7 @@ public static class Input
 
     public static Touch GetTouch(int index) => touches[index];
 
-    public static float GetAxis(string axisName) => 0f;
+    internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
+
+    public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out float value) ? value : 0f;
 }

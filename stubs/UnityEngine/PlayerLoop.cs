@@ -39,6 +39,11 @@ public static class PlayerLoop
     /// </summary>
     public static void SetResource(string path, Object asset) => Resources.s_assets[path] = asset;
 
+    /// <summary>
+    /// Holds an input axis (a key or a gamepad stick) at a value until it is set again.
+    /// </summary>
+    public static void SetAxis(string axisName, float value) => Input.s_axes[axisName] = value;
+
     public static void Pause(bool paused) => Lifecycle.Broadcast("OnApplicationPause", mb => mb._awoken, paused);
 
     public static void Press(GameObject target)

@@ -152,6 +152,8 @@ public class Transform : Component, IEnumerable
 
     public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
+    public void Rotate(float xAngle, float yAngle, float zAngle) => rotation = rotation * Quaternion.Euler(xAngle, yAngle, zAngle);
+
     public void LookAt(Transform target) => LookAt(target.position);
 
     public void LookAt(Vector3 worldPosition)

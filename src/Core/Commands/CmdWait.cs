@@ -83,9 +83,8 @@ namespace Core.Commands
 
 		public override void Execute()
 		{
-			// Only a freshly constructed or undone command starts; a paused one must be reset by
-			// Undo before running again.
-			if (CurrentState != CMDState.Inited || CurrentState == CMDState.Paused) return;
+			// A fresh or undone command starts from zero; a paused one resumes from its elapsed time.
+			if (CurrentState != CMDState.Inited && CurrentState != CMDState.Paused) return;
 
 			StartCoroutine(WaitCoroutine());
 		}
@@ -101,7 +100,7 @@ namespace Core.Commands
 		}
 
 		/// <summary>
-		/// Elapsed time is kept, but Execute will not resume from the Paused state.
+		/// Elapsed time is kept, and Execute resumes from it.
 		/// </summary>
 		public void Pause()
 		{

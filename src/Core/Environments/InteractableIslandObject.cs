@@ -104,12 +104,9 @@ namespace Core.Environments
 			return islandInfo.RenewableObjectsTimestamps[_index] + config.TimeToRenew <= SharedLogic.SharedLogic.src.Core.SharedTime.GetTimestamp(true);
 		}
 		
-		/// <summary>
-		/// Always returns 0; _durabilityCost is not used here.
-		/// </summary>
 		public int GetDurabilityCost()
 		{
-			return 0;
+			return _durabilityCost;
 		}
 		
 		private void RegisterRenew()
@@ -145,6 +142,12 @@ namespace Core.Environments
 
 		public void Extract()
 		{
+			// A depleted object is finished already; further hits do nothing.
+			if (_chopCount <= 0)
+			{
+				return;
+			}
+
 			if (_soundController)
 			{
 				_soundController.PlaySingle(SoundType.Extract);

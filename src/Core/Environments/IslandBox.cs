@@ -25,11 +25,10 @@ namespace Core.Environments
 
 		public void SetState(IslandObjectConfig data, SharedLogic.ConcreteSharedLogic.src.Modules.IslandObject objec)
 		{
-			// Destroy is deferred, so the rest of setup still runs on a dead box during this
-			// frame.
 			if (!objec.IsAlive)
 			{
 				Destroy(gameObject);
+				return;
 			}
 
 			_index = data.ObjectID;

@@ -65,9 +65,9 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         }
 
         [SharedLogicCommand]
-        internal int Add(int storageId, string itemId, int count)
+        internal int Add(int storageId, string itemId, int count, int collectedCount = 0, float durabilityMult = 1f)
         {
-            return GetStorage(storageId).Add(itemId, count, 0);
+            return GetStorage(storageId).Add(itemId, count, collectedCount, durabilityMult);
         }
 
         [SharedLogicCommand]

@@ -1,0 +1,7 @@
+namespace Core.Character
+{
+	public interface IDieController
+	{
+		void DieWithDestroy(float delay);
+	}
+}

@@ -1,0 +1,11 @@
+namespace Core.Environments
+{
+	public interface IExtractable
+	{
+		void Extract();
+
+		bool CanDropBePickuped();
+
+		int GetDurabilityCost();
+	}
+}

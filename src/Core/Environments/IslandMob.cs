@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Core.Environments
+{
+	public class IslandMob : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Core.Weapons
+{
+	public class WeaponChanger : MonoBehaviour
+	{
+	}
+}
