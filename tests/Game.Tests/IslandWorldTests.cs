@@ -289,8 +289,9 @@ namespace Game.Tests
             Assert.Contains(Hud + "Sit/_sit\n", Program.Show().Replace("\r", ""));
             Program.Run("tap " + Hud + "Sit");
             Assert.Equal(FirstPersonControl.MoveStyle.Crouch, player.GetComponent<FirstPersonControl>().CurrentMoveStyle);
-            Assert.Contains(Hud + "Sit/_stand\n", Program.Show().Replace("\r", ""));
-            Assert.DoesNotContain(Hud + "Sit/_sit\n", Program.Show().Replace("\r", ""));
+            var screen = Program.Show().Replace("\r", "");
+            Assert.Contains(Hud + "Sit/_stand\n", screen);
+            Assert.DoesNotContain(Hud + "Sit/_sit\n", screen);
 
             Program.Find(Hud + "Controls/Stick").GetComponents<CustomInput.CustomAxis>()[1]
                 .OnDrag(new UnityEngine.EventSystems.PointerEventData(null) {position = new Vector2(0, 100)});

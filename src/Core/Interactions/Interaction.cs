@@ -1,3 +1,5 @@
+using Core.Environments;
+using UI.PlayerControls;
 using UnityEngine;
 
 namespace Core.Interactions
@@ -8,5 +10,19 @@ namespace Core.Interactions
 	public abstract class Interaction : MonoBehaviour
 	{
 		public abstract void Interact();
+
+		/// <summary>
+		/// Whether the extractable's drop fits in the inventory; the player is told when it doesn't.
+		/// </summary>
+		protected static bool DropFits(IExtractable extractable)
+		{
+			if (extractable.CanDropBePickuped())
+			{
+				return true;
+			}
+
+			HUDView.Notify(GameLocalization.Localize("inventory_is_full"), null);
+			return false;
+		}
 	}
 }

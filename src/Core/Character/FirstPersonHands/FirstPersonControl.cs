@@ -69,9 +69,10 @@ namespace Core.Character.FirstPersonHands
 			}
 
 			var target = _finder.Target;
-			if (Pressed("Interact") && target != null && target.GetComponent<Interaction>() != null)
+			var interaction = target != null ? target.GetComponent<Interaction>() : null;
+			if (Pressed("Interact") && interaction != null)
 			{
-				target.GetComponent<Interaction>().Interact();
+				interaction.Interact();
 			}
 
 			var mob = target != null ? target.GetComponent<AbstractMob>() : null;

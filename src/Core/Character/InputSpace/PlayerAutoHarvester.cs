@@ -1,7 +1,7 @@
 using Core.Character.FirstPersonHands;
 using Core.Commands;
+using Core.Environments;
 using Core.Interactions;
-using Core.Interactions.Concrete;
 using UnityEngine;
 
 namespace Core.Character.InputSpace
@@ -45,7 +45,7 @@ namespace Core.Character.InputSpace
 		private void Harvest()
 		{
 			var target = GetComponentInParent<FPTargetFinder>().Target;
-			if (target != null && (target.GetComponent<ChopInteraction>() != null || target.GetComponent<PickupInteraction>() != null))
+			if (target != null && target.GetComponent<IExtractable>() != null)
 			{
 				target.GetComponent<Interaction>().Interact();
 			}

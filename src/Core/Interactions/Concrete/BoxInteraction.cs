@@ -37,9 +37,10 @@ namespace Core.Interactions.Concrete
 			if (FurnitureType == FurnitureType.mailStorageBox)
 			{
 				sharedLogic.Get<IslandObjectsInteractionResolver>().DropFromObjectStorageToMailStorage(Id);
-				for (var i = 0; i < sharedLogic.Get<StoragesModule>().GetAllElements(Id).Count; i++)
+				var storages = sharedLogic.Get<StoragesModule>();
+				for (var i = 0; i < storages.GetAllElements(Id).Count; i++)
 				{
-					sharedLogic.Get<StoragesModule>().RemoveAt(Id, i, true);
+					storages.RemoveAt(Id, i, true);
 				}
 			}
 			else

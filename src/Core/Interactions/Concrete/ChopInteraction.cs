@@ -3,7 +3,6 @@ using ConcreteSharedLogic.src;
 using Core.Commands;
 using Core.Environments;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using UI.PlayerControls;
 using UnityEngine;
 
 namespace Core.Interactions.Concrete
@@ -21,14 +20,8 @@ namespace Core.Interactions.Concrete
 		public override void Interact()
 		{
 			var extractable = GetComponent<IExtractable>();
-			if (!enabled)
+			if (!enabled || !DropFits(extractable))
 			{
-				return;
-			}
-
-			if (!extractable.CanDropBePickuped())
-			{
-				HUDView.Notify(GameLocalization.Localize("inventory_is_full"), null);
 				return;
 			}
 

@@ -1,6 +1,5 @@
 using System;
 using Core.Environments;
-using UI.PlayerControls;
 
 namespace Core.Interactions.Concrete
 {
@@ -14,9 +13,8 @@ namespace Core.Interactions.Concrete
 		public override void Interact()
 		{
 			var extractable = GetComponent<IExtractable>();
-			if (!extractable.CanDropBePickuped())
+			if (!DropFits(extractable))
 			{
-				HUDView.Notify(GameLocalization.Localize("inventory_is_full"), null);
 				return;
 			}
 
