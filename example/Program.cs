@@ -15,7 +15,8 @@ namespace Example
 {
     /// <summary>
     /// Plays the engine's part: builds the scene, runs frames and passes the player's input, read
-    /// one command a line: show, tap PATH, double PATH, drag FROM TO, wait SECONDS, quit.
+    /// one command a line: show, tap PATH, double PATH, drag FROM TO, wait SECONDS, pause, resume,
+    /// quit.
     /// </summary>
     public static class Program
     {
@@ -68,6 +69,12 @@ namespace Example
                     case "drag":
                         Pace();
                         PlayerLoop.Drag(Find(words[1]), Find(words[2]));
+                        break;
+                    case "pause":
+                        PlayerLoop.Pause(true);
+                        break;
+                    case "resume":
+                        PlayerLoop.Pause(false);
                         break;
                     case "wait":
                         Wait(float.Parse(words[1], CultureInfo.InvariantCulture));

@@ -23,6 +23,8 @@ using SimpleUI.Inventory.Fabriques;
 using SimpleUI.Inventory.Trading;
 using SimpleUI.Money;
 using SimpleUI.Recipies;
+using TMPro;
+using UI;
 using UI.PlayerControls;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -60,14 +62,16 @@ namespace Example
         {
             if (Object.FindObjectOfType<UnitySharedLogic>() == null)
             {
-                new GameObject("SharedLogic").AddComponent<UnitySharedLogic>();
+                var sharedLogic = new GameObject("SharedLogic");
+                sharedLogic.AddComponent<UnitySharedLogic>();
+                sharedLogic.AddComponent<NotifyController>();
             }
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
             _prefabs = prefabs.transform;
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("DelayedActionManager").AddComponent<DelayedActionManager>();
-            var ui = BuildUI();
+            var ui = BuildUI(sceneName == MapScene);
             if (sceneName == MapScene)
             {
                 BuildMap(ui);
@@ -78,7 +82,7 @@ namespace Example
             }
         }
 
-        private static SimpleUI.SimpleUI BuildUI()
+        private static SimpleUI.SimpleUI BuildUI(bool onMap)
         {
             var ui = new GameObject("UI", typeof(RectTransform));
             ui.AddComponent<Canvas>();
@@ -99,8 +103,8 @@ namespace Example
             popUp.gameObject.SetActive(false);
             Add<Button>(hud, "OpenPopUp").onClick.AddListener(popUp.ShowWindow);
             Add<Button>(popUp.transform, "ClosePopUp").onClick.AddListener(popUp.DisableWindow);
-            var restarter = Add<Restarter>(ui.transform, "Restarter");
-            Add<Button>(popUp.transform, "Restart").onClick.AddListener(restarter.RestartScene);
+            var restart = Add<Button>(popUp.transform, "Restart");
+            restart.onClick.AddListener(restart.gameObject.AddComponent<Restarter>().RestartScene);
 
             BuildInventory(simpleUI);
             simpleUI.GetOrCreate<SimpleUI.YesNoDialog.YesNoDialog>();
@@ -108,7 +112,54 @@ namespace Example
             simpleUI.GetOrCreate<EventIslandShow>();
             simpleUI.GetOrCreate<HintView>();
             simpleUI.GetOrCreate<ReciepesView>();
+            BuildQuestsAndNotifications(simpleUI, hud, onMap);
             return simpleUI;
+        }
+
+        /// <summary>
+        /// On the HUD the quest button, the tracked quest's panel, which collects its reward, the
+        /// money view and the notification manager, whose controllers show the default toasts (as
+        /// text lines on the map, with their icon on an island) and the quest rewards.
+        /// </summary>
+        private static void BuildQuestsAndNotifications(SimpleUI.SimpleUI ui, Transform hud, bool onMap)
+        {
+            Add<QuestButton>(hud, "Quest");
+            Field(Add<QuestButton>(hud, "QuestPanel"), "_takeRewardOnTap", true);
+            Add<MoneyShower>(hud, "Money");
+            var questRow = Add<Button>(_prefabs, "QuestRow");
+            Add<TextMeshProUGUI>(questRow.transform, "Text");
+            Field(ui.GetOrCreate<QuestManagerUI>(), "_questPrefab", questRow);
+
+            var manager = Add<NotificationsManager>(_prefabs, "Notifications");
+            Field(manager, "_controllersRoot", manager.transform);
+            var view = Add<NotificationView>(_prefabs, "NotificationView");
+            foreach (var alpha in new[] {"_labelShowedAlpha", "_bgImageShowedAlpha", "_iconShowedAlpha"})
+            {
+                Field(view, alpha, 1f);
+            }
+            if (onMap)
+            {
+                var log = Add<LogNotificationsController>(manager.transform, "Log");
+                Field(log, "_viewPrefab", view.gameObject);
+                Field(Field(log, "_notificationSettings"), "MovementStartPos", new Vector3(0, 100, 0));
+            }
+            else
+            {
+                var smallLog = Add<SmallLogNotificationsController>(manager.transform, "SmallLog");
+                Field(smallLog, "_notificationsCacheCount", 3);
+                Field(smallLog, "_notificationViewPrefab", view.gameObject);
+                Field(Field(smallLog, "_notificationSettings"), "MovementStartPos", new Vector3(0, 100, 0));
+            }
+
+            var questNotification = Add<QuestNotification>(_prefabs, "QuestNotification");
+            questNotification.gameObject.AddComponent<CanvasGroup>();
+            Field(questNotification, "_items", new[] {"Reward1", "Reward2", "Reward3"}.Select(n => Add<QuestRewardItem>(questNotification.transform, n)).ToArray());
+            Field(questNotification, "_andAnotherSlot", Add<QuestRewardItem>(questNotification.transform, "More"));
+            var quest = Add<QuestNotificationsController>(manager.transform, "Quest");
+            Field(quest, "_notifType", NotifType.QuestCompleted);
+            Field(quest, "_viewPrefab", questNotification.gameObject);
+            Field(Field(quest, "_notificationSettings"), "MovementStartPos", new Vector3(0, 100, 0));
+            manager.transform.SetParent(hud, false);
         }
 
         private static void BuildInventory(SimpleUI.SimpleUI ui)

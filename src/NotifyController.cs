@@ -3,6 +3,7 @@ using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.SharedLogic.src.Core;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using ConcreteSharedLogic.Modules;
@@ -108,8 +109,8 @@ public class NotifyController : SingletonMonoBehaviour<NotifyController>
             UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>()
                 .GetIslandInfo("HomeLocation");
         // One reminder covers all regrowth. It is sent on the first dead renewable object found,
-        // and the loop stops there.
-        foreach (var respTimestamp in islandState.RenewableObjectsTimestamps)
+        // and the loop stops there. The home island has no state before its first visit.
+        foreach (var respTimestamp in islandState?.RenewableObjectsTimestamps ?? new Dictionary<int, long>())
             if (!islandState.Objects[respTimestamp.Key].IsAlive)
             {
                 // Random.Range with ints excludes the max, so the delay is 14400 to 21599 seconds,

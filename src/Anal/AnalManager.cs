@@ -47,6 +47,15 @@ namespace Anal
             Analytics.CustomEvent("MobDie", eventParams);
         }
 
+        public static void OnQuestOpen(int activeQuests, int lvl, string scene)
+        {
+            var eventParams = new CustomEventParams();
+            eventParams.AddParam("activeQuests", activeQuests);
+            eventParams.AddParam("lvl", lvl);
+            eventParams.AddParam("scene", scene);
+            Analytics.CustomEvent("QuestOpen", eventParams);
+        }
+
         public static void InAppPurchase(string purchaseId, string purchaseType, int purchaseAmount, int purchasePrice, string purchaseCurrency)
         {
             Analytics.InAppPurchase(purchaseId, purchaseType, purchaseAmount, purchasePrice, purchaseCurrency);

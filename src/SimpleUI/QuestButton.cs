@@ -1,7 +1,6 @@
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using DarkTonic.MasterAudio;
-using Purchasing.Common;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using TMPro;
 using UI.PlayerControls;

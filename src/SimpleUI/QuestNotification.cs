@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Items;
 using DG.Tweening;
-using Purchasing.Common;
 using TMPro;
 using UI.PlayerControls;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace SimpleUI
@@ -7,6 +8,8 @@ namespace SimpleUI
     /// </summary>
     public class SimpleUI : SingletonMonoBehaviour<SimpleUI>
     {
+        public event Action<Type> OnSetAsLastSibling;
+
         public T Get<T>() where T : Component
         {
             return GetComponentInChildren<T>(true);
@@ -33,6 +36,7 @@ namespace SimpleUI
             var window = GetOrCreate<T>();
             window.gameObject.SetActive(true);
             window.transform.SetAsLastSibling();
+            OnSetAsLastSibling?.Invoke(typeof(T));
             return window;
         }
 

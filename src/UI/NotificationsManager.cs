@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using DarkTonic.MasterAudio;
-using Purchasing.Common;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 using UI.PlayerControls;
@@ -101,6 +100,17 @@ namespace UI
         }
 
         #endregion
+
+        private void Start()
+        {
+            Setup();
+        }
+
+        private void OnDestroy()
+        {
+            UnitySharedLogic.Instance.SharedLogic.EventManager.UnSubscribeTo<QuestRewardTakenEvent>(OnQuestRewardTakenHandler);
+            UnitySharedLogic.Instance.SharedLogic.EventManager.UnSubscribeTo<QuestTakedEvent>(OnQuestTakenHandler);
+        }
 
         void Update()
         {

@@ -51,6 +51,16 @@ namespace ConcreteSharedLogic.Modules
         }
 
         /// <summary>
+        /// Seconds until the bar is full; 0 when it is.
+        /// </summary>
+        public long GetTimeToRefreshAllEnergy()
+        {
+            Refill();
+            var missing = State.MaxEnergy - State.CurrentEnergy.Value;
+            return missing <= 0 ? 0 : (State.StartEnergyRefreshTime + missing * State.TimeToGetEnergy - SharedTime.GetTimestamp(true)) / 1000;
+        }
+
+        /// <summary>
         /// Spends nothing and returns false when there is less energy than asked.
         /// </summary>
         [SharedLogicCommand]

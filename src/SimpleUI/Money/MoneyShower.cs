@@ -1,4 +1,3 @@
-using SimpleUI.CustomUI.Money;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using TMPro;
 using UnityEngine;

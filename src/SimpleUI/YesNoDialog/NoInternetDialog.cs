@@ -1,5 +1,4 @@
 using System;
-using Lean.Localization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -74,7 +73,7 @@ namespace SimpleUI.YesNoDialog
                 instance._closeButton.onClick.RemoveAllListeners();
                 instance.gameObject.SetActive(false);
                 // The close button calls neither the yes nor the no callback.
-                Destroy(_instance.gameObject, 0.5f);
+                Destroy(instance.gameObject, 0.5f);
             });
 
             instance.gameObject.SetActive(true);
