@@ -123,7 +123,7 @@ namespace ConcreteSharedLogic.Modules
 
         public bool GetQuestState(QuestParameterType type, int questId)
         {
-            var obj = State.AllQuests.Find(x => x.QuestId == questId);
+            var obj = GetQuestObj(questId);
             switch (type)
             {
                 case QuestParameterType.IsCompleted:
@@ -145,7 +145,7 @@ namespace ConcreteSharedLogic.Modules
         [SharedLogicCommand]
         internal void SetQuestState(QuestParameterType type, int questId, bool value)
         {
-            var obj = State.AllQuests.Find(x => x.QuestId == questId);
+            var obj = GetQuestObj(questId);
             switch (type)
             {
                 case QuestParameterType.IsCompleted:
@@ -175,7 +175,7 @@ namespace ConcreteSharedLogic.Modules
         /// </summary>
         public int GetProgress(Quest quest, int conditionIndex)
         {
-            var obj = State.AllQuests.Find(x => x.QuestId == quest.QuestId);
+            var obj = GetQuestObj(quest.QuestId);
             int start;
             obj.StartCounters.TryGetValue(conditionIndex, out start);
             return Math.Min(quest.Conditions[conditionIndex].Counter, CountCondition(quest.Conditions[conditionIndex]) - start);
@@ -230,6 +230,11 @@ namespace ConcreteSharedLogic.Modules
             return _quests.Find(q => q.QuestId == questId);
         }
 
+        private QuestContainerObj GetQuestObj(int questId)
+        {
+            return State.AllQuests.Find(x => x.QuestId == questId);
+        }
+
         private int CountCondition(QuestConditionsConfig condition)
         {
             var action = (ActionType) Enum.Parse(typeof(ActionType), condition.ActionType);
@@ -259,7 +264,7 @@ namespace ConcreteSharedLogic.Modules
                 if (!quest.Config.FromStart && (quest.Requires.Count == 0 || !quest.Requires.All(RequirementMet)))
                     continue;
 
-                var obj = State.AllQuests.Find(x => x.QuestId == quest.QuestId);
+                var obj = GetQuestObj(quest.QuestId);
                 obj.StartCounters = new Dictionary<int, int>();
                 for (int i = 0; i < quest.Conditions.Count; i++)
                     obj.StartCounters[i] = CountCondition(quest.Conditions[i]);
