@@ -113,7 +113,23 @@ namespace Example
             simpleUI.GetOrCreate<HintView>();
             simpleUI.GetOrCreate<ReciepesView>();
             BuildQuestsAndNotifications(simpleUI, hud, onMap);
+            BuildShop(simpleUI);
             return simpleUI;
+        }
+
+        /// <summary>
+        /// The shop window: one slot prefab, a button with its name, price and icon, for the offers
+        /// of every kind, and the special offer's view inside its sale panel.
+        /// </summary>
+        private static void BuildShop(SimpleUI.SimpleUI ui)
+        {
+            var shop = ui.GetOrCreate<ShopManagerUI>();
+            var slot = Add<Button>(_prefabs, "ShopSlot").gameObject.AddComponent<ShopSlot>();
+            Field(shop, "shopPrefab", slot.gameObject);
+            Field(shop, "resourcesPrefab", slot.gameObject);
+            var sale = Child(shop.transform, "Sale");
+            Field(shop, "saleProduct", Child(sale.transform, "saleProduct"));
+            Field(shop, "_offerView", Add<Button>(sale.transform, "_offerView").gameObject.AddComponent<ShopSlot>().gameObject);
         }
 
         /// <summary>

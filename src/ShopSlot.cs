@@ -1,103 +1,130 @@
-using DevToDev;
-using GameItems;
+using System;
+using Anal;
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Items;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using SimpleUI.YesNoDialog;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 
-public class ShopSlot : DB_Core {
-	private GameObject prefab;
-
+public class ShopSlot : MonoBehaviour {
 	public Text name;
 	public Text costText;
     public Image icon;
 
     string _category;
     string _id;
-	private bool _addMultiplierToName;
-	private string _localizationKey;
+	private ShopResource _resource;
+	private UM_InAppProduct _product;
+	private ShopModule _shopModule;
 
-	private int cost;
 	private bool _initialized;
-	private string _actualLanguage;
 
-	/// <summary>
-	/// Starts with no items; the real items are set in Init.
-	/// </summary>
-	public ShopSlot () : base(new int[0]) {
-		
+	public string Category { get { return _category; } }
+
+	public ShopResource Resource { get { return _resource; } }
+
+	void Awake() {
+		GetComponent<Button>().onClick.AddListener(BuyThis);
 	}
 
 	/// <summary>
-	/// The name is refreshed on enable if the language changed while the slot was hidden.
+	/// A real-money offer comes with its store product, which gives its price.
 	/// </summary>
-	void OnEnable() {
-		if (_initialized) {
-			UpdateName();
-		}
-	}
-	
-	public void Init(BalanceManager.Resource source, string category) {
-		Item[] items = BalanceManager.BalanceManager.ToItems(source.files);
-
-		string name = Localization.GetValueWithinCategory(source.LocalizationKey);
-		if (string.IsNullOrEmpty(name)) {
-			name = source.Name;
-		} else {
-			if (source.AddMultiplierToName) {
-				// A multiplier is added only to localized names, for example "Wood x 10".
-				name = name + " x " + items[0].count;
-			}
-		}
-
-		_addMultiplierToName = source.AddMultiplierToName;
-		_localizationKey = source.LocalizationKey;
-		_actualLanguage = Localization.CurrentLocale;
-		
-		Init(source.Name, name, category, source.HP, items);
-	}
-
-	public void UpdateName() {
-		if (_actualLanguage == Localization.CurrentLocale) {
-			return;
-		}
-		
-		_actualLanguage = Localization.CurrentLocale;
-		var valueWithinCategory = Localization.GetValueWithinCategory(_localizationKey);
-		if (string.IsNullOrEmpty(valueWithinCategory)) {
-			// Falls back to the id here, while Init falls back to source.Name.
-			valueWithinCategory = _id;
-		} else if (_addMultiplierToName) {
-			valueWithinCategory = valueWithinCategory + " x " +items[0].count;
-		}
-		
-		name.text = valueWithinCategory;
-	}
-	
-	private void Init(string id, string name, string category, int cost, Item[] items) {
-		this.name.text = name;
-		this.costText.text = cost.ToString();
-		this.items = items;
-		this.cost = cost;
-		_id = id;
+	public void Init(ShopResource source, string category, UM_InAppProduct product = null) {
+		_shopModule = UnitySharedLogic.Instance.SharedLogic.Get<ShopModule>();
+		_resource = source;
+		_product = product;
+		_id = source.id;
 		_category = category;
-		
-		icon.sprite = DB_Core.GetItemSprite(items[0].id);
+
+		name.text = GameLocalization.Localize(_id);
+		icon.sprite = GameItem.LoadShopSprite(source.ImageName);
 
 		_initialized = true;
+		Update();
+	}
+
+	/// <summary>
+	/// The price, or the time left while the offer refreshes, counting down.
+	/// </summary>
+	void Update() {
+		if (!_initialized) {
+			return;
+		}
+
+		long timeLeft = _shopModule.GetTimeLeft(_resource);
+		costText.text = timeLeft > 0 ? string.Format("{0:00}:{1:00}:{2:00}", timeLeft / 3600, timeLeft / 60 % 60, timeLeft % 60)
+			: !_shopModule.CanBuyCounter(_resource) ? GameLocalization.Localize("shop_sold_out")
+			: _resource.Ads ? GameLocalization.Localize("shop_watch_ad") : _product.LocalizedPrice;
 	}
 
 	public void BuyThis() {
-		if (!Wallet.Instance.CanBuy(cost)) {
-			ErrorDialog.Instance.SetError(ErrorDialog.ErrorType.NotEnoughtMoney);
+		if (!_shopModule.IsAvailable(_resource)) {
+			SetError("shop_not_available");
 		} else {
-			// Coins are taken and the drop given only after the confirmation dialog is accepted.
-			ErrorDialog.Instance.SetError(ErrorDialog.ErrorType.ShopSure, ()=>{
-				GoogleAnalyticsService.SendEvent("InnerShop", "Buy " + IdToName(items[0].id) + " " + items[0].count);
-				Analytics.InAppPurchase(_id, _category, 1, cost, "coins");
-				GetDrop(Vector3.zero);
-				Wallet.Instance.Buy(cost);
-				ErrorDialog.Instance.SetActive(false);
+			// The offer is paid for only after the confirmation dialog is accepted.
+			SetError("shop_sure", ()=>{
+				if (_resource.Ads) {
+					ShowAd();
+				} else {
+					UM_InAppPurchaseManager.Client.OnPurchaseFinished += OnPurchaseFinished;
+					UM_InAppPurchaseManager.Client.Purchase(_resource.InappID);
+				}
 			});
 		}
+	}
+
+	private void ShowAd() {
+		if (!Advertisement.IsReady()) {
+			SetError("shop_no_ad");
+			return;
+		}
+
+		Advertisement.Show(new ShowOptions { resultCallback = result => {
+			if (result == ShowResult.Finished) {
+				_shopModule.WatchAdElement(_resource);
+				AnalManager.InAppPurchase(_id, _category, 1, 0, "ads");
+				GetDrop();
+			}
+		}});
+	}
+
+	private void OnPurchaseFinished(UM_PurchaseResult result) {
+		UM_InAppPurchaseManager.Client.OnPurchaseFinished -= OnPurchaseFinished;
+		if (!result.isSuccess) {
+			SetError("shop_purchase_failed");
+			return;
+		}
+
+		_shopModule.PurchaseElement(_resource);
+		AnalManager.InAppPurchase(_id, _category, 1, (int) Math.Round(_product.ActualPrice * 100), _product.CurrencyCode);
+		GetDrop();
+	}
+
+	/// <summary>
+	/// The offer's drops go to mail and never expire there; a lootbox goes as it is.
+	/// </summary>
+	private void GetDrop() {
+		var sharedLogic = UnitySharedLogic.Instance.SharedLogic;
+		var mail = sharedLogic.Get<MailStorageModule>();
+		string[] dropIds = _resource.DropAll ? _resource.DropId : new[] { _resource.DropId[UnityEngine.Random.Range(0, _resource.DropId.Length)] };
+		foreach (string dropId in dropIds) {
+			if (_resource.IsLootbox) {
+				mail.AddLootbox(dropId, 1, "shop", true, -1);
+				continue;
+			}
+			foreach (DropItem item in sharedLogic.Get<DropModule>().GetDrop(dropId).Items) {
+				mail.AddItem(item.ID, item.Count, "shop", false, -1);
+			}
+		}
+	}
+
+	private static void SetError(string error, Action onYes = null) {
+		YesNoDialog.Show(GameLocalization.Localize(error), GameLocalization.Localize(error + "_desc"),
+			GameLocalization.Localize(onYes == null ? "ok" : "shop_buy"), onYes, onYes == null ? null : GameLocalization.Localize("shop_cancel"));
 	}
 
 }

@@ -1,14 +1,22 @@
 using System.Collections.Generic;
 using System.Linq;
-using BalanceManager;
-using DevToDev;
-using DevToDevDemo;
-using PG.StoreSale;
+using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Items;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class ShopManager : MonoBehaviour
+public class ShopManagerUI : MonoBehaviour
 {
+    /// <summary>
+    /// The tabs, named as the definitions' ShopType.
+    /// </summary>
+    public enum ShopType
+    {
+        Gold,
+        Food
+    }
+
     #region Private Fields
 
     private const string DISABLE_ADS_PRODUCT_KEY = "disable_ads";
@@ -18,24 +26,19 @@ public class ShopManager : MonoBehaviour
 
     public GameObject shopPrefab;
     public GameObject goldContentPrefab;
-    public Transform weaponContainer, armorContainer, constructionContainer;
 
     public GameObject saleProduct;
     [SerializeField]
     private GameObject _offerView;
 
-    private SaleConfig _saleConfig;
+    private ShopResource _saleConfig;
 
     public Transform container;
-    private StoreSaleController _saleController;
-
-    /// <summary>
-    /// Indexed by AddType; the empty entries match types that get no shop slot.
-    /// </summary>
-    private readonly List<string> _categories = new List<string>
-    { "Resource", string.Empty, "Armor", "Weapon", string.Empty, "Construction" };
+    private ShopModule _shopModule;
+    private ShopType _currentType;
 
     public Text errorText;
+    [SerializeField] private Button _closeButton;
 
     #endregion
 
@@ -49,17 +52,28 @@ public class ShopManager : MonoBehaviour
 
     private void Start()
     {
+        _shopModule = UnitySharedLogic.Instance.SharedLogic.Get<ShopModule>();
+        _closeButton.onClick.AddListener(() => gameObject.SetActive(false));
         PickOfferConfig();
         Init();
         CreateResourcesSlots();
-
-        // This touches ErrorDialog.Instance early.
-        if (ErrorDialog.Instance != null) Debug.Log(string.Empty);
     }
 
     #endregion
 
     #region Public Methods
+
+    /// <summary>
+    /// Shows the slots of that tab's offers and hides the others.
+    /// </summary>
+    public void ShowContent(ShopType type)
+    {
+        _currentType = type;
+        foreach (ShopSlot slot in container.GetComponentsInChildren<ShopSlot>(true).Concat(resContainer.GetComponentsInChildren<ShopSlot>(true)))
+        {
+            slot.gameObject.SetActive(slot.Category == type.ToString());
+        }
+    }
 
     #endregion
 
@@ -96,12 +110,10 @@ public class ShopManager : MonoBehaviour
     {
         try
         {
-            _saleController = StoreSaleController.Instance;
-
-            // The first available survival offer wins, and any failure leaves no offer.
-            foreach (SaleConfig config in _saleController.ConfigStorage.ActionSurvival)
+            // The first available special offer wins, and any failure leaves no offer.
+            foreach (ShopResource config in Definitions.GetAll<ShopResource>().Where(x => x.IsSpecialOffer && x.Enabled))
             {
-                if (config.IsAvailable())
+                if (_shopModule.IsAvailable(config))
                 {
                     _saleConfig = config;
                     break;
@@ -119,31 +131,14 @@ public class ShopManager : MonoBehaviour
         if (!resourcesPrefab) return;
         if (!resContainer) return;
 
-        IEnumerable<Resource> resources = BalanceManager.BalanceManager.ShopBalance.Where(x => x.Type == "Shop");
-        foreach (Resource item in resources)
+        IEnumerable<ShopResource> resources = Definitions.GetAll<ShopResource>().Where(x => x.Enabled && x.Ads);
+        foreach (ShopResource item in resources.OrderBy(x => x.ShopOrder))
         {
-            GameObject obj;
-            // Types other than 0, 2, 3 and 5 get no slot, and every slot uses resourcesPrefab.
-            switch (item.AddType)
-            {
-                case 0: //Resources
-                    obj = SmartPool.Instance.Spawn(resourcesPrefab, resContainer, Vector3.one);
-                    obj.GetComponent<ShopSlot>().Init(item, _categories[item.AddType]);
-                    break;
-                case 2: //Armors
-                    obj = SmartPool.Instance.Spawn(resourcesPrefab, armorContainer, Vector3.one);
-                    obj.GetComponent<ShopSlot>().Init(item, _categories[item.AddType]);
-                    break;
-                case 3: //Weapons
-                    obj = SmartPool.Instance.Spawn(resourcesPrefab, weaponContainer, Vector3.one);
-                    obj.GetComponent<ShopSlot>().Init(item, _categories[item.AddType]);
-                    break;
-                case 5: //Construction Materials
-                    obj = SmartPool.Instance.Spawn(resourcesPrefab, constructionContainer, Vector3.one);
-                    obj.GetComponent<ShopSlot>().Init(item, _categories[item.AddType]);
-                    break;
-            }
+            GameObject obj = Instantiate(resourcesPrefab, resContainer);
+            obj.GetComponent<ShopSlot>().Init(item, item.ShopType);
         }
+
+        ShowContent(_currentType);
     }
 
     private void UpdateResourcesSlots()
@@ -166,27 +161,32 @@ public class ShopManager : MonoBehaviour
             if (!CanBeShowed(item.id))
                 continue;
 
+            ShopResource resource = Definitions.GetAll<ShopResource>().FirstOrDefault(x => x.Enabled && x.InappID == item.id);
+            if (resource == null)
+                continue;
+
             Transform t = ((GameObject)Instantiate(shopPrefab, container.position, Quaternion.identity)).transform;
             t.SetParent(container);
             t.localScale = Vector3.one;
             t.rotation = Quaternion.identity;
-            t.GetComponent<BillingItem>().InitProduct(item);
+            t.GetComponent<ShopSlot>().Init(resource, resource.ShopType, item);
         }
 
         SortUI();
+        ShowContent(_currentType);
     }
 
     private void SortUI()
     {
-        List<BillingItem> billing = new List<BillingItem>();
+        List<ShopSlot> billing = new List<ShopSlot>();
         for (int i = 0; i < container.childCount; i++)
         {
-            BillingItem item = container.GetChild(i).GetComponent<BillingItem>();
+            ShopSlot item = container.GetChild(i).GetComponent<ShopSlot>();
             billing.Add(item);
         }
 
-        // Children are reordered by InAppListener value in ascending order.
-        billing = billing.OrderBy(i => InAppListener.GetValue(i.Product)).ToList();
+        // Children are reordered by the offers' ShopOrder in ascending order.
+        billing = billing.OrderBy(i => i.Resource.ShopOrder).ToList();
 
         foreach (var bi in billing)
         {
@@ -212,7 +212,7 @@ public class ShopManager : MonoBehaviour
         if (_saleConfig == null)
             return;
 
-        product = UM_InAppPurchaseManager.GetProductById(_saleConfig.SKU);
+        product = UM_InAppPurchaseManager.GetProductById(_saleConfig.InappID);
 
         //Return if special offer product wasn't loaded
         if (product == null)
@@ -221,8 +221,8 @@ public class ShopManager : MonoBehaviour
         parent.SetActive(true);
         _offerView.SetActive(true);
 
-        OfferBillingItem item = _offerView.GetComponent<OfferBillingItem>();
-        item.SetConfig(_saleConfig).InitProduct(product);
+        ShopSlot item = _offerView.GetComponent<ShopSlot>();
+        item.Init(_saleConfig, _saleConfig.ShopType, product);
     }
 
     /// <summary>
@@ -235,7 +235,7 @@ public class ShopManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Products that can be showed in BillingItem
+    /// Products that can be showed in a ShopSlot
     /// </summary>
     private bool CanBeShowed(string SKU)
     {
@@ -250,11 +250,11 @@ public class ShopManager : MonoBehaviour
             return false;
 
         //If not available - can't be overlay
-        if (!_saleConfig.IsAvailable())
+        if (!_shopModule.IsAvailable(_saleConfig))
             return false;
 
         //Split includes sku of special offer
-        string[] splitted = _saleConfig.SKU.Split('.');
+        string[] splitted = _saleConfig.InappID.Split('.');
 
         //Action don't have overlay if splitted is empty
         if (splitted.Length <= 1)
