@@ -135,7 +135,7 @@ public class ShopManagerUI : MonoBehaviour
         foreach (ShopResource item in resources.OrderBy(x => x.ShopOrder))
         {
             GameObject obj = Instantiate(resourcesPrefab, resContainer);
-            obj.GetComponent<ShopSlot>().Init(item, item.ShopType);
+            obj.GetComponent<ShopSlot>().Init(item);
         }
 
         ShowContent(_currentType);
@@ -169,7 +169,7 @@ public class ShopManagerUI : MonoBehaviour
             t.SetParent(container);
             t.localScale = Vector3.one;
             t.rotation = Quaternion.identity;
-            t.GetComponent<ShopSlot>().Init(resource, resource.ShopType, item);
+            t.GetComponent<ShopSlot>().Init(resource, item);
         }
 
         SortUI();
@@ -222,7 +222,7 @@ public class ShopManagerUI : MonoBehaviour
         _offerView.SetActive(true);
 
         ShopSlot item = _offerView.GetComponent<ShopSlot>();
-        item.Init(_saleConfig, _saleConfig.ShopType, product);
+        item.Init(_saleConfig, product);
     }
 
     /// <summary>

@@ -33,12 +33,12 @@ public class ShopSlot : MonoBehaviour {
 	/// <summary>
 	/// A real-money offer comes with its store product, which gives its price.
 	/// </summary>
-	public void Init(ShopResource source, string category, UM_InAppProduct product = null) {
+	public void Init(ShopResource source, UM_InAppProduct product = null) {
 		_shopModule = UnitySharedLogic.Instance.SharedLogic.Get<ShopModule>();
 		_resource = source;
 		_product = product;
 		_id = source.id;
-		_category = category;
+		_category = source.ShopType;
 
 		name.text = GameLocalization.Localize(_id);
 		icon.sprite = GameItem.LoadShopSprite(source.ImageName);
@@ -108,16 +108,13 @@ public class ShopSlot : MonoBehaviour {
 	/// The offer's drops go to mail and never expire there; a lootbox goes as it is.
 	/// </summary>
 	private void GetDrop() {
-		var sharedLogic = UnitySharedLogic.Instance.SharedLogic;
-		var mail = sharedLogic.Get<MailStorageModule>();
+		var mail = UnitySharedLogic.Instance.SharedLogic.Get<MailStorageModule>();
 		string[] dropIds = _resource.DropAll ? _resource.DropId : new[] { _resource.DropId[UnityEngine.Random.Range(0, _resource.DropId.Length)] };
 		foreach (string dropId in dropIds) {
 			if (_resource.IsLootbox) {
 				mail.AddLootbox(dropId, 1, "shop", true, -1);
-				continue;
-			}
-			foreach (DropItem item in sharedLogic.Get<DropModule>().GetDrop(dropId).Items) {
-				mail.AddItem(item.ID, item.Count, "shop", false, -1);
+			} else {
+				mail.AddDrop(dropId, "shop", -1);
 			}
 		}
 	}

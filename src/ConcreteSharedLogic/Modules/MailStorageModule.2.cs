@@ -86,6 +86,17 @@ namespace ConcreteSharedLogic.Modules
             }
         }
 
+        /// <summary>
+        /// Rolls the drop and adds each item it gives.
+        /// </summary>
+        public void AddDrop(string dropId, string source, long lifeTime = 2592000L)
+        {
+            foreach (var item in SharedLogic.Get<DropModule>().GetDrop(dropId).Items)
+            {
+                AddItem(item.ID, item.Count, source, false, lifeTime);
+            }
+        }
+
         public List<MailObject> GetAllItems()
         {
             return State.MailObjects;

@@ -38,8 +38,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 return;
 
             State.LastRewardTime = SharedTime.GetTimestamp(true);
-            foreach (var item in SharedLogic.Get<DropModule>().GetDrop(DailyDropId).Items)
-                SharedLogic.Get<MailStorageModule>().AddItem(item.ID, item.Count, "daily_reward");
+            SharedLogic.Get<MailStorageModule>().AddDrop(DailyDropId, "daily_reward");
         }
 
         protected override void MakeDefaultStateProtected()

@@ -66,10 +66,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 return;
             }
             var config = Definitions.Get<TradeConfig>(c => c.TradeId == State.ConfigId);
-            foreach (var item in SharedLogic.Get<DropModule>().GetDrop(config.RewardID).Items)
-            {
-                SharedLogic.Get<MailStorageModule>().AddItem(item.ID, item.Count, "Trader");
-            }
+            SharedLogic.Get<MailStorageModule>().AddDrop(config.RewardID, "Trader");
             State.TradeId = 0;
             SharedLogic.Get<RandomIslandsGeneratorModule>().DeactivateTraderIslands();
         }
