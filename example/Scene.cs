@@ -17,6 +17,7 @@ using IslandGeneration;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
+using SimpleUI.Craft;
 using SimpleUI.HintShower;
 using SimpleUI.Inventory;
 using SimpleUI.Inventory.Fabriques;
@@ -24,6 +25,7 @@ using SimpleUI.Inventory.Trading;
 using SimpleUI.Money;
 using SimpleUI.Recipies;
 using TMPro;
+using Tutorial;
 using UI;
 using UI.PlayerControls;
 using UnityEngine;
@@ -43,12 +45,25 @@ namespace Example
     {
         public const string MapScene = "globalMap_1";
 
+        /// <summary>
+        /// The home island's scene, which holds the tutorial's targets.
+        /// </summary>
+        public const string TutorialScene = "HomeLocation";
+
         private static readonly Dictionary<string, Vector3> IslandPositions = new Dictionary<string, Vector3>
         {
             {"region1_home", new Vector3(0, 0, -15)},
             {"region1_forest", new Vector3(-10, 0, 5)},
             {"region1_lighthouse", new Vector3(10, 0, 10)},
             {"region1_trader", new Vector3(12, 0, -8)},
+        };
+
+        private static readonly Dictionary<string, Vector2> HudPositions = new Dictionary<string, Vector2>
+        {
+            {"Interact", new Vector2(400, -600)}, {"Attack", new Vector2(400, -400)}, {"AutoHarvest", new Vector2(250, -700)},
+            {"Sit", new Vector2(250, -500)}, {"Inventory", new Vector2(-400, 800)}, {"Craft", new Vector2(-250, 800)},
+            {"Build", new Vector2(-100, 800)}, {"Quest", new Vector2(400, 800)}, {"QuestPanel", new Vector2(400, 600)},
+            {"Money", new Vector2(0, 900)}, {"OpenPopUp", new Vector2(-450, 900)}, {"Controls", new Vector2(0, -600)},
         };
 
         private static Transform _prefabs;
@@ -71,6 +86,11 @@ namespace Example
             _prefabs = prefabs.transform;
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("DelayedActionManager").AddComponent<DelayedActionManager>();
+            // Made first, so that its Update runs before the player's, as the project's script
+            // order would have it: a press the player's control takes is seen the next frame.
+            var tutorialObject = new GameObject("Tutorial");
+            tutorialObject.SetActive(false);
+            var tutorial = tutorialObject.AddComponent<TutorialManager>();
             var ui = BuildUI(sceneName == MapScene);
             if (sceneName == MapScene)
             {
@@ -80,6 +100,145 @@ namespace Example
             {
                 BuildIsland(ui);
             }
+            if (sceneName == TutorialScene)
+            {
+                BuildTutorial(ui, tutorial);
+            }
+            else
+            {
+                Object.Destroy(tutorialObject);
+            }
+            foreach (Transform child in ui.GetOrCreate<HUDView>().transform)
+            {
+                if (HudPositions.TryGetValue(child.name, out var position))
+                {
+                    ((RectTransform) child).anchoredPosition = position;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The craft window, with a row prefab for its recipes, and the building screen, whose
+        /// furniture tab fills the content of its scroll view's viewport.
+        /// </summary>
+        private static void BuildCraftAndBuilding(SimpleUI.SimpleUI ui)
+        {
+            var craft = Window<CraftView>(ui);
+            var recipeRow = Add<Button>(_prefabs, "RecipeRow");
+            Add<TextMeshProUGUI>(recipeRow.transform, "Text");
+            Field(craft, "_recipePrefab", recipeRow);
+            Place((Component) Field(craft, "_craftButton"), 0, -300);
+            Place((Component) Field(craft, "_closeButton"), 400, 800);
+
+            var building = Window<BuildingShower>(ui);
+            var scrollView = Add<Image>(building.transform, "ScrollView").transform;
+            Add<Image>(scrollView, "Scrollbar");
+            Field(building, "_furnitureContent", Add<Image>(Add<Image>(scrollView, "Viewport").transform, "Content").transform);
+            var furnitureRow = Add<Toggle>(_prefabs, "FurnitureRow");
+            Add<TextMeshProUGUI>(furnitureRow.transform, "Text");
+            Field(building, "_furniturePrefab", furnitureRow);
+            Place((Component) Field(building, "_furnitureTab"), -400, 700);
+            Place((Component) Field(building, "_buildButton"), 0, -500);
+            Place((Component) Field(building, "_closeButton"), 400, 800);
+        }
+
+        /// <summary>
+        /// The tutorial's object with its managers: the HUD's buttons by the names the steps use,
+        /// the gestures and the message on the HUD, a border for some steps, the targets (the
+        /// island's container and pirate, and where the chest is built) and the overlay, a
+        /// screen-wide blocker with a hole.
+        /// </summary>
+        private static void BuildTutorial(SimpleUI.SimpleUI ui, TutorialManager tutorial)
+        {
+            var hud = ui.GetOrCreate<HUDView>().transform;
+            new GameObject("BuildingPlace_Chest").transform.position = new Vector3(0, 0, -4);
+
+            var blocker = Window<ModalBlockerUI>(ui);
+            blocker.gameObject.AddComponent<Image>();
+            ((RectTransform) blocker.transform).anchorMin = Vector2.zero;
+            ((RectTransform) blocker.transform).anchorMax = Vector2.one;
+            var hole = Add<Image>(blocker.transform, "_hole").gameObject;
+            hole.AddComponent<ModalBlockerHole>();
+            Field(blocker, "_hole", hole);
+            // Awake at load, as the steps place its hole before they show it.
+            blocker.gameObject.SetActive(true);
+            blocker.gameObject.SetActive(false);
+
+            var buttons = tutorial.gameObject.AddComponent<ButtonsManager>();
+            var buttonType = typeof(ButtonsManager).GetNestedType("TutorButton", BindingFlags.NonPublic);
+            var named = new Dictionary<string, string>
+            {
+                {"Sneak", "Sit"}, {"Auto", "AutoHarvest"}, {"AutoBody", "AutoHarvest"}, {"Inventory", "Inventory"}, {"Craft", "Craft"},
+                {"Shop", "Money/_addMoney"}, {"Aiming", "Attack"}, {"Build", "Build"}, {"Quest", "Quest"}, {"Interaction", "Interact"},
+                {"QuestPanel", "QuestPanel"}, {"Raft", "OpenPopUp"}, {"Joystick", "Controls/Stick"},
+            };
+            var buttonArray = Array.CreateInstance(buttonType, named.Count);
+            var i = 0;
+            foreach (var pair in named)
+            {
+                var button = Activator.CreateInstance(buttonType, true);
+                Field(button, "Name", pair.Key);
+                Field(button, "Button", hud.Find(pair.Value).gameObject);
+                buttonArray.SetValue(button, i++);
+            }
+            Field(buttons, "_buttons", buttonArray);
+
+            var gestures = Add<GestureManager>(hud, "Gestures");
+            foreach (var gesture in new[] {"_swipeGesturePref", "_moveGesturePref", "_buttonGesturePref"})
+            {
+                Field(gestures, gesture, Add<Image>(_prefabs, gesture.Substring(1, gesture.Length - 5)).gameObject);
+            }
+            var message = Add<TutMessageManager>(hud, "TutMessage");
+            message.gameObject.SetActive(false);
+
+            var borders = tutorial.gameObject.AddComponent<BorderManager>();
+            var unitType = typeof(BorderManager).GetNestedType("BorderUnit", BindingFlags.NonPublic);
+            var steps = new[] {TutorialStep.MoveControl, TutorialStep.OpenContainer, TutorialStep.OpenPirateContainer, TutorialStep.BuildChest};
+            var units = Array.CreateInstance(unitType, steps.Length);
+            for (var j = 0; j < steps.Length; j++)
+            {
+                var unit = Activator.CreateInstance(unitType, true);
+                Field(unit, "Step", steps[j]);
+                var border = Child(tutorial.transform, "Border_" + steps[j]);
+                border.SetActive(false);
+                Field(unit, "_borderObj", border);
+                Field(unit, "_spawnPoint", Child(tutorial.transform, "Spawn_" + steps[j]).transform);
+                units.SetValue(unit, j);
+            }
+            Field(borders, "_borderUnits", units);
+
+            var targets = tutorial.gameObject.AddComponent<TargetManager>();
+            Field(targets, "_targetNames", new[] {"Container_Tutor", "Pirate_Tutor", "BuildingPlace_Chest"});
+
+            var building = ui.GetOrCreate<BuildingShower>();
+            Field(tutorial, "_buttonsManager", buttons);
+            Field(tutorial, "_gestureManager", gestures);
+            Field(tutorial, "_borderManager", borders);
+            Field(tutorial, "_targetManager", targets);
+            Field(tutorial, "_tutMessageManager", message);
+            Field(tutorial, "_buildingShower", building);
+            Field(tutorial, "FurnRect", ((Component) Field(building, "_furnitureTab")).transform);
+            Field(tutorial, "FurnScrollViewRect", building.transform.Find("ScrollView"));
+            Field(tutorial, "AccessBuildButtonRect", ((Component) Field(building, "_buildButton")).transform);
+            Field(tutorial, "CloseBuildButtonRect", ((Component) Field(building, "_closeButton")).transform);
+            Field(tutorial, "BuildButtonRect", hud.Find("Build"));
+            tutorial.gameObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// A window of the UI root, hidden, so that it wakes once its fields are set.
+        /// </summary>
+        private static T Window<T>(SimpleUI.SimpleUI ui) where T : Component
+        {
+            var window = new GameObject(typeof(T).Name, typeof(RectTransform));
+            window.SetActive(false);
+            window.transform.SetParent(ui.transform, false);
+            return window.AddComponent<T>();
+        }
+
+        private static void Place(Component component, float x, float y)
+        {
+            ((RectTransform) component.transform).anchoredPosition = new Vector2(x, y);
         }
 
         private static SimpleUI.SimpleUI BuildUI(bool onMap)
@@ -106,7 +265,19 @@ namespace Example
             var restart = Add<Button>(popUp.transform, "Restart");
             restart.onClick.AddListener(restart.gameObject.AddComponent<Restarter>().RestartScene);
 
+            foreach (var (field, name) in new[] {("_inventoryButton", "Inventory"), ("_craftButton", "Craft"), ("_buildButton", "Build")})
+            {
+                ((Button) Field(hud.GetComponent<HUDView>(), field)).name = name;
+            }
+            hud.GetComponent<HUDView>().TutorEyeHole.gameObject.SetActive(false);
+
             BuildInventory(simpleUI);
+            BuildCraftAndBuilding(simpleUI);
+            var dialog = new GameObject("Dialog", typeof(RectTransform));
+            dialog.AddComponent<Canvas>().sortingOrder = 1;
+            Nest(dialog.AddComponent<Dialog>(), "_panel", "_nameText", "_text", "_avatar", "_okButton", "_cancelButton", "_closeButton");
+            Nest(dialog.GetComponent<Dialog>(), "_okButton", "_okText");
+            ((GameObject) Field(dialog.GetComponent<Dialog>(), "_panel")).SetActive(false);
             simpleUI.GetOrCreate<SimpleUI.YesNoDialog.YesNoDialog>();
             simpleUI.GetOrCreate<FadeView>();
             simpleUI.GetOrCreate<EventIslandShow>();
@@ -208,6 +379,9 @@ namespace Example
             Field(other, "_inventoryElementsController", Grid(other.transform, "Storage", cell));
             Field(other, "_notif", Add<NotificationView>(other.transform, "Notification"));
             Field(view, "_otherInventory", other);
+            Place((Component) Field(view, "_closeButton"), 450, 850);
+            Place((Component) Field(view, "_useButton"), 0, -700);
+            Place((Component) Field(other, "_takeAllButton"), 300, -300);
 
             var fabrique = Add<FabriqueView>(view.transform, "FabriqueView");
             foreach (var slotName in new[] {"_fabriqueSlotOne", "_fireSlot", "_resultSlot"})
@@ -242,6 +416,11 @@ namespace Example
             Field(pointer, "_aimOnComponent", Add<AimOnGlobalMapUnit>(((GameObject) Field(pointer, "_root")).transform, "Aim"));
             PlayerLoop.SetResource("UI/GlobalMapObjectPointer", pointer.gameObject);
 
+            // Crafting and building are for islands.
+            foreach (var button in new[] {"Craft", "Build"})
+            {
+                ui.GetOrCreate<HUDView>().transform.Find(button).gameObject.SetActive(false);
+            }
             var mapUi = ui.GetOrCreate<GlobalMapUI>();
             var recovery = Add<EnergyRecovery>(mapUi.transform, "EnergyRecovery");
             recovery.gameObject.SetActive(false);
@@ -305,6 +484,8 @@ namespace Example
             {
                 crab.gameObject.AddComponent(part);
             }
+            Prefab<IslandBox>("Container_Tutor");
+            Prefab<IslandBox>("Pirate_Tutor");
             var generator = new GameObject("Island").AddComponent<IslandGenerator>();
             Field(generator, "_prefabs", _prefabs.Cast<Transform>().Select(t => t.gameObject).ToList());
 

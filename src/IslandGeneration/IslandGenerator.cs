@@ -42,6 +42,8 @@ namespace IslandGeneration
             var spawnable = Definitions.GetIIslandSpawnable(config.ConfigID);
             var prefab = _prefabs.Find(p => p.name == spawnable.GetPrefabName());
             var spawned = Instantiate(prefab, config.SpawnPosition.ToVector3(), Quaternion.Euler(config.SpawnRotation.ToVector3()), transform);
+            // Named as its prefab, so the tutorial finds its targets by name.
+            spawned.name = prefab.name;
 
             var info = IslandObjects.GetIslandObjectInfo(_islandName, config.ObjectID);
             if (info == null)

@@ -133,10 +133,10 @@ namespace SimpleUI
             }
             
             //Берем третий элемент, т.к. два первых есть ModalBlocker
-            var target = _results[2].gameObject.GetComponentInParent<IPointerExitHandler>();
+            var target = _results[2].gameObject.GetComponentInParent<ISubmitHandler>();
             if (target != null && target != this)
             {
-                target.OnPointerExit(eventData);
+                target.OnSubmit(eventData);
             }
         }
     }

@@ -4,7 +4,6 @@ using Core.Character.FirstPersonHands;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using collection.pool;
 using UnityEngine.Rendering;
 using SimpleUI;
 using SharedLogic.ConcreteSharedLogic.src.Modules;

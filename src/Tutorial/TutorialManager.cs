@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Linq;
 using CustomInput;
 using Core.Character.FirstPersonHands;
@@ -16,6 +17,113 @@ using Object = UnityEngine.Object;
 
 namespace Tutorial
 {
+    /// <summary>
+    /// The scene's tutorial: runs the step that TutorialModule holds, saves each step it changes
+    /// to and stops at Completed. Its managers and rects are the parts of the scene the steps use.
+    /// </summary>
+    public class TutorialManager : MonoBehaviour
+    {
+        public RectTransform FurnRect;
+        public RectTransform FurnScrollViewRect;
+        public RectTransform AccessBuildButtonRect;
+        public RectTransform CloseBuildButtonRect;
+        public RectTransform BuildButtonRect;
+
+        [SerializeField] private ButtonsManager _buttonsManager;
+        [SerializeField] private GestureManager _gestureManager;
+        [SerializeField] private BorderManager _borderManager;
+        [SerializeField] private TargetManager _targetManager;
+        [SerializeField] private TutMessageManager _tutMessageManager;
+        [SerializeField] private BuildingShower _buildingShower;
+
+        private StateMachine<TutorialManager, TutorialStep> _stateMachine;
+        private TutorialModule _tutorialModule;
+
+        private IEnumerator Start()
+        {
+            // A frame passes first, so the island's generator has placed the targets.
+            yield return null;
+            _tutorialModule = UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>();
+            _stateMachine = new StateMachine<TutorialManager, TutorialStep>(this);
+            foreach (var state in new FSMState<TutorialManager, TutorialStep>[]
+                     {
+                         new EyeControl(), new MoveControlStep(), new OpenTargetStep(TutorialStep.OpenContainer, "Container_Tutor", TutorialStep.GetItemsFromContainer),
+                         new GetItemsFromContainerStep(), new PressButtonStep<InventoryView>(TutorialStep.OpenInvetory, "Inventory", TutorialStep.ItemsEquiping),
+                         new ItemsEquipingStep(), new CloseWindowStep<InventoryView>(TutorialStep.CloseInventory, v => v.GetCloseBtnRect(), TutorialStep.OpenPirateContainer),
+                         new OpenTargetStep(TutorialStep.OpenPirateContainer, "Pirate_Tutor", TutorialStep.GetPirateLoot), new GetItemsFromPirateStep(),
+                         new PressButtonStep<CraftView>(TutorialStep.Build, "Craft", TutorialStep.CraftBox), new CraftBox(),
+                         new CloseWindowStep<CraftView>(TutorialStep.CloseCraftAfterBox, v => v.GetRectOfCloseButton(), TutorialStep.BuildChest),
+                         new BuildChestStep(), new AutoHarvStep()
+                     })
+            {
+                _stateMachine.AddState(state);
+            }
+
+            var step = _tutorialModule.GetStep();
+            var spawnPoint = _borderManager.GetSpawnPoint(step);
+            if (spawnPoint != null)
+            {
+                GameObject.FindGameObjectWithTag(Tags.Player).transform.position = spawnPoint.position;
+            }
+            if (step == TutorialStep.Completed)
+            {
+                _targetManager.DeleteAllTargets();
+            }
+            Enter(step);
+        }
+
+        private void Update()
+        {
+            _stateMachine?.Update();
+        }
+
+        public void ChangeStep(TutorialStep step)
+        {
+            _tutorialModule.ChangeStep(step);
+            Enter(step);
+        }
+
+        private void Enter(TutorialStep step)
+        {
+            _stateMachine.ChangeState(step);
+            _borderManager.SetupBorders(step);
+            if (step == TutorialStep.Completed)
+                _tutMessageManager.Hide();
+            else
+                _tutMessageManager.Show(GameLocalization.Localize("tutorial_message_" + step));
+        }
+
+        public ButtonsManager GetButtonsManager()
+        {
+            return _buttonsManager;
+        }
+
+        public GestureManager GetGestureManager()
+        {
+            return _gestureManager;
+        }
+
+        public BorderManager GetBorderManager()
+        {
+            return _borderManager;
+        }
+
+        public TargetManager GetTargetManager()
+        {
+            return _targetManager;
+        }
+
+        public TutMessageManager GetTutMessageManager()
+        {
+            return _tutMessageManager;
+        }
+
+        public BuildingShower GetBuildingShower()
+        {
+            return _buildingShower;
+        }
+    }
+
     [Serializable]
     public class EyeControl : FSMState<TutorialManager, TutorialStep>
     {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (not Unity's code): pointer handler interfaces, event data and the EventSystem whose raycast returns what PlayerLoop presses.
+// Stand-in for UnityEngine.EventSystems (not Unity's code): pointer handler interfaces, event data and the EventSystem whose raycast returns what PlayerLoop presses, under what is drawn over it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -118,6 +118,7 @@ public class PointerEventData : BaseEventData
 public class EventSystem : UIBehaviour
 {
     internal static GameObject s_pointerTarget;
+    internal static List<GameObject> s_covers = new List<GameObject>();
     private GameObject _selected;
 
     public static EventSystem current { get; set; }
@@ -143,6 +144,10 @@ public class EventSystem : UIBehaviour
     public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
     {
         raycastResults.Clear();
+        foreach (GameObject cover in s_covers)
+        {
+            raycastResults.Add(new RaycastResult { gameObject = cover, depth = 2000 - raycastResults.Count, screenPosition = eventData != null ? eventData.position : Vector2.zero, worldPosition = cover.transform.position });
+        }
         GameObject target = s_pointerTarget;
         if (target == null || !target.activeInHierarchy)
         {

@@ -11,7 +11,10 @@ public abstract class Graphic : UIBehaviour
     public virtual Color color { get => _color; set => _color = value; }
 
     public bool raycastTarget { get; set; } = true;
-    public Material material { get; set; }
+    private Material _material;
+
+    // Unity hands out the default UI material when none is set.
+    public Material material { get => _material ??= new Material(); set => _material = value; }
 
     public RectTransform rectTransform => transform as RectTransform;
 }

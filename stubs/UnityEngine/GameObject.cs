@@ -170,5 +170,7 @@ public sealed class GameObject : Object
         return default(T);
     }
 
+    public static GameObject Find(string name) => Lifecycle.gameObjects.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
+
     public static GameObject FindGameObjectWithTag(string tag) => Lifecycle.gameObjects.FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
 }

@@ -53,28 +53,111 @@ public static class PlayerLoop
         {
             return;
         }
+        // The finger lands on what is drawn over the target's point, if anything is.
+        GameObject hit = EventSystem.s_covers.Count > 0 ? EventSystem.s_covers[0] : target;
         try
         {
-            Chain<IPointerEnterHandler>(target, h => h.OnPointerEnter(data));
-            GameObject down = ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-            GameObject click = HandlerOf<IPointerClickHandler>(target);
+            Chain<IPointerEnterHandler>(hit, h => h.OnPointerEnter(data));
+            GameObject down = ExecuteHierarchy<IPointerDownHandler>(hit, h => h.OnPointerDown(data));
+            GameObject click = HandlerOf<IPointerClickHandler>(hit);
             data.pointerPress = down ?? click;
-            ExecuteHierarchy<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+            ExecuteHierarchy<IPointerUpHandler>(hit, h => h.OnPointerUp(data));
             if (click != null && click == data.pointerPress)
             {
                 Execute<IPointerClickHandler>(click, h => h.OnPointerClick(data));
             }
-            Chain<IPointerExitHandler>(target, h => h.OnPointerExit(data));
+            Chain<IPointerExitHandler>(hit, h => h.OnPointerExit(data));
         }
         finally
         {
             EventSystem.s_pointerTarget = null;
+            EventSystem.s_covers.Clear();
         }
+    }
+
+    /// <summary>
+    /// The raycast targets drawn over the target's point under its root, topmost first: a panel
+    /// stretched over its parent (a screen-wide blocker) and, above it, a child of such a panel
+    /// whose rect holds the point (a hole in it). Nothing else is laid out here, so nothing else
+    /// covers.
+    /// </summary>
+    private static List<GameObject> Covers(GameObject target)
+    {
+        var covers = new List<GameObject>();
+        if (!(target.transform is RectTransform))
+        {
+            return covers;
+        }
+        Vector2 p = target.transform.position;
+        foreach (GameObject go in Lifecycle.gameObjects)
+        {
+            Transform t = go.transform;
+            if (go.activeInHierarchy && t is RectTransform rt && t.root == target.transform.root && !t.IsChildOf(target.transform)
+                && !target.transform.IsChildOf(t) && IsRaycastTarget(go) && DrawnAfter(t, target.transform)
+                && (IsStretched(rt) || Contains(rt, p) && t.parent is RectTransform panel && IsStretched(panel)))
+            {
+                covers.Add(go);
+            }
+        }
+        covers.Sort((a, b) => DrawnAfter(a.transform, b.transform) ? -1 : 1);
+        return covers;
+    }
+
+    private static bool IsRaycastTarget(GameObject go)
+    {
+        foreach (UI.Graphic g in go.GetComponents<UI.Graphic>())
+        {
+            if (g.raycastTarget && g.isActiveAndEnabled)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    private static bool IsStretched(RectTransform rt) => rt.anchorMin == Vector2.zero && rt.anchorMax == Vector2.one;
+
+    private static bool Contains(RectTransform rt, Vector2 p)
+    {
+        Rect r = rt.rect;
+        Vector3 s = rt.lossyScale;
+        Vector3 c = rt.position;
+        return Mathf.Abs(p.x - c.x - r.center.x * s.x) <= r.width * Mathf.Abs(s.x) / 2f
+               && Mathf.Abs(p.y - c.y - r.center.y * s.y) <= r.height * Mathf.Abs(s.y) / 2f;
+    }
+
+    /// <summary>
+    /// Whether a is drawn after b: a child after its parent, a later sibling's branch after an
+    /// earlier one's.
+    /// </summary>
+    private static bool DrawnAfter(Transform a, Transform b)
+    {
+        var pathA = new List<Transform>();
+        var pathB = new List<Transform>();
+        for (Transform t = a; t != null; t = t.parent)
+        {
+            pathA.Insert(0, t);
+        }
+        for (Transform t = b; t != null; t = t.parent)
+        {
+            pathB.Insert(0, t);
+        }
+        int i = 0;
+        while (i < pathA.Count && i < pathB.Count && pathA[i] == pathB[i])
+        {
+            i++;
+        }
+        if (i == pathA.Count || i == pathB.Count)
+        {
+            return i == pathB.Count && i < pathA.Count;
+        }
+        return pathA[i].GetSiblingIndex() > pathB[i].GetSiblingIndex();
     }
 
     public static void Drag(GameObject from, GameObject to)
     {
         PointerEventData data = Begin(from);
+        EventSystem.s_covers.Clear();
         if (data == null || to == null)
         {
             EventSystem.s_pointerTarget = null;
@@ -133,6 +216,7 @@ public static class PlayerLoop
             }
         }
         EventSystem.s_pointerTarget = target;
+        EventSystem.s_covers = Covers(target);
         Vector2 p = ScreenPoint(target);
         RaycastResult hit = Hit(target, p);
         return new PointerEventData(EventSystem.current)

@@ -69,6 +69,7 @@ public static class RenderSettings
 public class Material : Object
 {
     private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
+    private readonly Dictionary<string, Vector2> _vectors = new Dictionary<string, Vector2>();
 
     public Material(Material source)
     {
@@ -88,6 +89,9 @@ public class Material : Object
     public void SetFloat(string propertyName, float value) => _floats[propertyName] = value;
 
     public float GetFloat(string propertyName) => _floats.TryGetValue(propertyName, out float v) ? v : 0f;
+
+    // Unity takes a Vector4, which a Vector2 converts to; only Vector2s are passed here.
+    public void SetVector(string propertyName, Vector2 value) => _vectors[propertyName] = value;
 }
 
 public class Renderer : Component

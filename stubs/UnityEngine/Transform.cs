@@ -94,6 +94,18 @@ public class Transform : Component, IEnumerable
         return t;
     }
 
+    public bool IsChildOf(Transform parent)
+    {
+        for (Transform t = this; t != null; t = t._parent)
+        {
+            if (t == parent)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
 
     public void SetSiblingIndex(int index)

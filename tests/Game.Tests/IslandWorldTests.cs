@@ -63,13 +63,13 @@ namespace Game.Tests
         [Fact]
         public void EnteringPlacesTheMapsObjectsAndATakenResourceGrowsBackAtItsRenewTime()
         {
-            GameScene.StartGame(false);
+            GameScene.StartGameWith(_ => { });
             Enter();
             var screen = Program.Show();
-            Assert.Contains("Island/PalmTree(Clone) pos=(0.00, 0.00, 2.00) chops=3", screen);
-            Assert.Contains("Island/Bush(Clone) pos=(2.00, 0.00, 0.00) chops=1", screen);
-            Assert.Contains("Island/Chest(Clone) pos=(-2.00, 0.00, 0.00)", screen);
-            Assert.Contains("Player target=PalmTree(Clone)", screen);
+            Assert.Contains("Island/PalmTree pos=(0.00, 0.00, 2.00) chops=3", screen);
+            Assert.Contains("Island/Bush pos=(2.00, 0.00, 0.00) chops=1", screen);
+            Assert.Contains("Island/Chest pos=(-2.00, 0.00, 0.00)", screen);
+            Assert.Contains("Player target=PalmTree", screen);
 
             for (var i = 0; i < 3; i++)
             {
@@ -83,7 +83,7 @@ namespace Game.Tests
             Leave();
             Program.Wait(121);
             Enter();
-            Assert.Contains("Island/PalmTree(Clone) pos=(0.00, 0.00, 2.00) chops=3", Program.Show());
+            Assert.Contains("Island/PalmTree pos=(0.00, 0.00, 2.00) chops=3", Program.Show());
             Assert.True(Saved("HomeLocation", 1).IsAlive);
         }
 
@@ -101,7 +101,7 @@ namespace Game.Tests
             ChopInteraction.OnTutorChop = () => chops++;
 
             Program.Run("tap " + Hud + "Interact");
-            Assert.Contains("Island/PalmTree(Clone) pos=(0.00, 0.00, 2.00) chops=2", Program.Show());
+            Assert.Contains("Island/PalmTree pos=(0.00, 0.00, 2.00) chops=2", Program.Show());
             Assert.Contains("SoundPlayer", Program.Show());
             Assert.Equal(39, sl.Get<EquipmentModule>().GetInfo().GetEquip(EquipType.weapon).Durability);
             Assert.Equal(5, sl.Get<ExperienceModule>().GetXP());
@@ -138,16 +138,16 @@ namespace Game.Tests
             });
             Enter();
             Program.Run("tap " + Hud + "Interact");
-            Assert.Contains("PalmTree(Clone) pos=(0.00, 0.00, 2.00) chops=3", Program.Show());
+            Assert.Contains("PalmTree pos=(0.00, 0.00, 2.00) chops=3", Program.Show());
             Assert.Equal(40, GameScene.SharedLogic.Get<EquipmentModule>().GetInfo().GetEquip(EquipType.weapon).Durability);
         }
 
         [Fact]
         public void AnExtractionAfterTheLastDoesNotGiveTheDropAgain()
         {
-            GameScene.StartGame(false);
+            GameScene.StartGameWith(_ => { });
             Enter();
-            var bush = Program.Find("Island/Bush(Clone)").GetComponent<InteractableIslandObject>();
+            var bush = Program.Find("Island/Bush").GetComponent<InteractableIslandObject>();
             bush.Extract();
             bush.Extract();
             Assert.Equal(2, GameScene.SharedLogic.Get<PlayerInventoryModule>().Count("res_grass"));
@@ -157,7 +157,7 @@ namespace Game.Tests
         [Fact]
         public void AChestShowsItsLootRolledOnceAndSingleUseAndMailChestsGoWhenEmptied()
         {
-            GameScene.StartGame(false);
+            GameScene.StartGameWith(_ => { });
             Enter();
             Turn(3);
             Program.Run("tap " + Hud + "Interact");
@@ -171,14 +171,14 @@ namespace Game.Tests
 
             Leave();
             Enter();
-            Assert.Contains("Island/Chest(Clone) pos=(-2.00, 0.00, 0.00) opened", Program.Show());
+            Assert.Contains("Island/Chest pos=(-2.00, 0.00, 0.00) opened", Program.Show());
             Assert.Equal(loot, string.Join(",", storages.GetAllElements(Saved("HomeLocation", 3).InventoryId).Select(s => s.ItemId + s.Count)));
 
             StartAtForest();
             Turn(1);
             Program.Run("tap " + Hud + "Interact");
             Program.Run("tap UI/InventoryView/OtherInventory/_takeAllButton");
-            Assert.Contains("Chest(Clone)[0] pos=(2.00, 0.00, 0.00)", Program.Show());
+            Assert.Contains("Chest[0] pos=(2.00, 0.00, 0.00)", Program.Show());
             Program.Run("tap UI/InventoryView/_closeButton");
             Program.Wait(0.1f);
             Assert.DoesNotContain("pos=(2.00, 0.00, 0.00)", Program.Show());
@@ -187,7 +187,7 @@ namespace Game.Tests
             Turn(2);
             Program.Run("tap " + Hud + "Interact");
             Program.Wait(0.1f);
-            Assert.DoesNotContain("Chest", Program.Show());
+            Assert.DoesNotContain("Island/Chest", Program.Show());
             Assert.False(Saved("ForestIsland", 3).IsAlive);
             Assert.NotEmpty(GameScene.SharedLogic.Get<MailStorageModule>().GetAllItems());
             Assert.True(GameScene.SharedLogic.Get<StoragesModule>().IsEmpty(Saved("ForestIsland", 3).InventoryId));
@@ -196,7 +196,7 @@ namespace Game.Tests
         [Fact]
         public void ADeadChestIsNotGivenNewLoot()
         {
-            GameScene.StartGame(false);
+            GameScene.StartGameWith(_ => { });
             Enter();
             var islands = GameScene.SharedLogic.Get<IslandObjectsModule>();
             var dead = IslandObject.CreateById(3, Saved("HomeLocation", 3).Hash);
@@ -205,7 +205,7 @@ namespace Game.Tests
             Program.Run("tap " + Hud + "OpenPopUp");
             Program.Run("tap UI/PopUp/Restart");
             Program.Wait(0.1f);
-            Assert.DoesNotContain("Chest", Program.Show());
+            Assert.DoesNotContain("Island/Chest", Program.Show());
             Assert.Equal(-1, Saved("HomeLocation", 3).InventoryId);
         }
 
@@ -217,7 +217,7 @@ namespace Game.Tests
             Turn(2);
             Program.Run("tap " + Hud + "Attack");
             var screen = Program.Show();
-            Assert.Contains("Island/Crab(Clone) pos=(0.00, 0.00, -2.50) health=15", screen);
+            Assert.Contains("Island/Crab pos=(0.00, 0.00, -2.50) health=15", screen);
             Assert.Contains(Hud + "DamageShower/_panel/_name text=\"Crab\"", screen);
             Assert.Contains(Hud + "DamageShower/_panel/_damage text=\"-5\"", screen);
             Assert.Contains(Hud + "DamageShower/_panel/_health image=none fill=0.75", screen);
@@ -238,7 +238,7 @@ namespace Game.Tests
         [Fact]
         public void LeavingReturnsToTheMapAndTheIslandsStateOutlivesAQuit()
         {
-            GameScene.StartGame(false);
+            GameScene.StartGameWith(_ => { });
             Enter();
             Turn(1);
             Program.Run("tap " + Hud + "Interact");
@@ -257,7 +257,7 @@ namespace Game.Tests
         public void ChoppingMakesANoiseThatTurnsTheMobsInItsRadiusAggressive()
         {
             StartAtForest();
-            var crab = Program.Find("Island/Crab(Clone)").GetComponent<AggroIslandMob>();
+            var crab = Program.Find("Island/Crab").GetComponent<AggroIslandMob>();
             Assert.False(crab.IsAgressive());
             Program.Run("tap " + Hud + "Interact");
             Assert.True(crab.IsAgressive());
@@ -266,24 +266,24 @@ namespace Game.Tests
         [Fact]
         public void TheAutoHarvesterChopsEachSecondAndAPausedWaitResumesWhereItWas()
         {
-            GameScene.StartGame(false);
+            GameScene.StartGameWith(_ => { });
             Enter();
             Program.Run("tap " + Hud + "AutoHarvest");
             Program.Wait(1.05f);
-            Assert.Contains("PalmTree(Clone) pos=(0.00, 0.00, 2.00) chops=2", Program.Show());
+            Assert.Contains("PalmTree pos=(0.00, 0.00, 2.00) chops=2", Program.Show());
             Program.Wait(0.5f);
             Program.Run("tap " + Hud + "AutoHarvest");
             Program.Wait(2f);
             Assert.Contains("chops=2", Program.Show());
             Program.Run("tap " + Hud + "AutoHarvest");
             Program.Wait(0.6f);
-            Assert.Contains("PalmTree(Clone) pos=(0.00, 0.00, 2.00) chops=1", Program.Show());
+            Assert.Contains("PalmTree pos=(0.00, 0.00, 2.00) chops=1", Program.Show());
         }
 
         [Fact]
         public void SitSwitchesTheMoveStyleItsIconAndThePace()
         {
-            GameScene.StartGame(false);
+            GameScene.StartGameWith(_ => { });
             Enter();
             var player = Program.Find("Player");
             Assert.Contains(Hud + "Sit/_sit\n", Program.Show().Replace("\r", ""));

@@ -165,7 +165,7 @@ namespace Game.Tests
         [Fact]
         public void EnteringAndLeavingAnIslandRunItsEnterAndExitAndItsStateOutlivesASave()
         {
-            GameScene.StartGame(false);
+            GameScene.StartGameWith(_ => { });
             Program.Run("tap " + Map + "IslandButton/_button");
             Program.Wait(2.5f);
             var sl = GameScene.SharedLogic;

@@ -56,6 +56,23 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             return State.CurrentStep == TutorialStep.Completed;
         }
 
+        [SharedLogicCommand]
+        public void ChangeStep(TutorialStep step)
+        {
+            State.CurrentStep = step;
+        }
+
+        public int GetTutorialStepCounter(TutorialStep step)
+        {
+            return State.ExtentedStepData.TryGetValue(step, out var counter) ? counter : 0;
+        }
+
+        [SharedLogicCommand]
+        public void IncreaseTutorialStepCounter(TutorialStep step)
+        {
+            State.ExtentedStepData[step] = GetTutorialStepCounter(step) + 1;
+        }
+
         protected override void MakeDefaultStateProtected()
         {
             State = new TutorialState
