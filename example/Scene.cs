@@ -88,9 +88,13 @@ namespace Example
             new GameObject("DelayedActionManager").AddComponent<DelayedActionManager>();
             // Made first, so that its Update runs before the player's, as the project's script
             // order would have it: a press the player's control takes is seen the next frame.
-            var tutorialObject = new GameObject("Tutorial");
-            tutorialObject.SetActive(false);
-            var tutorial = tutorialObject.AddComponent<TutorialManager>();
+            TutorialManager tutorial = null;
+            if (sceneName == TutorialScene)
+            {
+                var tutorialObject = new GameObject("Tutorial");
+                tutorialObject.SetActive(false);
+                tutorial = tutorialObject.AddComponent<TutorialManager>();
+            }
             var ui = BuildUI(sceneName == MapScene);
             if (sceneName == MapScene)
             {
@@ -100,19 +104,15 @@ namespace Example
             {
                 BuildIsland(ui);
             }
-            if (sceneName == TutorialScene)
+            if (tutorial != null)
             {
                 BuildTutorial(ui, tutorial);
-            }
-            else
-            {
-                Object.Destroy(tutorialObject);
             }
             foreach (Transform child in ui.GetOrCreate<HUDView>().transform)
             {
                 if (HudPositions.TryGetValue(child.name, out var position))
                 {
-                    ((RectTransform) child).anchoredPosition = position;
+                    Place(child, position.x, position.y);
                 }
             }
         }
@@ -165,23 +165,17 @@ namespace Example
             blocker.gameObject.SetActive(false);
 
             var buttons = tutorial.gameObject.AddComponent<ButtonsManager>();
-            var buttonType = typeof(ButtonsManager).GetNestedType("TutorButton", BindingFlags.NonPublic);
-            var named = new Dictionary<string, string>
+            var named = new[]
             {
-                {"Sneak", "Sit"}, {"Auto", "AutoHarvest"}, {"AutoBody", "AutoHarvest"}, {"Inventory", "Inventory"}, {"Craft", "Craft"},
-                {"Shop", "Money/_addMoney"}, {"Aiming", "Attack"}, {"Build", "Build"}, {"Quest", "Quest"}, {"Interaction", "Interact"},
-                {"QuestPanel", "QuestPanel"}, {"Raft", "OpenPopUp"}, {"Joystick", "Controls/Stick"},
+                ("Sneak", "Sit"), ("Auto", "AutoHarvest"), ("AutoBody", "AutoHarvest"), ("Inventory", "Inventory"), ("Craft", "Craft"),
+                ("Shop", "Money/_addMoney"), ("Aiming", "Attack"), ("Build", "Build"), ("Quest", "Quest"), ("Interaction", "Interact"),
+                ("QuestPanel", "QuestPanel"), ("Raft", "OpenPopUp"), ("Joystick", "Controls/Stick"),
             };
-            var buttonArray = Array.CreateInstance(buttonType, named.Count);
-            var i = 0;
-            foreach (var pair in named)
+            Field(buttons, "_buttons", Entries(typeof(ButtonsManager), "TutorButton", named.Length, (button, i) =>
             {
-                var button = Activator.CreateInstance(buttonType, true);
-                Field(button, "Name", pair.Key);
-                Field(button, "Button", hud.Find(pair.Value).gameObject);
-                buttonArray.SetValue(button, i++);
-            }
-            Field(buttons, "_buttons", buttonArray);
+                Field(button, "Name", named[i].Item1);
+                Field(button, "Button", hud.Find(named[i].Item2).gameObject);
+            }));
 
             var gestures = Add<GestureManager>(hud, "Gestures");
             foreach (var gesture in new[] {"_swipeGesturePref", "_moveGesturePref", "_buttonGesturePref"})
@@ -192,20 +186,15 @@ namespace Example
             message.gameObject.SetActive(false);
 
             var borders = tutorial.gameObject.AddComponent<BorderManager>();
-            var unitType = typeof(BorderManager).GetNestedType("BorderUnit", BindingFlags.NonPublic);
             var steps = new[] {TutorialStep.MoveControl, TutorialStep.OpenContainer, TutorialStep.OpenPirateContainer, TutorialStep.BuildChest};
-            var units = Array.CreateInstance(unitType, steps.Length);
-            for (var j = 0; j < steps.Length; j++)
+            Field(borders, "_borderUnits", Entries(typeof(BorderManager), "BorderUnit", steps.Length, (unit, i) =>
             {
-                var unit = Activator.CreateInstance(unitType, true);
-                Field(unit, "Step", steps[j]);
-                var border = Child(tutorial.transform, "Border_" + steps[j]);
+                Field(unit, "Step", steps[i]);
+                var border = Child(tutorial.transform, "Border_" + steps[i]);
                 border.SetActive(false);
                 Field(unit, "_borderObj", border);
-                Field(unit, "_spawnPoint", Child(tutorial.transform, "Spawn_" + steps[j]).transform);
-                units.SetValue(unit, j);
-            }
-            Field(borders, "_borderUnits", units);
+                Field(unit, "_spawnPoint", Child(tutorial.transform, "Spawn_" + steps[i]).transform);
+            }));
 
             var targets = tutorial.gameObject.AddComponent<TargetManager>();
             Field(targets, "_targetNames", new[] {"Container_Tutor", "Pirate_Tutor", "BuildingPlace_Chest"});
@@ -223,6 +212,23 @@ namespace Example
             Field(tutorial, "CloseBuildButtonRect", ((Component) Field(building, "_closeButton")).transform);
             Field(tutorial, "BuildButtonRect", hud.Find("Build"));
             tutorial.gameObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// An array of the owner's private serialisable entry type, each entry filled as the
+        /// inspector would.
+        /// </summary>
+        private static Array Entries(Type owner, string entryType, int count, Action<object, int> fill)
+        {
+            var type = owner.GetNestedType(entryType, BindingFlags.NonPublic);
+            var entries = Array.CreateInstance(type, count);
+            for (var i = 0; i < count; i++)
+            {
+                var entry = Activator.CreateInstance(type, true);
+                fill(entry, i);
+                entries.SetValue(entry, i);
+            }
+            return entries;
         }
 
         /// <summary>

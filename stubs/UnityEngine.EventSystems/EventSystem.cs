@@ -144,32 +144,39 @@ public class EventSystem : UIBehaviour
     public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
     {
         raycastResults.Clear();
-        foreach (GameObject cover in s_covers)
-        {
-            raycastResults.Add(new RaycastResult { gameObject = cover, depth = 2000 - raycastResults.Count, screenPosition = eventData != null ? eventData.position : Vector2.zero, worldPosition = cover.transform.position });
-        }
+        var hits = new List<GameObject>(s_covers);
         GameObject target = s_pointerTarget;
-        if (target == null || !target.activeInHierarchy)
+        if (target != null && target.activeInHierarchy)
         {
-            return;
-        }
-        for (Transform t = target.transform; t != null; t = t.parent)
-        {
-            bool hit = t.gameObject == target;
-            foreach (UI.Graphic g in t.GetComponents<UI.Graphic>())
+            for (Transform t = target.transform; t != null; t = t.parent)
             {
-                hit |= g.raycastTarget && g.isActiveAndEnabled;
-            }
-            if (hit)
-            {
-                raycastResults.Add(new RaycastResult
+                if (t.gameObject == target || IsRaycastTarget(t.gameObject))
                 {
-                    gameObject = t.gameObject,
-                    depth = 1000 - raycastResults.Count,
-                    screenPosition = eventData != null ? eventData.position : Vector2.zero,
-                    worldPosition = t.position,
-                });
+                    hits.Add(t.gameObject);
+                }
             }
         }
+        foreach (GameObject hit in hits)
+        {
+            raycastResults.Add(new RaycastResult
+            {
+                gameObject = hit,
+                depth = 1000 - raycastResults.Count,
+                screenPosition = eventData != null ? eventData.position : Vector2.zero,
+                worldPosition = hit.transform.position,
+            });
+        }
+    }
+
+    internal static bool IsRaycastTarget(GameObject go)
+    {
+        foreach (UI.Graphic g in go.GetComponents<UI.Graphic>())
+        {
+            if (g.raycastTarget && g.isActiveAndEnabled)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 }

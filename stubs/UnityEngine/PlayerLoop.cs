@@ -54,6 +54,7 @@ public static class PlayerLoop
             return;
         }
         // The finger lands on what is drawn over the target's point, if anything is.
+        EventSystem.s_covers = Covers(target);
         GameObject hit = EventSystem.s_covers.Count > 0 ? EventSystem.s_covers[0] : target;
         try
         {
@@ -93,7 +94,7 @@ public static class PlayerLoop
         {
             Transform t = go.transform;
             if (go.activeInHierarchy && t is RectTransform rt && t.root == target.transform.root && !t.IsChildOf(target.transform)
-                && !target.transform.IsChildOf(t) && IsRaycastTarget(go) && DrawnAfter(t, target.transform)
+                && !target.transform.IsChildOf(t) && EventSystem.IsRaycastTarget(go) && DrawnAfter(t, target.transform)
                 && (IsStretched(rt) || Contains(rt, p) && t.parent is RectTransform panel && IsStretched(panel)))
             {
                 covers.Add(go);
@@ -101,18 +102,6 @@ public static class PlayerLoop
         }
         covers.Sort((a, b) => DrawnAfter(a.transform, b.transform) ? -1 : 1);
         return covers;
-    }
-
-    private static bool IsRaycastTarget(GameObject go)
-    {
-        foreach (UI.Graphic g in go.GetComponents<UI.Graphic>())
-        {
-            if (g.raycastTarget && g.isActiveAndEnabled)
-            {
-                return true;
-            }
-        }
-        return false;
     }
 
     private static bool IsStretched(RectTransform rt) => rt.anchorMin == Vector2.zero && rt.anchorMax == Vector2.one;
@@ -157,7 +146,6 @@ public static class PlayerLoop
     public static void Drag(GameObject from, GameObject to)
     {
         PointerEventData data = Begin(from);
-        EventSystem.s_covers.Clear();
         if (data == null || to == null)
         {
             EventSystem.s_pointerTarget = null;
@@ -216,7 +204,6 @@ public static class PlayerLoop
             }
         }
         EventSystem.s_pointerTarget = target;
-        EventSystem.s_covers = Covers(target);
         Vector2 p = ScreenPoint(target);
         RaycastResult hit = Hit(target, p);
         return new PointerEventData(EventSystem.current)
