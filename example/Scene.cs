@@ -50,6 +50,11 @@ namespace Example
         /// </summary>
         public const string TutorialScene = "HomeLocation";
 
+        /// <summary>
+        /// The trader island's scene, which holds the trader.
+        /// </summary>
+        public const string TraderScene = "TraderIsland";
+
         private static readonly Dictionary<string, Vector3> IslandPositions = new Dictionary<string, Vector3>
         {
             {"region1_home", new Vector3(0, 0, -15)},
@@ -102,7 +107,7 @@ namespace Example
             }
             else
             {
-                BuildIsland(ui);
+                BuildIsland(ui, sceneName);
             }
             if (tutorial != null)
             {
@@ -119,7 +124,8 @@ namespace Example
 
         /// <summary>
         /// The craft window, with a row prefab for its recipes, and the building screen, whose
-        /// furniture tab fills the content of its scroll view's viewport.
+        /// furniture and pre-builds tabs, one on at a time, fill the content of its scroll view's
+        /// viewport.
         /// </summary>
         private static void BuildCraftAndBuilding(SimpleUI.SimpleUI ui)
         {
@@ -135,9 +141,16 @@ namespace Example
             Add<Image>(scrollView, "Scrollbar");
             Field(building, "_furnitureContent", Add<Image>(Add<Image>(scrollView, "Viewport").transform, "Content").transform);
             var furnitureRow = Add<Toggle>(_prefabs, "FurnitureRow");
+            furnitureRow.gameObject.AddComponent<Image>();
             Add<TextMeshProUGUI>(furnitureRow.transform, "Text");
             Field(building, "_furniturePrefab", furnitureRow);
+            var tabs = building.gameObject.AddComponent<ToggleGroup>();
+            foreach (var tab in new[] {"_furnitureTab", "_preBuildsTab"})
+            {
+                ((Toggle) Field(building, tab)).group = tabs;
+            }
             Place((Component) Field(building, "_furnitureTab"), -400, 700);
+            Place((Component) Field(building, "_preBuildsTab"), -250, 700);
             Place((Component) Field(building, "_buildButton"), 0, -500);
             Place((Component) Field(building, "_closeButton"), 400, 800);
         }
@@ -471,11 +484,12 @@ namespace Example
         }
 
         /// <summary>
-        /// An island: its generator with the prefabs its maps name, the player facing +z, and on
-        /// the HUD the action buttons, the stick, the touch pad, the sit button, the damage pop-up
-        /// and, in the pop-up, the way back to the map.
+        /// An island: its generator with the prefabs its maps name, the player facing +z, on the
+        /// trader's island the trader in front of the player, and on the HUD the action buttons,
+        /// the stick, the touch pad, the sit button, the damage pop-up and, in the pop-up, the way
+        /// back to the map.
         /// </summary>
-        private static void BuildIsland(SimpleUI.SimpleUI ui)
+        private static void BuildIsland(SimpleUI.SimpleUI ui, string sceneName)
         {
             var palm = Prefab<InteractableIslandObject>("PalmTree");
             palm.gameObject.AddComponent<ChopInteraction>();
@@ -494,6 +508,14 @@ namespace Example
             Prefab<IslandBox>("Pirate_Tutor");
             var generator = new GameObject("Island").AddComponent<IslandGenerator>();
             Field(generator, "_prefabs", _prefabs.Cast<Transform>().Select(t => t.gameObject).ToList());
+
+            if (sceneName == TraderScene)
+            {
+                var trader = new GameObject("Trader");
+                trader.transform.position = new Vector3(0, 0, 2);
+                trader.AddComponent<Collider>();
+                trader.AddComponent<TraderInteraction>();
+            }
 
             var player = new GameObject("Player") {tag = Tags.Player};
             player.AddComponent<FirstPersonControl>();

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Linq;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
+using Core.Building;
 using Core.Environments;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
@@ -11,7 +13,7 @@ namespace IslandGeneration
     /// <summary>
     /// The island scene's start and end: entering registers the island's map state in
     /// IslandObjectsModule and places each object of the map from the prefab its definition names,
-    /// with its saved info; leaving the scene exits the island.
+    /// with its saved info, and the furniture built there; leaving the scene exits the island.
     /// </summary>
     public class IslandGenerator : MonoBehaviour
     {
@@ -34,6 +36,11 @@ namespace IslandGeneration
                 {
                     Place(config, map.Hash);
                 }
+            }
+
+            foreach (var built in UnitySharedLogic.Instance.SharedLogic.Get<BuildModule>().GetContainers().Where(c => c.Scene == _islandName))
+            {
+                FurnUnit.Place(built);
             }
         }
 

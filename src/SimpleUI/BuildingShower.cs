@@ -1,8 +1,11 @@
+using System.Collections.Generic;
+using System.Linq;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using Core.Building;
 using SharedLogic.ConcreteSharedLogic.src.Items;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,12 +22,13 @@ namespace SimpleUI
     }
 
     /// <summary>
-    /// The building screen: its furniture tab lists every furniture, and the build button places
-    /// the chosen one, taken from the inventory, in front of the player.
+    /// The building screen: its furniture tab lists every furniture, its pre-builds tab the
+    /// pre-built stations, and the build button places the chosen one in front of the player.
     /// </summary>
     public class BuildingShower : MonoBehaviour
     {
         [SerializeField] private Toggle _furnitureTab;
+        [SerializeField] private Toggle _preBuildsTab;
         [SerializeField] private Transform _furnitureContent;
         [SerializeField] private Toggle _furniturePrefab;
         [SerializeField] private Button _buildButton;
@@ -36,6 +40,7 @@ namespace SimpleUI
         private void Awake()
         {
             _furnitureTab.onValueChanged.AddListener(ShowFurniture);
+            _preBuildsTab.onValueChanged.AddListener(ShowPreBuilds);
             _buildButton.onClick.AddListener(Build);
             _closeButton.onClick.AddListener(() => gameObject.SetActive(false));
         }
@@ -47,6 +52,16 @@ namespace SimpleUI
 
         private void ShowFurniture(bool isOn)
         {
+            ShowRows(isOn, Definitions.GetAll<FurnituresItems>().Select(f => (f.Id, f.GetNameKey(), (Sprite) null)));
+        }
+
+        private void ShowPreBuilds(bool isOn)
+        {
+            ShowRows(isOn, Definitions.GetAll<PreBuilds>().Select(p => (p.Id, p.GetNameKey(), p.GetSprite())));
+        }
+
+        private void ShowRows(bool isOn, IEnumerable<(string Id, string NameKey, Sprite Icon)> rows)
+        {
             foreach (Transform row in _furnitureContent)
             {
                 Destroy(row.gameObject);
@@ -56,27 +71,37 @@ namespace SimpleUI
                 return;
             }
 
-            foreach (var furniture in Definitions.GetAll<FurnituresItems>())
+            foreach (var (id, nameKey, icon) in rows)
             {
                 var row = Instantiate(_furniturePrefab, _furnitureContent);
-                row.name = furniture.Id;
-                row.GetComponentInChildren<TextMeshProUGUI>().text = GameLocalization.Localize(furniture.GetNameKey());
-                row.onValueChanged.AddListener(on => _selected = on ? furniture.Id : _selected);
+                row.name = id;
+                row.GetComponentInChildren<TextMeshProUGUI>().text = GameLocalization.Localize(nameKey);
+                row.image.sprite = icon;
+                row.onValueChanged.AddListener(on => _selected = on ? id : _selected);
             }
         }
 
+        /// <summary>
+        /// A furniture is taken from the inventory; a pre-build places its product as a broken
+        /// station and takes no item.
+        /// </summary>
         private void Build()
         {
-            var inventory = UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>();
-            if (_selected == null || inventory.Count(_selected) <= 0)
+            var sharedLogic = UnitySharedLogic.Instance.SharedLogic;
+            var inventory = sharedLogic.Get<PlayerInventoryModule>();
+            var preBuild = Definitions.Get<PreBuilds>(p => p.Id == _selected);
+            if (preBuild == null && (_selected == null || inventory.Count(_selected) <= 0))
             {
                 return;
             }
 
-            inventory.Remove(_selected, 1);
+            if (preBuild == null)
+            {
+                inventory.Remove(_selected, 1);
+            }
             var player = GameObject.FindGameObjectWithTag(Tags.Player).transform;
-            var unit = new GameObject(_selected).AddComponent<FurnUnit>();
-            unit.transform.position = player.position + player.forward * _buildDistance;
+            var position = SharedVector3.FromVector(player.position + player.forward * _buildDistance);
+            FurnUnit.Place(sharedLogic.Get<BuildModule>().Build(SceneNames.CurrentScene, preBuild?.ProductID ?? _selected, position, preBuild != null));
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Collider, CharacterController, Physics and NavMeshAgent (not Unity's code): colliders are points at their transform, a sphere query finds the enabled ones of active objects in its radius, a controller's move shifts its transform.
+// Stand-in for UnityEngine's Collider, BoxCollider, CharacterController, Physics and NavMeshAgent (not Unity's code): colliders are points at their transform, a sphere query finds the enabled ones of active objects in its radius, a controller's move shifts its transform.
 using System.Linq;
 
 namespace UnityEngine
@@ -14,6 +14,10 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
+    }
+
+    public class BoxCollider : Collider
+    {
     }
 
     public class CharacterController : Collider

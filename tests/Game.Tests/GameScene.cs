@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using ConcreteSharedLogic;
 using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Modules;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using Example;
@@ -67,6 +68,21 @@ namespace Game.Tests
             PlayerPrefs.SetString("SharedLogicState", Convert.ToBase64String(Serializer.Serialize(sl.SerializedState)));
             PlayerPrefs.Save();
             StartGame(true);
+        }
+
+        /// <summary>
+        /// Starts the game on a save with the tutorial done whose pockets hold the items, each
+        /// given as "id count".
+        /// </summary>
+        public static void StartGameWithItems(params string[] items)
+        {
+            StartGameWith(sl =>
+            {
+                foreach (var item in items)
+                {
+                    sl.Get<PlayerInventoryModule>().Add(item.Split(' ')[0], int.Parse(item.Split(' ')[1]));
+                }
+            });
         }
 
         public static T Get<T>(string path) where T : Component

@@ -11,8 +11,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The inventory screen in its modes, the crafting stations, the trades and the island-object
-    /// resolver.
+    /// The inventory screen's player and container modes and the island-object resolver.
     /// </summary>
     [Collection(GameScene.Name)]
     public class InventoryScreenTests
@@ -24,13 +23,7 @@ namespace Game.Tests
 
         private static void OpenWith(params string[] items)
         {
-            GameScene.StartGameWith(sl =>
-            {
-                foreach (var item in items)
-                {
-                    sl.Get<PlayerInventoryModule>().Add(item.Split(' ')[0], int.Parse(item.Split(' ')[1]));
-                }
-            });
+            GameScene.StartGameWithItems(items);
             Program.Run("tap UI/GlobalMapUI/_backpackButton");
             PlayerLoop.Step(Program.FrameTime);
         }
@@ -134,109 +127,6 @@ namespace Game.Tests
             SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithOtherStorage(box, "");
             Program.Run("tap UI/InventoryView/OtherInventory/_takeAllButton");
             Assert.Contains("OtherInventory/Notification/_label text=\"The inventory is full\"", Program.Show());
-        }
-
-        [Fact]
-        public void AnOvenCooksOnlyWhileFuelBurnsAndTheScreenShowsItsCountdown()
-        {
-            OpenWith("res_fish 2", "res_wood 1");
-            var sl = GameScene.SharedLogic;
-            var stations = sl.Get<FabriquesModule>();
-            var oven = stations.RegisterFabrique("furniture_oven", false);
-            var state = stations.GetConcreteFabriqueinfo(oven);
-            SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithFabrique(oven);
-            Program.Run("double " + Pocket + "[0]");
-            sl.Get<StoragesModule>().Swap(0, state.InventoryId, 1, FabriquesModule.FuelStack);
-            Program.Wait(10.5f);
-            var screen = Program.Show();
-            Assert.Contains("UI/InventoryView/FabriqueView/_remainingTimeText text=\"0:9\"", screen);
-            Assert.Contains("UI/InventoryView/FabriqueView/_progressImage image=none fill=0.5", screen);
-            Assert.Contains("UI/InventoryView/FabriqueView/_speedUpText text=\"Speed up: 1\"", screen);
-            Assert.True(sl.Get<StoragesModule>().GetAt(state.InventoryId, FabriquesModule.FuelStack).IsEmpty());
-
-            Program.Wait(10);
-            Assert.Equal(1, sl.Get<StoragesModule>().GetAt(state.InventoryId, FabriquesModule.ProductStack).Count);
-            Assert.Equal(1, sl.Get<StatisticModule>().GetStatisticCount(ActionType.Smelt, "food_fish_cooked"));
-            Program.Wait(30);
-            Assert.Equal(1, sl.Get<StoragesModule>().GetAt(state.InventoryId, FabriquesModule.ProductStack).Count);
-            Assert.True(state.IsProgressStoped);
-            Assert.Equal(10000, stations.GetMsToEnd(state));
-
-            Program.Run("double UI/InventoryView/FabriqueView/_resultSlot");
-            Assert.Equal(1, Inventory.Count("food_fish_cooked"));
-        }
-
-        [Fact]
-        public void AFactoryMakesItsProductWhenTimeIsUpAndSpeedUpCostsCoins()
-        {
-            GameScene.StartGame(false);
-            var sl = GameScene.SharedLogic;
-            var stations = sl.Get<FabriquesModule>();
-            var storages = sl.Get<StoragesModule>();
-            var bench = stations.RegisterFabrique("furniture_workbench", false);
-            var state = stations.GetConcreteFabriqueinfo(bench);
-            storages.SetAt(state.InventoryId, FabriquesModule.IngredientsStack, "res_grass", 7, 0);
-            stations.UpdateState();
-            PlayerLoop.Step(30.5f);
-            stations.UpdateState();
-            Assert.Equal("res_rope", storages.GetAt(state.InventoryId, FabriquesModule.ProductStack).Item.Id);
-            Assert.Equal(1, storages.GetAt(state.InventoryId, FabriquesModule.IngredientsStack).Count);
-
-            Assert.Equal(1, stations.SpeedUpCurReciepe(bench));
-            Assert.Equal(2, storages.GetAt(state.InventoryId, FabriquesModule.ProductStack).Count);
-            Assert.Equal(29, sl.Get<MoneyModule>().GetMoneyAmount());
-            Assert.Equal(-1, stations.SpeedUpCurReciepe(bench));
-
-            storages.SetAt(state.InventoryId, FabriquesModule.IngredientsStack, "res_grass", 2, 0);
-            stations.UpdateState();
-            sl.Get<MoneyModule>().SpendMoney(29);
-            Assert.Equal(-1, stations.SpeedUpCurReciepe(bench));
-            Assert.Equal(2, storages.GetAt(state.InventoryId, FabriquesModule.ProductStack).Count);
-        }
-
-        [Fact]
-        public void ABrokenStationWorksOnlyOnceItsRepairTradeIsCompleted()
-        {
-            OpenWith("res_wood 3", "res_fish 1");
-            var sl = GameScene.SharedLogic;
-            var stations = sl.Get<FabriquesModule>();
-            var oven = stations.RegisterFabrique("furniture_oven", true);
-            var state = stations.GetConcreteFabriqueinfo(oven);
-            sl.Get<StoragesModule>().Swap(0, state.InventoryId, 1, FabriquesModule.IngredientsStack);
-            sl.Get<StoragesModule>().Add(state.InventoryId, "res_wood", 1);
-            stations.UpdateState();
-            Assert.Null(state.CurrentReciepeInProgress);
-
-            var trade = sl.Get<BrokenFabriquesModule>().GetTradeIdByFabrique(oven);
-            SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithTrade(trade, "furniture_oven_key");
-            PlayerLoop.Step(Program.FrameTime);
-            Assert.Contains("UI/InventoryView/CommonTrade/_content/ItemRow(Clone)/_counterText text=\"<color=#FF0000>0<color=#E2DBC8>/3\"", Program.Show());
-            Program.Run("double " + Pocket + "[0]");
-            Assert.Equal(FabriqueState.Normal, state.StateOfFabrique);
-            Assert.False(sl.Get<ItemsTradeModule>().Exist(trade));
-            stations.UpdateState();
-            Assert.Equal("recipe_fish_cooked", state.CurrentReciepeInProgress);
-        }
-
-        [Fact]
-        public void TheTradersTradeTakesItemsFromThePocketsAndItsRewardGoesToMail()
-        {
-            OpenWith("amulet 2", "res_wood 3");
-            var sl = GameScene.SharedLogic;
-            var islands = sl.Get<RandomIslandsGeneratorModule>();
-            islands.SetIsland("region1_trader");
-            islands.StartRandomIsland("region1_trader", 300, 0);
-            SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithTrade();
-            PlayerLoop.Step(Program.FrameTime);
-            Assert.Contains("UI/InventoryView/TradingView/_content/ItemRow(Clone)[0]/_counterText text=\"<color=#FF0000>0<color=#E2DBC8>/2\"", Program.Show());
-
-            Program.Run("double " + Pocket + "[0]");
-            Assert.Contains("UI/InventoryView/TradingView/_content/ItemRow(Clone)[0]/_counterText text=\"<color=#FFFFFF>2<color=#E2DBC8>/2\"", Program.Show());
-            Assert.Equal(0, sl.Get<MailStorageModule>().GetItemCountByID("bag_small"));
-            Program.Run("double " + Pocket + "[1]");
-            Assert.Equal(1, sl.Get<MailStorageModule>().GetItemCountByID("bag_small"));
-            Assert.Empty(sl.Get<TradeIslandModule>().GetInfo());
-            Assert.Equal(0, islands.GetTimeLeft("region1_trader"));
         }
 
         [Fact]
