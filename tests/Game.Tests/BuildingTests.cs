@@ -27,13 +27,7 @@ namespace Game.Tests
         private static void EnterWith(params string[] items)
         {
             GameScene.StartGameWithItems(items);
-            Enter();
-        }
-
-        private static void Enter()
-        {
-            Program.Run("tap UI/GlobalMapUI/IslandButton/_button");
-            Program.Wait(2.5f);
+            GameScene.EnterIsland();
         }
 
         private static void Build(string tab, string row)
@@ -70,7 +64,7 @@ namespace Game.Tests
 
             Application.Quit();
             GameScene.StartGame(true);
-            Enter();
+            GameScene.EnterIsland();
             Assert.Contains("\nfurniture_box_wood pos=(0.00, 0.00, 2.00)", Program.Show());
             Interact();
             Assert.Contains("UI/InventoryView/OtherInventory/Storage/Cell(Clone)[0]/_activeState/_icon image=food_coconut_icon", Program.Show());
@@ -185,7 +179,7 @@ namespace Game.Tests
                 sl.Get<RaftTravelModule>().StartTravelTo("region1_trader");
                 sl.Get<RaftTravelModule>().EndTravel();
             });
-            Enter();
+            GameScene.EnterIsland();
             Interact();
             Assert.Equal(InventoryViewContext.TradingView, Mode);
             const string rows = "UI/InventoryView/TradingView/_content/ItemRow(Clone)";

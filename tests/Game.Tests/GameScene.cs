@@ -85,6 +85,15 @@ namespace Game.Tests
             });
         }
 
+        /// <summary>
+        /// Enters the island the raft is at, as the island button does, and lets its scene start.
+        /// </summary>
+        public static void EnterIsland()
+        {
+            Program.Run("tap UI/GlobalMapUI/IslandButton/_button");
+            Program.Wait(2.5f);
+        }
+
         public static T Get<T>(string path) where T : Component
         {
             return Program.Find(path).GetComponent<T>();

@@ -23,12 +23,6 @@ namespace Game.Tests
     {
         private const string Hud = "UI/HUDView/";
 
-        private static void Enter()
-        {
-            Program.Run("tap UI/GlobalMapUI/IslandButton/_button");
-            Program.Wait(2.5f);
-        }
-
         private static void Leave()
         {
             Program.Run("tap " + Hud + "OpenPopUp");
@@ -52,7 +46,7 @@ namespace Game.Tests
                 sl.Get<RaftTravelModule>().StartTravelTo("region1_forest");
                 sl.Get<RaftTravelModule>().EndTravel();
             });
-            Enter();
+            GameScene.EnterIsland();
         }
 
         private static IslandObject Saved(string island, int id)
@@ -64,7 +58,7 @@ namespace Game.Tests
         public void EnteringPlacesTheMapsObjectsAndATakenResourceGrowsBackAtItsRenewTime()
         {
             GameScene.StartGameWith(_ => { });
-            Enter();
+            GameScene.EnterIsland();
             var screen = Program.Show();
             Assert.Contains("Island/PalmTree pos=(0.00, 0.00, 2.00) chops=3", screen);
             Assert.Contains("Island/Bush pos=(2.00, 0.00, 0.00) chops=1", screen);
@@ -76,13 +70,13 @@ namespace Game.Tests
                 Program.Run("tap " + Hud + "Interact");
             }
             Leave();
-            Enter();
+            GameScene.EnterIsland();
             Assert.DoesNotContain("PalmTree", Program.Show());
             Assert.False(Saved("HomeLocation", 1).IsAlive);
 
             Leave();
             Program.Wait(121);
-            Enter();
+            GameScene.EnterIsland();
             Assert.Contains("Island/PalmTree pos=(0.00, 0.00, 2.00) chops=3", Program.Show());
             Assert.True(Saved("HomeLocation", 1).IsAlive);
         }
@@ -95,7 +89,7 @@ namespace Game.Tests
                 sl.Get<PlayerInventoryModule>().Add("tool_axe", 1);
                 sl.Get<ItemsUsingModule>().UseItem(0, sl.Get<PlayerInventoryModule>().GetIndexOf("tool_axe"));
             });
-            Enter();
+            GameScene.EnterIsland();
             var sl = GameScene.SharedLogic;
             var chops = 0;
             ChopInteraction.OnTutorChop = () => chops++;
@@ -136,7 +130,7 @@ namespace Game.Tests
                 sl.Get<ItemsUsingModule>().UseItem(0, sl.Get<PlayerInventoryModule>().GetIndexOf("tool_axe"));
                 sl.Get<PlayerInventoryModule>().Add("res_fish", 100);
             });
-            Enter();
+            GameScene.EnterIsland();
             Program.Run("tap " + Hud + "Interact");
             Assert.Contains("PalmTree pos=(0.00, 0.00, 2.00) chops=3", Program.Show());
             Assert.Equal(40, GameScene.SharedLogic.Get<EquipmentModule>().GetInfo().GetEquip(EquipType.weapon).Durability);
@@ -146,7 +140,7 @@ namespace Game.Tests
         public void AnExtractionAfterTheLastDoesNotGiveTheDropAgain()
         {
             GameScene.StartGameWith(_ => { });
-            Enter();
+            GameScene.EnterIsland();
             var bush = Program.Find("Island/Bush").GetComponent<InteractableIslandObject>();
             bush.Extract();
             bush.Extract();
@@ -158,7 +152,7 @@ namespace Game.Tests
         public void AChestShowsItsLootRolledOnceAndSingleUseAndMailChestsGoWhenEmptied()
         {
             GameScene.StartGameWith(_ => { });
-            Enter();
+            GameScene.EnterIsland();
             Turn(3);
             Program.Run("tap " + Hud + "Interact");
             var storages = GameScene.SharedLogic.Get<StoragesModule>();
@@ -170,7 +164,7 @@ namespace Game.Tests
             Assert.True(box.AlreadyInteracted);
 
             Leave();
-            Enter();
+            GameScene.EnterIsland();
             Assert.Contains("Island/Chest pos=(-2.00, 0.00, 0.00) opened", Program.Show());
             Assert.Equal(loot, string.Join(",", storages.GetAllElements(Saved("HomeLocation", 3).InventoryId).Select(s => s.ItemId + s.Count)));
 
@@ -197,7 +191,7 @@ namespace Game.Tests
         public void ADeadChestIsNotGivenNewLoot()
         {
             GameScene.StartGameWith(_ => { });
-            Enter();
+            GameScene.EnterIsland();
             var islands = GameScene.SharedLogic.Get<IslandObjectsModule>();
             var dead = IslandObject.CreateById(3, Saved("HomeLocation", 3).Hash);
             dead.IsAlive = false;
@@ -239,7 +233,7 @@ namespace Game.Tests
         public void LeavingReturnsToTheMapAndTheIslandsStateOutlivesAQuit()
         {
             GameScene.StartGameWith(_ => { });
-            Enter();
+            GameScene.EnterIsland();
             Turn(1);
             Program.Run("tap " + Hud + "Interact");
             Leave();
@@ -248,7 +242,7 @@ namespace Game.Tests
 
             Application.Quit();
             GameScene.StartGame(true);
-            Enter();
+            GameScene.EnterIsland();
             Assert.DoesNotContain("Bush", Program.Show());
             Assert.Contains("PalmTree", Program.Show());
         }
@@ -267,7 +261,7 @@ namespace Game.Tests
         public void TheAutoHarvesterChopsEachSecondAndAPausedWaitResumesWhereItWas()
         {
             GameScene.StartGameWith(_ => { });
-            Enter();
+            GameScene.EnterIsland();
             Program.Run("tap " + Hud + "AutoHarvest");
             Program.Wait(1.05f);
             Assert.Contains("PalmTree pos=(0.00, 0.00, 2.00) chops=2", Program.Show());
@@ -284,7 +278,7 @@ namespace Game.Tests
         public void SitSwitchesTheMoveStyleItsIconAndThePace()
         {
             GameScene.StartGameWith(_ => { });
-            Enter();
+            GameScene.EnterIsland();
             var player = Program.Find("Player");
             Assert.Contains(Hud + "Sit/_sit\n", Program.Show().Replace("\r", ""));
             Program.Run("tap " + Hud + "Sit");

@@ -36,8 +36,7 @@ namespace Game.Tests
 
         private static void EnterAndChopThePalm()
         {
-            Program.Run("tap UI/GlobalMapUI/IslandButton/_button");
-            Program.Wait(2.5f);
+            GameScene.EnterIsland();
             for (var i = 0; i < 3; i++)
             {
                 Program.Run("tap " + Hud + "Interact");
@@ -83,8 +82,7 @@ namespace Game.Tests
             Assert.DoesNotContain(UI.Notifications.Queue, n => n.NotifType == UI.NotifType.Default);
 
             Start();
-            Program.Run("tap UI/GlobalMapUI/IslandButton/_button");
-            Program.Wait(2.5f);
+            GameScene.EnterIsland();
             GameScene.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Get, "res_wood", 3);
             Quests.CheckQuestCompleted(Quest("quest_wood"));
             Quests.CollectReward(Quest("quest_wood").QuestId);

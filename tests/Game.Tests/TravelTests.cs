@@ -166,8 +166,7 @@ namespace Game.Tests
         public void EnteringAndLeavingAnIslandRunItsEnterAndExitAndItsStateOutlivesASave()
         {
             GameScene.StartGameWith(_ => { });
-            Program.Run("tap " + Map + "IslandButton/_button");
-            Program.Wait(2.5f);
+            GameScene.EnterIsland();
             var sl = GameScene.SharedLogic;
             var islands = sl.Get<IslandObjectsModule>();
             Assert.Equal("HomeLocation", SceneNames.CurrentScene);
