@@ -38,7 +38,7 @@ namespace Example
 {
     /// <summary>
     /// The game's scenes as the editor would lay them out: the global map, where the game starts,
-    /// and an island's scene; both hold the shared logic's object and the UI root with the HUD, the
+    /// and an island's scene; both hold the shared logic's object, the HUD and the UI root with the
     /// pop-up, the inventory and the dialogs. Prefabs lie under an inactive Prefabs object.
     /// </summary>
     public static class Scene
@@ -103,7 +103,7 @@ namespace Example
             var ui = BuildUI(sceneName == MapScene);
             if (sceneName == MapScene)
             {
-                BuildMap(ui);
+                BuildMap();
             }
             else
             {
@@ -113,7 +113,7 @@ namespace Example
             {
                 BuildTutorial(ui, tutorial);
             }
-            foreach (Transform child in ui.GetOrCreate<HUDView>().transform)
+            foreach (Transform child in Object.FindObjectOfType<HUDView>().transform)
             {
                 if (HudPositions.TryGetValue(child.name, out var position))
                 {
@@ -245,13 +245,14 @@ namespace Example
         }
 
         /// <summary>
-        /// A window of the UI root, hidden, so that it wakes once its fields are set.
+        /// A window of the parent (the UI root or a canvas), hidden, so that it wakes once its
+        /// fields are set.
         /// </summary>
-        private static T Window<T>(SimpleUI.SimpleUI ui) where T : Component
+        private static T Window<T>(Component parent) where T : Component
         {
             var window = new GameObject(typeof(T).Name, typeof(RectTransform));
             window.SetActive(false);
-            window.transform.SetParent(ui.transform, false);
+            window.transform.SetParent(parent.transform, false);
             return window.AddComponent<T>();
         }
 
@@ -260,12 +261,15 @@ namespace Example
             ((RectTransform) component.transform).anchoredPosition = new Vector2(x, y);
         }
 
+        /// <summary>
+        /// The UI root with its windows; on an island the HUD is one of them, while on the map the
+        /// HUD is on a canvas of its own, as the map's screens are.
+        /// </summary>
         private static SimpleUI.SimpleUI BuildUI(bool onMap)
         {
-            var ui = new GameObject("UI", typeof(RectTransform));
-            ui.AddComponent<Canvas>();
+            var ui = Canvas("UI", 0);
             var simpleUI = ui.AddComponent<SimpleUI.SimpleUI>();
-            var hud = simpleUI.Show<HUDView>().transform;
+            var hud = (onMap ? Add<HUDView>(Canvas("HUD", -1).transform, nameof(HUDView)) : simpleUI.Show<HUDView>()).transform;
             Add<BlackMarksShower>(hud, "BlackMarks");
             Add<LevelAndNameView>(hud, "LevelAndName");
             Add<SimpleUI.MainWeaponView>(hud, "MainWeapon");
@@ -292,8 +296,7 @@ namespace Example
 
             BuildInventory(simpleUI);
             BuildCraftAndBuilding(simpleUI);
-            var dialog = new GameObject("Dialog", typeof(RectTransform));
-            dialog.AddComponent<Canvas>().sortingOrder = 1;
+            var dialog = Canvas("Dialog", 1);
             Nest(dialog.AddComponent<Dialog>(), "_panel", "_nameText", "_text", "_avatar", "_okButton", "_cancelButton", "_closeButton");
             Nest(dialog.GetComponent<Dialog>(), "_okButton", "_okText");
             ((GameObject) Field(dialog.GetComponent<Dialog>(), "_panel")).SetActive(false);
@@ -305,6 +308,13 @@ namespace Example
             BuildQuestsAndNotifications(simpleUI, hud, onMap);
             BuildShop(simpleUI);
             return simpleUI;
+        }
+
+        private static GameObject Canvas(string name, int sortingOrder)
+        {
+            var canvas = new GameObject(name, typeof(RectTransform));
+            canvas.AddComponent<Canvas>().sortingOrder = sortingOrder;
+            return canvas;
         }
 
         /// <summary>
@@ -421,7 +431,7 @@ namespace Example
             Field(view, "_commonTradeView", commonTrade);
         }
 
-        private static void BuildMap(SimpleUI.SimpleUI ui)
+        private static void BuildMap()
         {
             var camera = new GameObject("MapCamera");
             camera.transform.position = new Vector3(0, 50, 0);
@@ -436,11 +446,12 @@ namespace Example
             PlayerLoop.SetResource("UI/GlobalMapObjectPointer", pointer.gameObject);
 
             // Crafting and building are for islands.
+            var hud = Object.FindObjectOfType<HUDView>().transform;
             foreach (var button in new[] {"Craft", "Build"})
             {
-                ui.GetOrCreate<HUDView>().transform.Find(button).gameObject.SetActive(false);
+                hud.Find(button).gameObject.SetActive(false);
             }
-            var mapUi = ui.GetOrCreate<GlobalMapUI>();
+            var mapUi = Window<GlobalMapUI>(hud.parent);
             var recovery = Add<EnergyRecovery>(mapUi.transform, "EnergyRecovery");
             recovery.gameObject.SetActive(false);
             var trip = Add<StartTripUI>(mapUi.transform, "StartTrip");

@@ -90,7 +90,7 @@ namespace Game.Tests
         /// </summary>
         public static void EnterIsland()
         {
-            Program.Run("tap UI/GlobalMapUI/IslandButton/_button");
+            Program.Run("tap HUD/GlobalMapUI/IslandButton/_button");
             Program.Wait(2.5f);
         }
 

@@ -24,7 +24,7 @@ namespace Game.Tests
         private static void OpenWith(params string[] items)
         {
             GameScene.StartGameWithItems(items);
-            Program.Run("tap UI/GlobalMapUI/_backpackButton");
+            Program.Run("tap HUD/GlobalMapUI/_backpackButton");
             PlayerLoop.Step(Program.FrameTime);
         }
 
@@ -76,7 +76,7 @@ namespace Game.Tests
             Assert.Equal("tool_axe", equipment.GetEquip(EquipType.weapon).Item.Id);
             Assert.Equal("armor_helm", equipment.GetEquip(EquipType.helm).Item.Id);
             Assert.Equal("food_water", equipment.GetEquip(EquipType.fastslot).Item.Id);
-            Assert.Contains("UI/HUDView/EquipStats/_attack text=\"10\"", Program.Show());
+            Assert.Contains("HUD/HUDView/EquipStats/_attack text=\"10\"", Program.Show());
 
             Program.Run("drag " + Doll + "fastslot " + Pocket + "[4]");
             Program.Run("drag " + Doll + "helm " + Doll + "fastslot");

@@ -23,6 +23,7 @@ namespace Game.Tests
     public class QuestAndNotificationTests
     {
         private const string Hud = "UI/HUDView/";
+        private const string MapHud = "HUD/HUDView/";
         private const string Toasts = Hud + "Notifications/SmallLog/_notificationContentRoot/";
 
         private static QuestModule Quests => GameScene.SharedLogic.Get<QuestModule>();
@@ -124,6 +125,21 @@ namespace Game.Tests
             Assert.Contains("Reward3/_icon image=food_coconut_icon", screen);
         }
 
+        [Fact]
+        public void AQuestRewardCollectedOnTheMapShowsItsCardThereOnceTheWindowIsClosed()
+        {
+            Start();
+            GameScene.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Get, "res_wood", 3);
+            Program.Run("tap " + MapHud + "Quest/_button");
+            Program.Run("tap UI/QuestManagerUI/_content/QuestRow(Clone)[0]");
+            Program.Wait(8f);
+            Assert.DoesNotContain("QuestNotification(Clone)", Program.Show());
+
+            Program.Run("tap UI/QuestManagerUI/_closeButton");
+            Program.Wait(4f);
+            Assert.Contains(MapHud + "Notifications/Quest/_root/QuestNotification(Clone)/_questName text=\"Firewood\"", Program.Show());
+        }
+
         private static int HashOf(string id)
         {
             return SharedLogic.Extensions.HashHelper.ComputeHash(id);
@@ -156,13 +172,13 @@ namespace Game.Tests
         public void TheQuestPanelCollectsTheTrackedQuestOnlyOnceItIsCompleted()
         {
             Start();
-            Program.Run("tap " + Hud + "QuestPanel/_button");
+            Program.Run("tap " + MapHud + "QuestPanel/_button");
             Assert.True(SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>().gameObject.activeSelf);
             Program.Run("tap UI/QuestManagerUI/_closeButton");
 
             GameScene.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Get, "res_wood", 3);
             Quests.CheckQuestCompleted(Quest("quest_wood"));
-            Program.Run("tap " + Hud + "QuestPanel/_button");
+            Program.Run("tap " + MapHud + "QuestPanel/_button");
             Assert.False(SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>().gameObject.activeSelf);
             Assert.True(Quests.GetQuestState(QuestModule.QuestParameterType.IsRewardTaken, HashOf("quest_wood")));
         }
@@ -199,8 +215,8 @@ namespace Game.Tests
             Program.Run("tap " + Hud + "OpenPopUp");
             Program.Run("tap UI/PopUp/ToMap");
             Program.Wait(0.1f);
-            Program.Run("tap UI/GlobalMapUI/_onMapUi/region1_forest_icon(Clone)");
-            Program.Run("tap UI/GlobalMapUI/StartTrip/_startTripButton");
+            Program.Run("tap HUD/GlobalMapUI/_onMapUi/region1_forest_icon(Clone)");
+            Program.Run("tap HUD/GlobalMapUI/StartTrip/_startTripButton");
 
             Program.Wait(60);
             var now = DateTime.Now;

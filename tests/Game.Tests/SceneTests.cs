@@ -30,17 +30,17 @@ namespace Game.Tests
             Assert.Equal(0u, sl.Get<SkillpointsModule>().GetPoints());
 
             var screen = Program.Show();
-            Assert.Contains("UI/HUDView/BlackMarks/_moneyCount text=\"1\"", screen);
-            Assert.Contains("UI/HUDView/LevelAndName/_level text=\"1\"", screen);
-            Assert.Contains("UI/HUDView/MainWeapon/_imageCircle image=none(hidden)", screen);
-            Assert.Contains("UI/HUDView/MainWeapon/_weaponImage image=weapon_hand_icon", screen);
-            Assert.Contains("UI/HUDView/ThirstAndHunger/_thirst text=\"100\"", screen);
-            Assert.Contains("UI/HUDView/ThirstAndHunger/_hunger text=\"100\"", screen);
-            Assert.Contains("UI/HUDView/EquipStats/_attack text=\"5\"", screen);
-            Assert.Contains("UI/HUDView/EquipStats/_playerSpeed text=\"60\"", screen);
-            Assert.Contains("UI/HUDView/EquipStats/_attackSpeed text=\"1.0\"", screen);
-            Assert.Equal(GameScene.Get<TextMeshProUGUI>("UI/HUDView/EquipStats/_armor").color,
-                GameScene.Get<TextMeshProUGUI>("UI/HUDView/EquipStats/_playerSpeed").color);
+            Assert.Contains("HUD/HUDView/BlackMarks/_moneyCount text=\"1\"", screen);
+            Assert.Contains("HUD/HUDView/LevelAndName/_level text=\"1\"", screen);
+            Assert.Contains("HUD/HUDView/MainWeapon/_imageCircle image=none(hidden)", screen);
+            Assert.Contains("HUD/HUDView/MainWeapon/_weaponImage image=weapon_hand_icon", screen);
+            Assert.Contains("HUD/HUDView/ThirstAndHunger/_thirst text=\"100\"", screen);
+            Assert.Contains("HUD/HUDView/ThirstAndHunger/_hunger text=\"100\"", screen);
+            Assert.Contains("HUD/HUDView/EquipStats/_attack text=\"5\"", screen);
+            Assert.Contains("HUD/HUDView/EquipStats/_playerSpeed text=\"60\"", screen);
+            Assert.Contains("HUD/HUDView/EquipStats/_attackSpeed text=\"1.0\"", screen);
+            Assert.Equal(GameScene.Get<TextMeshProUGUI>("HUD/HUDView/EquipStats/_armor").color,
+                GameScene.Get<TextMeshProUGUI>("HUD/HUDView/EquipStats/_playerSpeed").color);
         }
 
         [Fact]
@@ -56,15 +56,15 @@ namespace Game.Tests
             PlayerLoop.Step(Program.FrameTime);
 
             var screen = Program.Show();
-            Assert.Contains("UI/HUDView/BlackMarks/_moneyCount text=\"5\"", screen);
-            Assert.Contains("UI/HUDView/ThirstAndHunger/_thirst text=\"60\"", screen);
-            Assert.Contains("UI/HUDView/MainWeapon/_imageCircle image=none fill=0.67", screen);
-            Assert.Contains("UI/HUDView/MainWeapon/_weaponImage image=weapon_spear_icon", screen);
-            Assert.Contains("UI/HUDView/EquipStats/_attack text=\"20\"", screen);
-            Assert.Contains("UI/HUDView/EquipStats/_attackSpeed text=\"2.0\"", screen);
+            Assert.Contains("HUD/HUDView/BlackMarks/_moneyCount text=\"5\"", screen);
+            Assert.Contains("HUD/HUDView/ThirstAndHunger/_thirst text=\"60\"", screen);
+            Assert.Contains("HUD/HUDView/MainWeapon/_imageCircle image=none fill=0.67", screen);
+            Assert.Contains("HUD/HUDView/MainWeapon/_weaponImage image=weapon_spear_icon", screen);
+            Assert.Contains("HUD/HUDView/EquipStats/_attack text=\"20\"", screen);
+            Assert.Contains("HUD/HUDView/EquipStats/_attackSpeed text=\"2.0\"", screen);
 
-            var thirst = GameScene.Get<TextMeshProUGUI>("UI/HUDView/ThirstAndHunger/_thirst");
-            var hunger = GameScene.Get<TextMeshProUGUI>("UI/HUDView/ThirstAndHunger/_hunger");
+            var thirst = GameScene.Get<TextMeshProUGUI>("HUD/HUDView/ThirstAndHunger/_thirst");
+            var hunger = GameScene.Get<TextMeshProUGUI>("HUD/HUDView/ThirstAndHunger/_hunger");
             Assert.Equal(RaftColors.Red, thirst.color);
             Program.Wait(1f);
             Assert.Equal(hunger.color, thirst.color);
@@ -77,13 +77,13 @@ namespace Game.Tests
             UnitySharedLogic.Instance.SharedLogic.Get<BlackMarkModule>().AddMark(2);
             PlayerLoop.Pause(true);
             GameScene.StartGame(true);
-            Assert.Contains("UI/HUDView/BlackMarks/_moneyCount text=\"3\"", Program.Show());
+            Assert.Contains("HUD/HUDView/BlackMarks/_moneyCount text=\"3\"", Program.Show());
 
             UnitySharedLogic.Instance.SharedLogic.Get<BlackMarkModule>().AddMark(1);
             Assert.False(Program.Run("quit"));
             Application.Quit();
             GameScene.StartGame(true);
-            Assert.Contains("UI/HUDView/BlackMarks/_moneyCount text=\"4\"", Program.Show());
+            Assert.Contains("HUD/HUDView/BlackMarks/_moneyCount text=\"4\"", Program.Show());
         }
 
         [Fact]
@@ -91,7 +91,7 @@ namespace Game.Tests
         {
             GameScene.StartGame(false);
             var sharedLogic = UnitySharedLogic.Instance;
-            Program.Run("tap UI/HUDView/OpenPopUp");
+            Program.Run("tap HUD/HUDView/OpenPopUp");
             Program.Wait(0.5f);
             Assert.Contains("UI/PopUp/ClosePopUp [button]", Program.Show());
 
@@ -100,12 +100,12 @@ namespace Game.Tests
             Assert.DoesNotContain("UI/PopUp", Program.Show());
 
             var ui = Program.Find("UI");
-            Program.Run("tap UI/HUDView/OpenPopUp");
+            Program.Run("tap HUD/HUDView/OpenPopUp");
             Program.Run("tap UI/PopUp/Restart");
             PlayerLoop.Step(Program.FrameTime);
             Assert.True(ui == null);
             Assert.Same(sharedLogic, UnitySharedLogic.Instance);
-            Assert.Contains("UI/HUDView/BlackMarks/_moneyCount text=\"1\"", Program.Show());
+            Assert.Contains("HUD/HUDView/BlackMarks/_moneyCount text=\"1\"", Program.Show());
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace Game.Tests
         {
             PlayerPrefs.DeleteAll();
             GameScene.StartGameWith(setup ?? (sl => { }));
-            Program.Run("tap UI/HUDView/Money/_addMoney");
+            Program.Run("tap HUD/HUDView/Money/_addMoney");
             Program.Wait(0.1f);
         }
 

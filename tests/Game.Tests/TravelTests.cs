@@ -19,7 +19,7 @@ namespace Game.Tests
     [Collection(GameScene.Name)]
     public class TravelTests
     {
-        private const string Map = "UI/GlobalMapUI/";
+        private const string Map = "HUD/GlobalMapUI/";
 
         [Fact]
         public void TheMapShowsTheIslandsTheRaftAtHomeAndTheEnergy()

@@ -21,7 +21,7 @@ namespace Game.Tests
 
         private static void EnterHome()
         {
-            Program.Run("tap UI/GlobalMapUI/IslandButton/_button");
+            Program.Run("tap HUD/GlobalMapUI/IslandButton/_button");
             Program.Wait(3f);
         }
 
@@ -155,7 +155,7 @@ namespace Game.Tests
             Assert.Contains(Hud + "OpenPopUp", screen);
 
             Run("tap " + Hud + "OpenPopUp", "tap UI/PopUp/ToMap");
-            Assert.Contains(Hud + "Money/_addMoney [button]", Program.Show());
+            Assert.Contains("HUD/HUDView/Money/_addMoney [button]", Program.Show());
             EnterHome();
             screen = Program.Show();
             Assert.DoesNotContain("Container_Tutor", screen);
