@@ -161,8 +161,8 @@ namespace Game.Tests
             Assert.Equal(FabriqueState.Normal, state.StateOfFabrique);
             sl.Get<FabriquesModule>().UpdateState();
             Assert.Equal("recipe_fish_cooked", state.CurrentReciepeInProgress);
+            Assert.DoesNotContain("UI/InventoryView", Program.Show());
 
-            Program.Run("tap UI/InventoryView/_closeButton");
             Interact();
             Assert.Equal(InventoryViewContext.Fabrique, Mode);
         }

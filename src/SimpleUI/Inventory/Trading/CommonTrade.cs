@@ -7,7 +7,8 @@ using UnityEngine;
 namespace SimpleUI.Inventory.Trading
 {
     /// <summary>
-    /// One trade of ItemsTradeModule by its id; once every item is given, the trade is completed.
+    /// One trade of ItemsTradeModule by its id; once every item is given, the trade is completed
+    /// and the inventory closes.
     /// </summary>
     public class CommonTrade : TradeItemsView
     {
@@ -39,6 +40,7 @@ namespace SimpleUI.Inventory.Trading
             if (Trades.Exist(CurrentTradeIndex) && Trades.IsCompleted(CurrentTradeIndex))
             {
                 Trades.CompleteTrade(CurrentTradeIndex);
+                GetComponentInParent<InventoryView>().gameObject.SetActive(false);
             }
             Refresh();
         }
