@@ -177,14 +177,14 @@ namespace Example
             switch (component)
             {
                 case TMP_Text tmp:
-                    return " text=\"" + tmp.text + "\"" + (tmp.enabled ? "" : "(hidden)");
+                    return " text=\"" + tmp.text + "\"" + (tmp.enabled ? "" : "(hidden)") + Alpha(tmp);
                 case Text uiText:
-                    return " text=\"" + uiText.text + "\"" + (uiText.enabled ? "" : "(hidden)");
+                    return " text=\"" + uiText.text + "\"" + (uiText.enabled ? "" : "(hidden)") + Alpha(uiText);
                 case Image image:
                     return " image=" + (image.sprite != null ? image.sprite.name : "none") +
                            (image.enabled ? "" : "(hidden)") +
                            (image.fillAmount < 1f ? " fill=" + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : "") +
-                           (image.color.a < 1f ? " alpha=" + image.color.a.ToString("0.0", CultureInfo.InvariantCulture) : "");
+                           Alpha(image);
                 case LineRenderer line:
                     return " route=" + line.positionCount;
                 case RectTransform _:
@@ -208,6 +208,11 @@ namespace Example
                 default:
                     return "";
             }
+        }
+
+        private static string Alpha(Graphic graphic)
+        {
+            return graphic.color.a < 1f ? " alpha=" + graphic.color.a.ToString("0.0", CultureInfo.InvariantCulture) : "";
         }
     }
 }
