@@ -52,13 +52,14 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Starts the game on a save made by a new game that the setup has changed, with the
-        /// tutorial done or not.
+        /// Starts the game on a save made by a new game that the setup, if any, has changed, with
+        /// the tutorial done or not.
         /// </summary>
-        public static void StartGameWith(Action<SharedLogicCore> setup, bool tutorialDone = true)
+        public static void StartGameWith(Action<SharedLogicCore> setup = null, bool tutorialDone = true)
         {
+            PlayerPrefs.DeleteAll();
             var sl = ConcreteSLCreater.CreateNewSharedLogic();
-            setup(sl);
+            setup?.Invoke(sl);
             sl.UpdateSerializedState();
             if (tutorialDone)
             {

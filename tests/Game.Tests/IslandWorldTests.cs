@@ -57,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void EnteringPlacesTheMapsObjectsAndATakenResourceGrowsBackAtItsRenewTime()
         {
-            GameScene.StartGameWith(_ => { });
+            GameScene.StartGameWith();
             GameScene.EnterIsland();
             var screen = Program.Show();
             Assert.Contains("Island/PalmTree pos=(0.00, 0.00, 2.00) chops=3", screen);
@@ -139,7 +139,7 @@ namespace Game.Tests
         [Fact]
         public void AnExtractionAfterTheLastDoesNotGiveTheDropAgain()
         {
-            GameScene.StartGameWith(_ => { });
+            GameScene.StartGameWith();
             GameScene.EnterIsland();
             var bush = Program.Find("Island/Bush").GetComponent<InteractableIslandObject>();
             bush.Extract();
@@ -151,7 +151,7 @@ namespace Game.Tests
         [Fact]
         public void AChestShowsItsLootRolledOnceAndSingleUseAndMailChestsGoWhenEmptied()
         {
-            GameScene.StartGameWith(_ => { });
+            GameScene.StartGameWith();
             GameScene.EnterIsland();
             Turn(3);
             Program.Run("tap " + Hud + "Interact");
@@ -190,7 +190,7 @@ namespace Game.Tests
         [Fact]
         public void ADeadChestIsNotGivenNewLoot()
         {
-            GameScene.StartGameWith(_ => { });
+            GameScene.StartGameWith();
             GameScene.EnterIsland();
             var islands = GameScene.SharedLogic.Get<IslandObjectsModule>();
             var dead = IslandObject.CreateById(3, Saved("HomeLocation", 3).Hash);
@@ -232,7 +232,7 @@ namespace Game.Tests
         [Fact]
         public void LeavingReturnsToTheMapAndTheIslandsStateOutlivesAQuit()
         {
-            GameScene.StartGameWith(_ => { });
+            GameScene.StartGameWith();
             GameScene.EnterIsland();
             Turn(1);
             Program.Run("tap " + Hud + "Interact");
@@ -260,7 +260,7 @@ namespace Game.Tests
         [Fact]
         public void TheAutoHarvesterChopsEachSecondAndAPausedWaitResumesWhereItWas()
         {
-            GameScene.StartGameWith(_ => { });
+            GameScene.StartGameWith();
             GameScene.EnterIsland();
             Program.Run("tap " + Hud + "AutoHarvest");
             Program.Wait(1.05f);
@@ -277,7 +277,7 @@ namespace Game.Tests
         [Fact]
         public void SitSwitchesTheMoveStyleItsIconAndThePace()
         {
-            GameScene.StartGameWith(_ => { });
+            GameScene.StartGameWith();
             GameScene.EnterIsland();
             var player = Program.Find("Player");
             Assert.Contains(Hud + "Sit/_sit\n", Program.Show().Replace("\r", ""));

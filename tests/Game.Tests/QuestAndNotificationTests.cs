@@ -31,8 +31,7 @@ namespace Game.Tests
         private static void Start(Action<SharedLogic.Core.SharedLogicCore> setup = null, bool tutorialDone = true)
         {
             UI.Notifications.Queue.Clear();
-            PlayerPrefs.DeleteAll();
-            GameScene.StartGameWith(setup ?? (sl => { }), tutorialDone);
+            GameScene.StartGameWith(setup, tutorialDone);
         }
 
         private static void EnterAndChopThePalm()

@@ -8,7 +8,6 @@ using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Extensions;
 using SharedLogic.SharedLogic.src.Core;
-using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
@@ -35,8 +34,7 @@ namespace Game.Tests
 
         private static void OpenShop(Action<SharedLogic.Core.SharedLogicCore> setup = null)
         {
-            PlayerPrefs.DeleteAll();
-            GameScene.StartGameWith(setup ?? (sl => { }));
+            GameScene.StartGameWith(setup);
             Program.Run("tap HUD/HUDView/Money/_addMoney");
             Program.Wait(0.1f);
         }

@@ -165,7 +165,7 @@ namespace Game.Tests
         [Fact]
         public void EnteringAndLeavingAnIslandRunItsEnterAndExitAndItsStateOutlivesASave()
         {
-            GameScene.StartGameWith(_ => { });
+            GameScene.StartGameWith();
             GameScene.EnterIsland();
             var sl = GameScene.SharedLogic;
             var islands = sl.Get<IslandObjectsModule>();
