@@ -408,6 +408,7 @@ namespace Example
             Field(other, "_inventoryElementsController", Grid(other.transform, "Storage", cell));
             Field(other, "_notif", Add<NotificationView>(other.transform, "Notification"));
             Field(view, "_otherInventory", other);
+            Nest(view, "_otherInventory", "_otherInventoryName");
             Place((Component) Field(view, "_closeButton"), 450, 850);
             Place((Component) Field(view, "_useButton"), 0, -700);
             Place((Component) Field(other, "_takeAllButton"), 300, -300);

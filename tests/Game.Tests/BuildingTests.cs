@@ -58,7 +58,7 @@ namespace Game.Tests
             Build("_furnitureTab", "furniture_box_wood");
             Interact();
             Assert.Equal(InventoryViewContext.OtherStorage, Mode);
-            Assert.Contains("UI/InventoryView/_otherInventoryName text=\"Wooden box\"", Program.Show());
+            Assert.Contains("UI/InventoryView/OtherInventory/_otherInventoryName text=\"Wooden box\"", Program.Show());
             Program.Run("double " + Pocket + "[0]");
             Assert.Equal(0, Inventory.Count("food_coconut"));
 

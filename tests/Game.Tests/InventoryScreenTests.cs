@@ -111,7 +111,7 @@ namespace Game.Tests
             SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithOtherStorage(box, "");
             PlayerLoop.Step(Program.FrameTime);
             var screen = Program.Show();
-            Assert.Contains("UI/InventoryView/_otherInventoryName text=\"Container\"", screen);
+            Assert.Contains("UI/InventoryView/OtherInventory/_otherInventoryName text=\"Container\"", screen);
             Assert.Contains("UI/InventoryView/OtherInventory/Storage/Cell(Clone)[1]/_activeState/_icon image=food_coconut_icon", screen);
 
             Program.Run("drag UI/InventoryView/OtherInventory/Storage/Cell(Clone)[1] " + Pocket + "[3]");

@@ -158,7 +158,7 @@ namespace Game.Tests
             var storages = GameScene.SharedLogic.Get<StoragesModule>();
             var box = Saved("HomeLocation", 3);
             Assert.Equal(InventoryViewContext.OtherStorage, Program.Find("UI/InventoryView").GetComponent<InventoryView>().CurrentContext);
-            Assert.Contains("UI/InventoryView/_otherInventoryName text=\"Chest\"", Program.Show());
+            Assert.Contains("UI/InventoryView/OtherInventory/_otherInventoryName text=\"Chest\"", Program.Show());
             Assert.False(storages.IsEmpty(box.InventoryId));
             var loot = string.Join(",", storages.GetAllElements(box.InventoryId).Select(s => s.ItemId + s.Count));
             Assert.True(box.AlreadyInteracted);

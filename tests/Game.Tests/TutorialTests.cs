@@ -77,7 +77,9 @@ namespace Game.Tests
             Assert.Equal(TutorialStep.OpenInvetory, Step);
             Run("tap " + Hud + "Inventory");
             Assert.Equal(TutorialStep.ItemsEquiping, Step);
-            Assert.Contains("Dialog/_panel/_text text=\"Select the axe and tap Use to take it in hand.\"", Program.Show());
+            var doll = Program.Show();
+            Assert.Contains("Dialog/_panel/_text text=\"Select the axe and tap Use to take it in hand.\"", doll);
+            Assert.DoesNotContain("_otherInventoryName", doll);
             Run(Ok, "tap UI/InventoryView/_closeButton");
             Assert.Equal(TutorialStep.ItemsEquiping, Step);
             Run("tap UI/InventoryView/Pocket/Cell(Clone)[0]", "tap UI/InventoryView/_useButton");
