@@ -53,6 +53,9 @@ namespace Game.Tests
 
             Equipment.EquipArmor(Inv, _sl.Get<PlayerInventoryModule>().GetFreeStackIndex(), EquipType.boots);
             Assert.Equal(0, Equipment.GetArmorStat());
+            Using.UseItem(Inv, AddToInventory("armor_helm"));
+            Equipment.DeleteSlotitem(EquipType.helm);
+            Assert.Equal(0, Equipment.GetArmorStat());
             Equipment.DeleteSlotitem(EquipType.bag);
             Assert.Equal(PlayerInventoryModule.PocketSize, _sl.Get<PlayerInventoryModule>().GetAllElements().Count);
         }
@@ -94,6 +97,7 @@ namespace Game.Tests
             Equipment.UseFastUsageSlot();
             Assert.True(Equipment.IsWeaponInFastSlot("tool_axe"));
             Assert.True(Equipment.IsWeaponEquiped(EquipmentModule.EmptyWeapon));
+            Assert.Equal(5, Equipment.GetAttackStat());
 
             Assert.Throws<Exception>(() => Equipment.EquipFastUsageSlot(Inv, AddToInventory("res_wood")));
         }

@@ -109,6 +109,12 @@ namespace Game.Tests
             storage.Separate(1);
             Assert.Equal(3, storage.GetAt(1).Count);
             Assert.Throws<ArgumentOutOfRangeException>(() => storage.Separate(0));
+
+            var box = GameItemStorage.CreateByCapacity(2);
+            box.SetAt(0, "res_wood", 18);
+            Assert.Equal(5, box.Add("res_wood", 5, 5));
+            Assert.Equal(2, box.GetAt(0).CollectedCount);
+            Assert.Equal(3, box.GetAt(1).CollectedCount);
         }
 
         [Fact]

@@ -163,6 +163,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheTradersTradeCompletesWhileHisIslandHasNoTimerYet()
+        {
+            var sl = ConcreteSLCreater.CreateNewSharedLogic();
+            var trader = sl.Get<TradeIslandModule>();
+            trader.CreateNew();
+            sl.Get<PlayerInventoryModule>().Add("amulet", 2);
+            sl.Get<PlayerInventoryModule>().Add("res_wood", 3);
+            trader.AddItemsFromPlayerStorage(0);
+            trader.AddItemsFromPlayerStorage(1);
+            Assert.Equal(1, sl.Get<MailStorageModule>().GetItemCountByID("bag_small"));
+            Assert.Empty(trader.GetInfo());
+        }
+
+        [Fact]
         public void EnteringAndLeavingAnIslandRunItsEnterAndExitAndItsStateOutlivesASave()
         {
             GameScene.StartGameWith();

@@ -203,7 +203,7 @@ namespace ConcreteSharedLogic.Modules
         {
             // Marking only; the island stays IsActive until CheckAllIslands sees zero time left
             // and deactivates it.
-            State.AllRandomIslands.FirstOrDefault(x => x.Value.Name == name).Value.ForceDeactivate = true;
+            State.AllRandomIslands.FirstOrDefault(x => x.Value.Name == name).Value?.ForceDeactivate = true;
         }
 
         public bool GetIslandActive(string name)

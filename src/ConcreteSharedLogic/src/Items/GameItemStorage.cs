@@ -150,10 +150,11 @@ namespace ConcreteSharedLogic.src.Items
                         }
                         while (leftCount > 0)
                         {
-                            // The collected budget goes down on every push attempt, so only the
+                            // The collected budget goes down on every item placed, so only the
                             // first collectedCount items are marked.
-                            if (((IGameItemStackInternal)cachedStack).Push(cachedCollectedWorking-- > 0))
+                            if (((IGameItemStackInternal)cachedStack).Push(cachedCollectedWorking > 0))
                             {
+                                cachedCollectedWorking--;
                                 leftCount -= 1;
                             }
                             else
@@ -185,8 +186,9 @@ namespace ConcreteSharedLogic.src.Items
                         }
                         while (leftCount > 0)
                         {
-                            if (((IGameItemStackInternal)cachedStack).Push(cachedCollectedWorking-- > 0))
+                            if (((IGameItemStackInternal)cachedStack).Push(cachedCollectedWorking > 0))
                             {
+                                cachedCollectedWorking--;
                                 leftCount -= 1;
                             }
                             else

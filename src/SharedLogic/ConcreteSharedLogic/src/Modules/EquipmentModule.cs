@@ -185,6 +185,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 case EquipType.pants:
                 case EquipType.boots:
                     State.Equips.RemoveAt((byte) type, false);
+                    RecalcStats();
                     SharedLogic.EventManager.PushEvent(new ArmorChangeEvent());
                     break;
                 case EquipType.fastslot:
@@ -278,6 +279,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 {
                     storages.Swap(EquipModuleStorageIndex, EquipModuleStorageIndex, (byte) EquipType.weapon,
                         (byte) EquipType.fastslot);
+                    RecalcStats();
                     SharedLogic.EventManager.PushEvent(new FastUsageSlotChangeEvent());
                     SharedLogic.EventManager.PushEvent(new WeaponChangeEvent());
                 }

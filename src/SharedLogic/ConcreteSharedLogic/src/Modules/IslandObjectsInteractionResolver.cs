@@ -43,7 +43,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                     .StoreStatitic(ActionType.Get, item.ItemId, item.Count);
 
                 HUDView.Notify(string.Format(GameLocalization.Localize("placed_to_mail_storage_key_format"), item.Count,
-                    string.Empty), item.Item.LoadIcon());
+                    GameLocalization.Localize(item.Item.GetNameKey())), item.Item.LoadIcon());
             }
         }
 
