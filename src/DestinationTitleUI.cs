@@ -32,7 +32,7 @@ public class DestinationTitleUI : MonoBehaviour
         ShowDestination(_travelModule.GetIsTravel());
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         // Start may not have reached its subscriptions yet; with no module there is nothing to
         // unsubscribe.

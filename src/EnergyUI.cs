@@ -11,11 +11,16 @@ public class EnergyUI : MonoBehaviour
 
     private int _timeToNextEnergy;
     
+    private void OnEnable()
+    {
+        StartCoroutine(Poll());
+    }
+
     /// <summary>
     /// Polls every 0.1 s rather than subscribing, so the bar follows any energy change within that
     /// delay.
     /// </summary>
-    IEnumerator Start()
+    IEnumerator Poll()
     {
         while (true)
         {

@@ -17,9 +17,9 @@ public class GlobalMapUI : MonoBehaviour
     [SerializeField] private StartTripUI _startTripUi;
     [SerializeField] private RectTransform _onMapUi;
     /// <summary>
-    /// Unsubscribes from the travel manager, which must still exist when this is disabled.
+    /// Unsubscribes from the travel manager, which must still exist when this is destroyed.
     /// </summary>
-    private void OnDisable()
+    private void OnDestroy()
     {
         TravelManager.instance.onTripCanStart -= ShowTripPanel;
     }

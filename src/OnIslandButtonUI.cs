@@ -45,7 +45,7 @@ public class OnIslandButtonUI : MonoBehaviour
         _travelModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<RaftTravelModule>();
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.EventManager.UnSubscribeTo<IslandReachedEvent>(IslandReachedHandler);
         SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.EventManager.UnSubscribeTo<RaftTravelStateChangedEvent>(TravelModuleStateChangedHandler);

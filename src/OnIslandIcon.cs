@@ -35,8 +35,7 @@ public class OnIslandIcon : MonoBehaviour, IIslandIcon
         _buttonTarget = target;
         // difficult is 1-based; 0 or a value past the array length throws.
         _currentSprite = Image ? Image : _images[difficult - 1];
-        // The image always uses the difficulty sprite; a passed sprite is only kept in the field.
-        GetComponent<UnityEngine.UI.Image>().sprite = _images[difficult - 1];
+        GetComponent<UnityEngine.UI.Image>().sprite = _currentSprite;
         _initialized = true;
         _currentIsland = currentIsland;
 

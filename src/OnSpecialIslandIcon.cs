@@ -31,11 +31,10 @@ public class OnSpecialIslandIcon : MonoBehaviour, IIslandIcon
         _sprite = Image ? Image : _sprite;
         GetComponent<UnityEngine.UI.Image>().sprite = _sprite;
         _initialized = true;
-        // The same Button gets the sound from both Awake and this call, so one click can play it
-        // twice; repeated calls add more.
+        // The Button that Awake wired already plays the sound with the click handler.
         _btn = GetComponent<Button>();
         _currentIsland = currentIsland;
-        if (_btn != null)
+        if (_btn != null && _btn != _button)
         {
             _btn.onClick.AddListener(PlayGUISound);
         }

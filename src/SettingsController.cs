@@ -94,9 +94,8 @@ public class SettingsController : MonoBehaviour {
 
 	void OnDisable ()
 	{
-		// Unlike OnEnable, this has no null check, so it needs InterfaceController to still exist
-		// at disable time.
-		InterfaceController.Instance.onSetActiveInterfacePanel -= ActivateCamera;
+		if (InterfaceController.Instance)
+			InterfaceController.Instance.onSetActiveInterfacePanel -= ActivateCamera;
 	}
 
 	void ActivateCamera(GameObject go)

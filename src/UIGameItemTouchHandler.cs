@@ -324,6 +324,7 @@ public class UIGameItemTouchHandler : MonoBehaviour,
                     ScrollUseEvent(_owner, Item);
                 }
                 _scrollRect.OnEndDrag(eventData);    
+                _cachedDelta = Vector2.zero;
             }
 
             return;

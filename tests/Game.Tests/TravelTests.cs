@@ -86,6 +86,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATripResumedInItsLastSecondAfterARestartEndsAtTheIsland()
+        {
+            GameScene.StartGame(false);
+            Assert.True(GameScene.SharedLogic.Get<RaftTravelModule>().StartTravelTo("region1_lighthouse"));
+            Program.Wait(269.5f);
+            PlayerLoop.Pause(true);
+            GameScene.StartGame(true);
+            Assert.Equal("region1_lighthouse", GameScene.SharedLogic.Get<RaftTravelModule>().GetFromTravel());
+            Assert.Contains(Map + "DestinationTitle/_destinationTitle text=\"You are at\"", Program.Show());
+        }
+
+        [Fact]
         public void FastTravelMidTripLeavesTheFastShareOfTheTimeLeft()
         {
             var sl = ConcreteSLCreater.CreateNewSharedLogic();
@@ -107,10 +119,15 @@ namespace Game.Tests
         {
             GameScene.StartGame(false);
             var sl = GameScene.SharedLogic;
+            var mapUi = Program.Find("HUD/GlobalMapUI");
+            mapUi.SetActive(false);
+            mapUi.SetActive(true);
             Program.Run("tap " + Map + "_onMapUi/region1_lighthouse_icon(Clone)");
             Program.Run("tap " + Map + "StartTrip/_startTripButton");
             Program.Wait(260);
-            Assert.Contains(Map + "IslandButton/_button/_energyPanel/_textEnergyCounter text=\"1\"", Program.Show());
+            var screen = Program.Show();
+            Assert.Contains(Map + "IslandButton/_button/_energyPanel/_textEnergyCounter text=\"1\"", screen);
+            Assert.Contains(Map + "DestinationTitle/_destinationTitle text=\"Sailing to\"", screen);
             Program.Run("tap " + Map + "IslandButton/_button");
             Assert.True(sl.Get<RaftTravelModule>().GetIsFastTravel());
             Program.Wait(0.2f);
