@@ -40,7 +40,7 @@ namespace SimpleUI.Inventory.Trading
             if (Trades.Exist(CurrentTradeIndex) && Trades.IsCompleted(CurrentTradeIndex))
             {
                 Trades.CompleteTrade(CurrentTradeIndex);
-                GetComponentInParent<InventoryView>().gameObject.SetActive(false);
+                SimpleUI.Instance.Hide<InventoryView>();
             }
             Refresh();
         }
