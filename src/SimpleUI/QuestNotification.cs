@@ -52,9 +52,10 @@ namespace SimpleUI
         {
             _data = data;
             
-            // Kills tweens keyed to this gameObject before resetting, so a previous hide callback
-            // cannot deactivate the new show.
-            DOTween.Kill(gameObject, false);
+            // Kills the previous popup's tweens before resetting, so its hide callback cannot
+            // deactivate the new show.
+            _canvasGroup.DOKill();
+            _transformToMove.DOKill();
             SetDefaultSettings();
             
             UpdateTexts(quest, titleLocalizationKey);
@@ -135,9 +136,8 @@ namespace SimpleUI
 
         public void OnPointerClick()
         {
-            // DOTween.Kill(gameObject) leaves the canvas-group fade running, so that is killed
-            // separately before the quick 0.27 s hide.
-            DOTween.Kill(gameObject, false);
+            // The show's fade and moves are killed before the quick 0.27 s hide.
+            _transformToMove.DOKill();
             _canvasGroup.DOKill();
             _canvasGroup.DOFade(0, 0.27f);
             _transformToMove
@@ -157,8 +157,7 @@ namespace SimpleUI
         {
             if(IsShowing)
             {
-                DOTween.Kill(gameObject, false);
-
+                _transformToMove.DOKill();
                 _canvasGroup.DOKill();
                 _transformToMove.localPosition = _data.MovementStartPos;
                 IsShowing = false;

@@ -89,7 +89,7 @@ namespace Tutorial
 
                 if (CustomInput.CustomButton.AllButtons1["AutoHarvest"].GetButtonUp() == true || Mathf.Abs(CustomInput.CustomAxis.AllAxis["Horizontal"].GetAxisValue()) > 0.1f || Mathf.Abs(CustomInput.CustomAxis.AllAxis["Vertical"].GetAxisValue()) > 0.1f)
                 {
-                    ShowLastDialog();
+                    Deactivate();
                     return;
                 }
 

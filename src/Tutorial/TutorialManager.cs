@@ -491,9 +491,10 @@ namespace Tutorial
             
             FirstPersonControl.IsLockMove = false;
 
-            // The pirate target is destroyed on exit so it cannot be looted again; this assumes a
-            // target named "Pirate_Tutor" is still registered at that point.
-            Object.Destroy(_entity.GetTargetManager().GetTargetObj("Pirate_Tutor").gameObject);
+            // Once his container is emptied the pirate target is destroyed so it cannot be looted
+            // again; a step that returns to opening him keeps it.
+            if (UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>().GetStep() == TutorialStep.Build)
+                Object.Destroy(_entity.GetTargetManager().GetTargetObj("Pirate_Tutor").gameObject);
         }
     }
 }

@@ -73,16 +73,6 @@ public abstract class Tween
         _killed = true;
         TweenManager.tweens.Remove(this);
     }
-
-    public void Restart(bool includeDelay = true)
-    {
-        if (_killed)
-        {
-            return;
-        }
-        _apply?.Invoke(0f);
-        _elapsed = includeDelay ? 0f : delay;
-    }
 }
 
 public class Tweener : Tween

@@ -67,9 +67,4 @@ public static class ShortcutExtensions
     {
         return DOTween.Kill(target, complete);
     }
-
-    public static int DORestart(this Component target, bool includeDelay = true)
-    {
-        return TweenManager.Each(target, t => t.Restart(includeDelay));
-    }
 }

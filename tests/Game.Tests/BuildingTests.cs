@@ -73,7 +73,7 @@ namespace Game.Tests
         [Fact]
         public void ABuiltOvenOpensAsAStationThatCooksOnlyWhileFuelBurnsAndShowsItsCountdown()
         {
-            EnterWith("res_fish 2", "res_wood 1", "furniture_oven 1");
+            EnterWith("res_fish 2", "res_wood 1", "furniture_oven 1", "food_coconut 1");
             Build("_furnitureTab", "furniture_oven");
             Interact();
             Assert.Equal(InventoryViewContext.Fabrique, Mode);
@@ -99,6 +99,9 @@ namespace Game.Tests
 
             Program.Run("double " + Station + "_resultSlot");
             Assert.Equal(1, Inventory.Count("food_fish_cooked"));
+            Program.Run("drag " + Pocket + "[3] " + Station + "_fabriqueSlotOne");
+            Program.Run("double " + Station + "_fabriqueSlotOne");
+            Assert.Equal(1, Inventory.Count("food_coconut"));
         }
 
         [Fact]

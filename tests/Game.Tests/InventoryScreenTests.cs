@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Modules;
 using Example;
@@ -98,6 +100,12 @@ namespace Game.Tests
             Program.Run("tap UI/InventoryView/_useButton");
             Assert.Equal(80, GameScene.SharedLogic.Get<PlayerStatsModule>().GetThirst());
             Assert.Equal(1, Inventory.Count("food_water"));
+
+            Program.Wait(0.4f);
+            Program.Run("tap UI/InventoryView/_useButton");
+            Program.Wait(0.45f);
+            Assert.Equal(0, Inventory.Count("food_water"));
+            Assert.Equal(RaftColors.Green, Program.Find("HUD/HUDView/ThirstAndHunger/_thirst").GetComponent<TMPro.TextMeshProUGUI>().color);
         }
 
         [Fact]
@@ -127,6 +135,23 @@ namespace Game.Tests
             SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithOtherStorage(box, "");
             Program.Run("tap UI/InventoryView/OtherInventory/_takeAllButton");
             Assert.Contains("OtherInventory/Notification/_label text=\"The inventory is full\"", Program.Show());
+
+            var dropped = StorageAdapter(box);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.False(dropped.IsAlive);
+            var other = storages.RegisterStorage(3);
+            storages.UnRegisterStorage(box);
+            SimpleUI.SimpleUI.Instance.Get<InventoryView>().ShowWithOtherStorage(other, "");
+            PlayerLoop.Step(Program.FrameTime);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static WeakReference StorageAdapter(int storageId)
+        {
+            return new WeakReference(new InventoryStorage(storageId));
         }
 
         [Fact]

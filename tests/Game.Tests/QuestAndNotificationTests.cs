@@ -139,6 +139,21 @@ namespace Game.Tests
             Assert.Contains(MapHud + "Notifications/Quest/_root/QuestNotification(Clone)/_questName text=\"Firewood\"", Program.Show());
         }
 
+        [Fact]
+        public void AQuestCardClosedByTapLeavesTheNextCardShownForItsWholeTime()
+        {
+            Start(null, false);
+            GameScene.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Get, "res_wood", 3);
+            GameScene.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Get, "res_grass", 2);
+            Program.Run("tap " + MapHud + "Quest/_button");
+            Program.Run("tap UI/QuestManagerUI/_content/QuestRow(Clone)[0]");
+            Program.Run("tap UI/QuestManagerUI/_closeButton");
+            Program.Wait(1.25f);
+            Program.Run("tap " + MapHud + "Notifications/Quest/_root/QuestNotification(Clone)/_btnClose");
+            Program.Wait(2.5f);
+            Assert.Contains(MapHud + "Notifications/Quest/_root/QuestNotification(Clone)/_questName text=\"Firewood\"", Program.Show());
+        }
+
         private static int HashOf(string id)
         {
             return SharedLogic.Extensions.HashHelper.ComputeHash(id);

@@ -136,6 +136,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void QuittingWhileLootingThePirateLeavesHimToBeOpenedAgain()
+        {
+            GameScene.StartGameWith(sl => sl.Get<TutorialModule>().ChangeStep(TutorialStep.GetPirateLoot), tutorialDone: false);
+            EnterHome();
+            Assert.Equal(TutorialStep.OpenPirateContainer, Step);
+            Assert.Contains("target=Pirate_Tutor", Program.Show());
+            Run("tap " + Hud + "Interact", "tap UI/InventoryView/OtherInventory/_takeAllButton");
+            Assert.Equal(TutorialStep.Build, Step);
+        }
+
+        [Fact]
         public void TheThirdGatheringEndsTheTutorialAndACompletedOneLeavesNoOverlayBordersOrTargets()
         {
             GameScene.StartGameWith(sl =>

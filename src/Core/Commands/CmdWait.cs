@@ -123,9 +123,8 @@ namespace Core.Commands
 				{
 					if (FailCondition())
 					{
-						// Fail stops the coroutines but this frame still runs to the yield, so
-						// OnExecute is called once more after a failure.
 						Fail();
+						yield break;
 					}
 				}
 

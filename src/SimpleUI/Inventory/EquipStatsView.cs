@@ -112,9 +112,9 @@ namespace SimpleUI.Inventory
 
             image.color = localColor;
             text.color = localColor;
-            // Restarting the scale tween lets a new change interrupt a pulse that is still
-            // running. The colour is reset only when the full grow-and-shrink sequence completes.
-            image.transform.DORestart();
+            // Killing the scale tween lets a new change interrupt a pulse that is still running.
+            // The colour is reset only when the full grow-and-shrink sequence completes.
+            image.transform.DOKill();
             image.transform.DOScale(ScaleValue, TimeToScale)
                 .OnComplete(() =>
                     {

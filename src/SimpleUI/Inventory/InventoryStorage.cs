@@ -14,17 +14,21 @@ namespace SimpleUI.Inventory
     {
         private readonly Func<List<GameItemsStack>> _getElements;
         private readonly StoragesModule _storageModule;
+        private readonly Action _onChange;
         
         /// <summary>
         /// OnUpdate starts as a no-op so change notifications never hit a null delegate; the
-        /// subscription calls through it, so later assignments take effect.
+        /// subscription calls through it, so later assignments take effect. It holds the adapter
+        /// weakly, so the storage does not keep a dropped adapter alive.
         /// </summary>
         public InventoryStorage(int storageId, int elementsOffset = 0, Func<List<GameItemsStack>> getElements = null)
         {
             _storageModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<StoragesModule>();
             StorageId = storageId;
             OnUpdate = () => { };
-            _storageModule.SubscribeToChange(()=> { OnUpdate(); }, StorageId);
+            var self = new WeakReference<InventoryStorage>(this);
+            _onChange = () => { if (self.TryGetTarget(out var storage)) storage.OnUpdate(); };
+            _storageModule.SubscribeToChange(_onChange, StorageId);
             ElementsOffset = elementsOffset;
             _getElements = getElements;
         }
@@ -62,12 +66,11 @@ namespace SimpleUI.Inventory
         public void Separate(int index) => _storageModule.Separate(StorageId, index);
 
         /// <summary>
-        /// Passes a new lambda, a different delegate instance from the one subscribed in the
-        /// constructor.
+        /// Removes the same delegate that the constructor subscribed.
         /// </summary>
         ~InventoryStorage()
         {
-           _storageModule.UnsubscribeToChange(()=> { OnUpdate(); }, StorageId);
+           _storageModule.UnsubscribeToChange(_onChange, StorageId);
         }
     }
 }

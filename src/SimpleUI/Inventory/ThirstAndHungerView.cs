@@ -35,9 +35,8 @@ namespace SimpleUI.Inventory
         {
             Color comparerColor = comparer > 0 ? RaftColors.Green : RaftColors.Red;
             text.color = comparerColor;
-            // Restarts any tweens still on the transform so a new change begins from a clean
-            // state.
-            text.transform.DORestart();
+            // Kills any tweens still on the transform so a new change begins from a clean state.
+            text.transform.DOKill();
             text.transform.DOScale(ScaleValue, TimeToScale).OnComplete(() =>
                 {
                     text.transform.DOScale(Vector3.one, TimeToReturnScale).OnComplete(() =>

@@ -88,6 +88,7 @@ namespace SimpleUI.Inventory.Fabriques
                     StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[2];
                     break;
             }
+            _currItem = StorageStack.ItemId;
 
             // An empty product slot shows a faded icon of the recipe being crafted so the player
             // sees what will come out; raycasts are off so the preview cannot be dragged.
@@ -308,6 +309,11 @@ namespace SimpleUI.Inventory.Fabriques
             }
             else
             {
+                // An item that came in without a reconfigure gets its touch events and full icon.
+                if (StorageStack.ItemId != _currItem)
+                {
+                    Configure(_fabriqueState);
+                }
                 SetCount(StorageStack.Count);
                 _currItem = StorageStack.ItemId;
                 _image.enabled = !_dragged;

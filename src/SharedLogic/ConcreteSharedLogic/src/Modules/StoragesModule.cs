@@ -187,6 +187,11 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
 
         public void UnsubscribeToChange(Action action, int storageId)
         {
+            // A container unregistered since then took its listeners with it.
+            if (storageId > EquipmentModule.EquipModuleStorageIndex && !State.Storages.ContainsKey(storageId))
+            {
+                return;
+            }
             GetStorage(storageId).RemoveListener(action);
         }
 
