@@ -20,7 +20,9 @@ public class OnIslandTimer : MonoBehaviour
     private void Awake()
     {
         // Adds a Button when none exists so the timer text is clickable like the icons.
-        _button = GetComponent<Button>() ? GetComponent<Button>() : gameObject.AddComponent<Button>();
+        _button = GetComponent<Button>();
+        if (!_button)
+            _button = gameObject.AddComponent<Button>();
         _button.onClick.AddListener(OnButtonClick);
     }
 
