@@ -33,7 +33,7 @@ public class OnIslandIcon : MonoBehaviour, IIslandIcon
         _mainCam = Camera.allCameras[0];
         _ourTransform = GetComponent<RectTransform>();
         _buttonTarget = target;
-        // difficult is 1-based; 0 or a value past the array length throws.
+        // difficult is 1-based; with no sprite passed, 0 or a value past the array length throws.
         _currentSprite = Image ? Image : _images[difficult - 1];
         GetComponent<UnityEngine.UI.Image>().sprite = _currentSprite;
         _initialized = true;
