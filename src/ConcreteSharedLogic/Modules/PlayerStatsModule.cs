@@ -69,10 +69,10 @@ namespace ConcreteSharedLogic.Modules
             var storage = SharedLogic.Get<StoragesModule>();
             var item = storage.GetAt(inventorySource, slotIndex);
             var value = item.ItemId;
-            // Statistics record a gain when a consumable is taken from a storage other than 0 or 1
-            // and none of it had been collected.
+            // Statistics record a gain when a consumable is taken from a storage other than the
+            // player inventory or the equipment and none of it had been collected.
             if (inventorySource != PlayerInventoryModule.PlayerInventoryId
-                && inventorySource != 1
+                && inventorySource != EquipmentModule.EquipModuleStorageIndex
                 && item.CollectedCount == 0)
             {
                 SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Get, item.ItemId, 1);
@@ -113,8 +113,8 @@ namespace ConcreteSharedLogic.Modules
         internal void UseConsumableFromFastUsage(string id)
         {
             UseConsumables(id);
-            // Items used from fast usage return the flask to storage 0, the player inventory.
-            CheckBottle(id, 0);
+            // Items used from fast usage return the flask to the player inventory.
+            CheckBottle(id, PlayerInventoryModule.PlayerInventoryId);
         }
         
         private void UseConsumables(string item)

@@ -138,8 +138,8 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         [SharedLogicCommand]
         internal void EquipBug(int inventorySource, int slotIndex)
         {
-            // Slots 10 and above in inventory 0 are rejected.
-            if (slotIndex >= 10 && inventorySource == 0)
+            // Slots past the pocket of the player inventory are rejected.
+            if (slotIndex >= PlayerInventoryModule.PocketSize && inventorySource == PlayerInventoryModule.PlayerInventoryId)
                 return;
             PlayerInventoryModule inventory = SharedLogic.Get<PlayerInventoryModule>();
             StoragesModule storages = SharedLogic.Get<StoragesModule>();

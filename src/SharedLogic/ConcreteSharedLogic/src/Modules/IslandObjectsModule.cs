@@ -202,8 +202,8 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 if (item.IsEmpty())
                     continue;
 
-                // from 0 inventory to storageId inventory
-                SharedLogic.Get<StoragesModule>().Swap(storageId, 0, added++, i);
+                // from player inventory to storageId inventory
+                SharedLogic.Get<StoragesModule>().Swap(storageId, PlayerInventoryModule.PlayerInventoryId, added++, i);
             }
 
             // Equipments
@@ -214,8 +214,8 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 if (equipment.GetEquip(key).IsEmpty())
                     continue;
 
-                // Storage 1 is the equipment container; slots are indexed by the equip key.
-                SharedLogic.Get<StoragesModule>().Swap(1, storageId, (byte) key, added++);
+                // The equipment container's slots are indexed by the equip key.
+                SharedLogic.Get<StoragesModule>().Swap(EquipmentModule.EquipModuleStorageIndex, storageId, (byte) key, added++);
             }
 
             // If something dropped leave it
