@@ -98,11 +98,11 @@ namespace ConcreteSharedLogic.Modules
             if (GetIsTravel())
             {
                 // multy by 1000, because it stored in ms in othe but calculated in secs
-                var multyBy1000 = (GetRoute(GetFromTravel(), GetToTravel()).Distance - GetTimeLeft()) * 1000;
+                var elapsedMs = (GetRoute(GetFromTravel(), GetToTravel()).Distance - GetTimeLeft()) * 1000;
                 // The start time moves so that the time left, measured against the shorter fast
                 // total, is the normal time left divided by the multiplier.
-                State.StartTime += multyBy1000;
-                State.StartTime -= multyBy1000 / FAST_TRAVEL_MULTIPLIER;
+                State.StartTime += elapsedMs;
+                State.StartTime -= elapsedMs / FAST_TRAVEL_MULTIPLIER;
             }
             State.IsFastTravel = true;
         }

@@ -124,17 +124,17 @@ namespace ConcreteSharedLogic.src.Items
         /// </summary>
         public int Add(string item, int count, int collectedCount, float durabilityMult = 1f)
         {
-            var indexer = Definitions.TryGetClone<GameItem>(item);
-            if (indexer == null)
+            var gameItem = Definitions.TryGetClone<GameItem>(item);
+            if (gameItem == null)
             {
                 throw new ArgumentException("item " + item);
             }
             var cachedCollectedWorking = collectedCount;
-            var durabilable = indexer as IDurabityble;
+            var durabilable = gameItem as IDurabityble;
             var leftCount = count;
             // Items with stack size 1 skip merging, because a stack holding one already has no
             // room.
-            if (indexer.StackSize > 1)
+            if (gameItem.StackSize > 1)
             {
                 for (int i = 0; i < Stacks.Count; i++)
                 {
@@ -145,7 +145,7 @@ namespace ConcreteSharedLogic.src.Items
                         {
                             ((IGameItemStackInternal)cachedStack).Clear();
                             ((IGameItemStackInternal)cachedStack).ItemId = item;
-                            ((IGameItemStackInternal)cachedStack).Item = indexer;
+                            ((IGameItemStackInternal)cachedStack).Item = gameItem;
                             ((IGameItemStackInternal)cachedStack).Durability = (int)((durabilable?.GetDurability() ?? 0) * durabilityMult);
                         }
                         while (leftCount > 0)
@@ -181,7 +181,7 @@ namespace ConcreteSharedLogic.src.Items
                         {
                             ((IGameItemStackInternal)cachedStack).Clear();
                             ((IGameItemStackInternal)cachedStack).ItemId = item;
-                            ((IGameItemStackInternal)cachedStack).Item = indexer;
+                            ((IGameItemStackInternal)cachedStack).Item = gameItem;
                             ((IGameItemStackInternal)cachedStack).Durability = (int)((durabilable?.GetDurability() ?? 0) * durabilityMult);
                         }
                         while (leftCount > 0)
@@ -330,11 +330,11 @@ namespace ConcreteSharedLogic.src.Items
                             }
                         }
                     }
-                    var stacks = Stacks[minIndex];
-                    ((IGameItemStackInternal)stacks).RemoveOne();
-                    if (((IGameItemStackInternal)stacks).Count == 0)
+                    var minStack = Stacks[minIndex];
+                    ((IGameItemStackInternal)minStack).RemoveOne();
+                    if (((IGameItemStackInternal)minStack).Count == 0)
                     {
-                        ((IGameItemStackInternal)stacks).Clear();
+                        ((IGameItemStackInternal)minStack).Clear();
                     }
                 }
             }

@@ -56,7 +56,7 @@ namespace ConcreteSharedLogic.src.Modules
         public const int PocketSize = 10;
 
         private EquipmentModule _equipModule;
-        private StoragesModule _storageSmnodule;
+        private StoragesModule _storagesModule;
 
         public PlayerInventoryModule(SharedLogicCore sharedLogic) : base(sharedLogic)
         {
@@ -64,7 +64,7 @@ namespace ConcreteSharedLogic.src.Modules
 
         private StoragesModule StoragesModule
         {
-            get { return _storageSmnodule ?? (_storageSmnodule = SharedLogic.Get<StoragesModule>()); }
+            get { return _storagesModule ?? (_storagesModule = SharedLogic.Get<StoragesModule>()); }
         }
 
         private void BugChangedHandler(BugChangeEvent eventData)

@@ -49,10 +49,10 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             // Trades not registered here are ignored.
             if (State.ReversedContracts.ContainsKey(itemsTradeCompleteEvent.IndxOfTrade))
             {
-                var indx = State.ReversedContracts[itemsTradeCompleteEvent.IndxOfTrade];
+                var fabriqueId = State.ReversedContracts[itemsTradeCompleteEvent.IndxOfTrade];
                 State.ReversedContracts.Remove(itemsTradeCompleteEvent.IndxOfTrade);
-                State.Contracts.Remove(indx);
-                SharedLogic.Get<FabriquesModule>().SetFabriqueToNormal(indx);
+                State.Contracts.Remove(fabriqueId);
+                SharedLogic.Get<FabriquesModule>().SetFabriqueToNormal(fabriqueId);
             }
         }
 

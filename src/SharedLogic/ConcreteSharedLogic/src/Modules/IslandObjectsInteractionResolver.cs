@@ -76,11 +76,11 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 var leftToAdd = item.Count - added;
 
                 // Toasts are suppressed while the inventory view is the top UI element.
-                bool iInventoryNotOpen = !SimpleUI.SimpleUI.Instance.IsLastActiveSibling<SimpleUI.Inventory.InventoryView>();
+                bool inventoryNotOpen = !SimpleUI.SimpleUI.Instance.IsLastActiveSibling<SimpleUI.Inventory.InventoryView>();
 
                 if (added > 0)
                 {
-                    if (iInventoryNotOpen)
+                    if (inventoryNotOpen)
                         HUDView.Notify(string.Format(GameLocalization.Localize("added_key_format"), added,
                             GameLocalization.Localize(itemDef.GetNameKey())), itemDef.LoadIcon());
                     
@@ -89,7 +89,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
 
                 if (leftToAdd > 0)
                 {
-                    if (iInventoryNotOpen)
+                    if (inventoryNotOpen)
                         HUDView.Notify(string.Format(GameLocalization.Localize("not_added_key_format"), leftToAdd,
                             GameLocalization.Localize(itemDef.GetNameKey())), itemDef.LoadIcon());
                 }

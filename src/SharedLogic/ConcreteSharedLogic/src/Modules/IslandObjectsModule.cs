@@ -484,11 +484,11 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
 
             CheckCorp();
 
-            foreach (var islIndx in State.Info.Keys.ToArray())
+            foreach (var islandName in State.Info.Keys.ToArray())
             {
-                if (current != islIndx)
+                if (current != islandName)
                 {
-                    RemoveIslandInfo(islIndx);
+                    RemoveIslandInfo(islandName);
                 }
             }
         }
