@@ -281,7 +281,7 @@ namespace ConcreteSharedLogic.Modules
                     var containers = SharedLogic.Get<BuildModule>().GetContainers().ToList();
                     // Passes when any built container's BuildID equals Counter; CompareType is
                     // ignored here.
-                    return containers.Exists((BuildContainer x) => { return x.BuildID == cond.Counter; });
+                    return containers.Exists(x => x.BuildID == cond.Counter);
                 case ActionType.PlayerLevel:
                     return ConfigUtils.CompareByType(
                         cond.CompareType,

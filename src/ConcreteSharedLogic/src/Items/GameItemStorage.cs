@@ -270,10 +270,9 @@ namespace ConcreteSharedLogic.src.Items
             // Durable items are taken lowest durability first. With only one in storage, the plain
             // path is used.
             var isDurabileItem = item != null && realCount > 1;
-            var cachedCount = count;
             if (isDurabileItem)
             {
-                for (var i = 0; i < cachedCount; i++)
+                for (var i = 0; i < count; i++)
                 {
                     var minDurab = int.MaxValue;
                     var minIndex = -1;
@@ -308,7 +307,7 @@ namespace ConcreteSharedLogic.src.Items
             }
             else
             {
-                for (var i = 0; i < cachedCount; i++)
+                for (var i = 0; i < count; i++)
                 {
                     var minIndex = -1;
                     // 256 is above any byte count, so the first matching stack always qualifies.

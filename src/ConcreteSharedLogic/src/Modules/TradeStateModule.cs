@@ -85,7 +85,6 @@ namespace ConcreteSharedLogic.src.Modules
                     var def = Definitions.Get<GameItem>(Definitions.ItemsHashMap[item.Key]);
                     if (def is QuestItemDef)
                     {
-                        var defId = def.Id;
                         int availableInMail = mail.GetItemCountByID(def.Id);
 
                         if (availableInMail > 0)
@@ -94,7 +93,7 @@ namespace ConcreteSharedLogic.src.Modules
                             // with 5 in mail moves 3.
                             int toAdd = availableInMail > leftToAdd ? leftToAdd : availableInMail;
 
-                            mail.RemoveItem(defId, toAdd);
+                            mail.RemoveItem(def.Id, toAdd);
 
                             // This does not push ItemsTradeChangeEvent, unlike the inventory path.
                             info[item.Key].Added += (byte) toAdd;

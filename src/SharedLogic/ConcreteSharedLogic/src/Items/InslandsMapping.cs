@@ -29,9 +29,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Items
             // Reads Resources/Def/IslandsMaps/<name> as a TextAsset. If the asset is missing, file
             // is null.
             var file = Resources.Load(filePath) as TextAsset;
-            var text = file.text;
-            var data = JsonConvert.DeserializeObject<IslandMap>(text);
-            return (data);
+            return JsonConvert.DeserializeObject<IslandMap>(file.text);
         }
 
     }

@@ -64,8 +64,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         /// </summary>
         public float NormalizedSpeed()
         {
-            var maxSpeed = DefaultSpeed;
-            return GetPlayerSpeedStat() / (float) maxSpeed;
+            return GetPlayerSpeedStat() / (float) DefaultSpeed;
         }
 
         [SharedLogicCommand]
@@ -419,8 +418,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         /// </summary>
         public int GetPlayerSpeedStat()
         {
-            int result = _speed - DefaultSpeed;
-            return result;
+            return _speed - DefaultSpeed;
         }
 
         public float GetAttackStat() => _attack;

@@ -37,7 +37,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 if (item.IsEmpty())
                     continue;
 
-                mailStorage.AddItem(item.ItemId, (int) item.Count, "Chest");
+                mailStorage.AddItem(item.ItemId, item.Count, "Chest");
 
                 UnitySharedLogic.Instance.SharedLogic.Get<StatisticModule>()
                     .StoreStatitic(ActionType.Get, item.ItemId, item.Count);
@@ -84,7 +84,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                         HUDView.Notify(string.Format(GameLocalization.Localize("added_key_format"), added,
                             GameLocalization.Localize(itemDef.GetNameKey())), itemDef.LoadIcon());
                     
-                    Anal.AnalManager.OnInteracted(id, itemDef.Id.ToString(), added, UnitySharedLogic.Instance.SharedLogic.Get<ExperienceModule>().GetLvl(), SceneNames.CurrentScene);
+                    Anal.AnalManager.OnInteracted(id, itemDef.Id, added, UnitySharedLogic.Instance.SharedLogic.Get<ExperienceModule>().GetLvl(), SceneNames.CurrentScene);
                 }
 
                 if (leftToAdd > 0)

@@ -57,7 +57,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules {
             base.AfterSetState();
             // Subscribes on every state set, so setting the state more than once may award several
             // points per level-up.
-            SharedLogic.EventManager.SubscribeTo<LevelUpEvent>((LevelUpHandler));
+            SharedLogic.EventManager.SubscribeTo<LevelUpEvent>(LevelUpHandler);
         }
 
         private void LevelUpHandler(LevelUpEvent eventData)
