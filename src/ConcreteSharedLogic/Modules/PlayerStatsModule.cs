@@ -68,7 +68,7 @@ namespace ConcreteSharedLogic.Modules
         {
             var storage = SharedLogic.Get<StoragesModule>();
             var item = storage.GetAt(inventorySource, slotIndex);
-            var value = item.ItemId;
+            var itemId = item.ItemId;
             // Statistics record a gain when a consumable is taken from a storage other than the
             // player inventory or the equipment and none of it had been collected.
             if (inventorySource != PlayerInventoryModule.PlayerInventoryId
@@ -80,9 +80,9 @@ namespace ConcreteSharedLogic.Modules
             // The slot is emptied before the effect is applied. The item id is kept in a local
             // first for that reason.
             storage.RemoveOneAt(inventorySource, slotIndex);
-            UseConsumables(value);
+            UseConsumables(itemId);
             
-            CheckBottle(value, inventorySource);
+            CheckBottle(itemId, inventorySource);
 
         }
 
