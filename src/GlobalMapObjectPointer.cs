@@ -128,9 +128,8 @@ public class GlobalMapObjectPointer : MonoBehaviour
     private void CalcRotation()
     {
         Vector3 dirToCenter = _newPos - _screenCenter;
-        // 57.29578 converts radians to degrees; adding 90 makes a target straight right of center
-        // give 90 degrees.
-        var _pointerAngle = Mathf.Atan2(dirToCenter.y, dirToCenter.x) * 57.29578f + 90f;        // Making 90 grad for minus 
+        // Adding 90 makes a target straight right of center give 90 degrees.
+        var _pointerAngle = Mathf.Atan2(dirToCenter.y, dirToCenter.x) * Mathf.Rad2Deg + 90f;        // Making 90 grad for minus 
 
         transform.rotation = Quaternion.AngleAxis(_pointerAngle, Vector3.forward);
         // Counter-rotates the icon so it stays upright while the arrow turns.

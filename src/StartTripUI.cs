@@ -131,9 +131,9 @@ public class StartTripUI : MonoBehaviour
     {
         // Route distance is used directly as the normal travel time in seconds.
         var raftTime = _currentRoute.Distance;
-        // Fast trip is 90 times quicker with integer division, e.g. distance 450 gives 5 seconds,
-        // and anything under 90 gives 0.
-        var energyTime = _currentRoute.Distance / 90;
+        // Fast trip is FAST_TRAVEL_MULTIPLIER (90) times quicker with integer division, e.g.
+        // distance 450 gives 5 seconds, and anything under 90 gives 0.
+        var energyTime = _currentRoute.Distance / RaftTravelModule.FAST_TRAVEL_MULTIPLIER;
         
         // Minutes are taken modulo 60, so hours are dropped: 3725 seconds shows as 2 minutes 5
         // seconds.
