@@ -129,9 +129,9 @@ public class GlobalMapObjectPointer : MonoBehaviour
     {
         Vector3 dirToCenter = _newPos - _screenCenter;
         // Adding 90 makes a target straight right of center give 90 degrees.
-        var _pointerAngle = Mathf.Atan2(dirToCenter.y, dirToCenter.x) * Mathf.Rad2Deg + 90f;        // Making 90 grad for minus 
+        var pointerAngle = Mathf.Atan2(dirToCenter.y, dirToCenter.x) * Mathf.Rad2Deg + 90f;        // Making 90 grad for minus 
 
-        transform.rotation = Quaternion.AngleAxis(_pointerAngle, Vector3.forward);
+        transform.rotation = Quaternion.AngleAxis(pointerAngle, Vector3.forward);
         // Counter-rotates the icon so it stays upright while the arrow turns.
         _targetIcon.transform.localEulerAngles = -transform.localEulerAngles;                   // To not-rotate icon
     }

@@ -17,7 +17,7 @@ using SharedLogic.ConcreteSharedLogic.src;
 /// </summary>
 public class NotifyController : SingletonMonoBehaviour<NotifyController>
 {
-    private long TIME_SINCE_START_TO_SHOW_EVENT_NOTIF;
+    private long _timeSinceStartToShowEventNotif;
     private const string FOOD_EVENT_SHOP_RES_ID = "ShopAppChestFood";
     private ShopResource _foodEventShopRes;
     private EnergyModule _energyModule;
@@ -31,7 +31,7 @@ public class NotifyController : SingletonMonoBehaviour<NotifyController>
             Definitions.GetAll<ShopResource>().First(x => x.id == FOOD_EVENT_SHOP_RES_ID);
 
         var pushConfigs = Definitions.GetAll<PushConfig>();
-        TIME_SINCE_START_TO_SHOW_EVENT_NOTIF =
+        _timeSinceStartToShowEventNotif =
             pushConfigs.First(c => c.Id == "TIME_SINCE_START_TO_SHOW_EVENT_NOTIF").Offset;
 
         // Modules can be fetched only after the shared logic is initialized, so this either runs
@@ -83,7 +83,7 @@ public class NotifyController : SingletonMonoBehaviour<NotifyController>
         var timeModule = UnitySharedLogic.Instance.SharedLogic.Get<TimeModule>();
         // Offset is in seconds and the timestamps are in milliseconds, hence the * 1000. The
         // energy, voyage and food reminders are gated on this check.
-        if (timeModule.GetTimeSinceStart() + TIME_SINCE_START_TO_SHOW_EVENT_NOTIF * 1000 <=
+        if (timeModule.GetTimeSinceStart() + _timeSinceStartToShowEventNotif * 1000 <=
             SharedTime.GetTimestamp(true))
         {
             // Delays are passed to the scheduler as int seconds.
@@ -120,14 +120,14 @@ public class NotifyController : SingletonMonoBehaviour<NotifyController>
             }
 
         //Free gift
-        var nextFreeRewardSec = UnitySharedLogic.Instance.
+        var nextFreeRewardMs = UnitySharedLogic.Instance.
             SharedLogic.Get<DailyRewardsModule>().TimeToNextReward();
         // TimeToNextReward is in milliseconds. The random 0 to 7199 second jitter means the
         // reminder never comes before the gift is ready.
-        if (nextFreeRewardSec > 0)
+        if (nextFreeRewardMs > 0)
             PushNotificationManager.IPush.SendNotif(
                 1000, 
-                (nextFreeRewardSec / 1000) + UnityEngine.Random.Range(0, (int)TimeSpan.FromHours(2).TotalSeconds),
+                (nextFreeRewardMs / 1000) + UnityEngine.Random.Range(0, (int)TimeSpan.FromHours(2).TotalSeconds),
                 GameLocalization.Localize("push_daily_reward_title"),
                 GameLocalization.Localize("push_daily_reward_desc"),
                 Color.red);

@@ -58,10 +58,10 @@ public class OnIslandButtonUI : MonoBehaviour
     
     private void TravelModuleStateChangedHandler (RaftTravelStateChangedEvent eventData)
     {
-        DoingShitKostilMethod(eventData.IsTravel);
+        OnTravelStateChanged(eventData.IsTravel);
     }
     
-    private void DoingShitKostilMethod (bool blah)
+    private void OnTravelStateChanged (bool isTravel)
     {
         // Any travel state change shows the button again; LateUpdate then hides it if needed.
         ButtonState (true);
@@ -100,9 +100,9 @@ public class OnIslandButtonUI : MonoBehaviour
         {
             // Cost scales with the remaining share of the route: 30 s left of 120 with 8 energy
             // gives 8 * 0.25 = 2.
-            float value = (float) _travelModule.GetTimeLeft() / TravelManager.instance.GetRoute().Distance;
+            float timeLeftShare = (float) _travelModule.GetTimeLeft() / TravelManager.instance.GetRoute().Distance;
             int energy = TravelManager.instance.GetRoute().EnergyNeeded;
-            _needEnergyToTravelFast = Mathf.RoundToInt(energy * value);
+            _needEnergyToTravelFast = Mathf.RoundToInt(energy * timeLeftShare);
             // Never less than 1 while the panel shows, so a nearly finished trip still costs
             // energy.
             _needEnergyToTravelFast = _needEnergyToTravelFast < 1 ? 1 : _needEnergyToTravelFast;
@@ -128,10 +128,10 @@ public class OnIslandButtonUI : MonoBehaviour
         if (_travelModule.GetIsTravel() && !_travelModule.GetIsFastTravel ())
         {
             // Recomputed with the same minimum of 1 that the panel shows.
-            float value = (float)_travelModule.GetTimeLeft() / TravelManager.instance.GetRoute().Distance;
+            float timeLeftShare = (float)_travelModule.GetTimeLeft() / TravelManager.instance.GetRoute().Distance;
             int energy = TravelManager.instance.GetRoute().EnergyNeeded;
-            Debug.Log(energy * value);
-            _needEnergyToTravelFast = Mathf.RoundToInt(energy * value);
+            Debug.Log(energy * timeLeftShare);
+            _needEnergyToTravelFast = Mathf.RoundToInt(energy * timeLeftShare);
             _needEnergyToTravelFast = _needEnergyToTravelFast < 1 ? 1 : _needEnergyToTravelFast;
             // Too little energy opens the recovery panel and leaves the trip unchanged.
             if (_needEnergyToTravelFast > EnergyManager.instance.GetEnergyCount())

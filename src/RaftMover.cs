@@ -101,7 +101,7 @@ public class RaftMover : MonoBehaviour
         StartCoroutine(_moveRaft);
     }
     
-    public IEnumerator MoveRaft(long timeAlreadyTravelled, bool resumeTravel)
+    public IEnumerator MoveRaft(long timeLeft, bool resumeTravel)
     {
         while (_path == null || _path.vectorPath.Count == 0) yield return null;
 
@@ -112,19 +112,19 @@ public class RaftMover : MonoBehaviour
 
         if (resumeTravel)
         {
-            // Progress is converted to a distance along the path, e.g. travel time 100, 40 passed,
+            // Progress is converted to a distance along the path, e.g. travel time 100, 40 left,
             // gives ratio 0.6 of the total length.
-            var left = (travelTime - timeAlreadyTravelled);
-            var p = (float)left / travelTime;
-            var left2 = OverralDistance() * p;
+            var timeTravelled = (travelTime - timeLeft);
+            var travelledShare = (float)timeTravelled / travelTime;
+            var distanceTravelled = OverralDistance() * travelledShare;
             
             // Whole segments shorter than the remaining distance are skipped; the rest becomes the
             // offset within the current segment.
             for (var i = 0; i < _path.vectorPath.Count - 1; i++)
             {
-                if (Vector3.Distance(_path.vectorPath[i], _path.vectorPath[i + 1]) < left2)
+                if (Vector3.Distance(_path.vectorPath[i], _path.vectorPath[i + 1]) < distanceTravelled)
                 {
-                    left2 -= Vector3.Distance(_path.vectorPath[i], _path.vectorPath[i + 1]);
+                    distanceTravelled -= Vector3.Distance(_path.vectorPath[i], _path.vectorPath[i + 1]);
                     startPoint++;
                 }
                 else break;
@@ -135,7 +135,7 @@ public class RaftMover : MonoBehaviour
                 transform.position = _path.vectorPath[startPoint];
                 transform.LookAt(_path.vectorPath[startPoint + 1]);
                 // The raft is placed partway along the segment it resumes on.
-                transform.position += transform.forward * left2;
+                transform.position += transform.forward * distanceTravelled;
             }
         }
         

@@ -5,7 +5,7 @@ using UnityEngine;
 [ExecuteInEditMode] 
 public class ScreenShoter : MonoBehaviour {
 	[SerializeField] private bool ShotThis;
-	private int i;
+	private int shotNumber;
 
 	[SerializeField] private bool Capture;
 	
@@ -21,10 +21,10 @@ public class ScreenShoter : MonoBehaviour {
 	void Update () {
 		if (ShotThis) {
 			ShotThis = false;
-			// Supersize 3 renders at three times the game view resolution; i only lives in memory,
-			// so file names restart at 0 after a reload.
-			Application.CaptureScreenshot(Application.persistentDataPath + "/ShotThis" + i + ".PNG", 3);
-			i++;
+			// Supersize 3 renders at three times the game view resolution; shotNumber only lives in
+			// memory, so file names restart at 0 after a reload.
+			Application.CaptureScreenshot(Application.persistentDataPath + "/ShotThis" + shotNumber + ".PNG", 3);
+			shotNumber++;
 			Debug.Log(Application.persistentDataPath);
 		}
 		

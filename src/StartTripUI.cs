@@ -258,8 +258,8 @@ public class StartTripUI : MonoBehaviour
 
                     // Rich text shows owned over required, e.g. owned 3 of 5 shows as a red 3
                     // followed by /5.
-                    var var = $"{color}{UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>().Count(resource.Key)}<color=#E2DBC8>/{resource.Value}";
-                    resourceIcon.GetComponent<ResourceUIElement>().Init(Definitions.Get<GameItem>(resource.Key).LoadIcon(), var);
+                    var counterText = $"{color}{UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>().Count(resource.Key)}<color=#E2DBC8>/{resource.Value}";
+                    resourceIcon.GetComponent<ResourceUIElement>().Init(Definitions.Get<GameItem>(resource.Key).LoadIcon(), counterText);
                     resourceIcon.AddComponent<HintTouchHandler>().Setup(Definitions.Get<GameItem>(resource.Key));    
                 }
                 
@@ -280,8 +280,8 @@ public class StartTripUI : MonoBehaviour
                     var color = "<color=#FF0000>";
                     if(info.Added >= info.Needed) color = "<color=#FFFFFF>";
 
-                    var var = $"{color}{info.Added}<color=#E2DBC8>/{info.Needed}";
-                    resourceIcon.GetComponent<ResourceUIElement>().Init(Definitions.Get<GameItem>(itemId).LoadIcon(), var);
+                    var counterText = $"{color}{info.Added}<color=#E2DBC8>/{info.Needed}";
+                    resourceIcon.GetComponent<ResourceUIElement>().Init(Definitions.Get<GameItem>(itemId).LoadIcon(), counterText);
                     resourceIcon.AddComponent<HintTouchHandler>().Setup(Definitions.Get<GameItem>(itemId));
                 }
 
