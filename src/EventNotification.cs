@@ -60,9 +60,7 @@ public class EventNotification
     /// </summary>
     public bool InCoolDown(int coolDown)
     {
-        long a = CoolDownStartTime;
-        long b = GetCurrentTimestamp();
-        return a + coolDown >= b;
+        return CoolDownStartTime + coolDown >= GetCurrentTimestamp();
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ public class GlobalMapObjectPointer : MonoBehaviour
     {
         if (_pointerPrefab == null)
         {
-            _pointerPrefab = ((GameObject) Resources.Load("UI/GlobalMapObjectPointer"));
+            _pointerPrefab = (GameObject) Resources.Load("UI/GlobalMapObjectPointer");
         }
 
         GlobalMapObjectPointer pointer = Instantiate(_pointerPrefab, GlobalMapUI.Instance.GetOnMapUiTransform(), false).GetComponent<GlobalMapObjectPointer>();

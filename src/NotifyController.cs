@@ -87,9 +87,9 @@ public class NotifyController : SingletonMonoBehaviour<NotifyController>
             SharedTime.GetTimestamp(true))
         {
             // Delays are passed to the scheduler as int seconds.
-            long energyRefreshSec = (int)_energyModule.GetTimeToRefreshAllEnergy();
+            int energyRefreshSec = (int)_energyModule.GetTimeToRefreshAllEnergy();
             if (energyRefreshSec > 0)
-                SendEventNotif(EventNotificationType.EnergyRecovery, (int)energyRefreshSec);
+                SendEventNotif(EventNotificationType.EnergyRecovery, energyRefreshSec);
 
             // Fast travel is excluded, so only normal voyages get an end reminder.
             if (_raftTravelModule.GetIsTravel()

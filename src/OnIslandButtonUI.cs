@@ -2,6 +2,7 @@ using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using DarkTonic.MasterAudio;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 using TMPro;
 using UnityEngine;
@@ -147,8 +148,8 @@ public class OnIslandButtonUI : MonoBehaviour
         {
             // Records the travel statistic and clears the last-death flag before fading into the
             // island scene.
-            SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<SharedLogic.ConcreteSharedLogic.src.Modules.StatisticModule>().StoreStatitic(SharedLogic.ConcreteSharedLogic.src.Modules.ActionType.Travel, TravelManager.instance.GetCurrentIsland().nameKey, 1);
-            SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<SharedLogic.ConcreteSharedLogic.src.Modules.StatisticModule>().StoreTempStats(SharedLogic.ConcreteSharedLogic.src.Modules.TemporaryStats.IsDeadLastTime, "0");
+            SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Travel, TravelManager.instance.GetCurrentIsland().nameKey, 1);
+            SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<StatisticModule>().StoreTempStats(TemporaryStats.IsDeadLastTime, "0");
             SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.GetOrCreate<FadeView>().Show(2f, () =>
             {
                 // The scene loads only after the 2 s fade finishes.

@@ -54,7 +54,7 @@ public class OnIslandIcon : MonoBehaviour, IIslandIcon
         }
 
         newPos = _mainCam.WorldToScreenPoint(_buttonTarget.position + _offset);
-        _ourTransform.transform.position = newPos;
+        _ourTransform.position = newPos;
     }
     
     private void OnButtonClick()

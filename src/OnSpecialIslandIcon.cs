@@ -58,7 +58,7 @@ public class OnSpecialIslandIcon : MonoBehaviour, IIslandIcon
         }
 
         newPos = _mainCam.WorldToScreenPoint(_buttonTarget.position + _offset);
-        _ourTransform.transform.position = newPos;
+        _ourTransform.position = newPos;
     }
     
      

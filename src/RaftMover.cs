@@ -114,7 +114,7 @@ public class RaftMover : MonoBehaviour
         {
             // Progress is converted to a distance along the path, e.g. travel time 100, 40 left,
             // gives ratio 0.6 of the total length.
-            var timeTravelled = (travelTime - timeLeft);
+            var timeTravelled = travelTime - timeLeft;
             var travelledShare = (float)timeTravelled / travelTime;
             var distanceTravelled = OverralDistance() * travelledShare;
             

@@ -78,7 +78,7 @@ public class RandomIslandGenerator : MonoBehaviour
     {
         if (_allRandomIslands == null) throw new Exception("ERROR WHILE FINDING ISLAND FROM POOL");
         
-        List<ConcreteSharedLogic.src.Items.Route> islandRoutes = new List<ConcreteSharedLogic.src.Items.Route>();
+        List<Route> islandRoutes = new List<Route>();
 
         // Only the first pool entry is used to pick the island config.
         var island = _allRandomIslands.First(x => x.IslandName == islandCond.Value.IslandPool[0]);
@@ -117,7 +117,7 @@ public class RandomIslandGenerator : MonoBehaviour
     /// </summary>
     private void LoadAllConditions()
     {
-        _configConditions = ConcreteSharedLogic.src.Items.Definitions.GetAll<ConditionConfig>();
+        _configConditions = Definitions.GetAll<ConditionConfig>();
         _islandConditions = new Dictionary<string, IslandCondition>();
 
         foreach (var confCon in _configConditions)

@@ -67,7 +67,7 @@ public class ScreenShoter : MonoBehaviour {
 	/// </summary>
 	private void SetActiveObject(GameObject go) {
 		foreach (var inactiveGO in objts) {
-			inactiveGO.SetActive(inactiveGO == go ? true : false);
+			inactiveGO.SetActive(inactiveGO == go);
 		}
 	}
 }

@@ -27,6 +27,6 @@ public class ScrollRectMover : MonoBehaviour
         // The list is empty when the count is zero, so the division is skipped. Example: value 2
         // of 8 options gives 1 - 0.25 = 0.75, near the top.
         if (_maxValue > 0)
-            _scrollRect.verticalNormalizedPosition = 1f - (float)_value / (float)_maxValue;
+            _scrollRect.verticalNormalizedPosition = 1f - (float)_value / _maxValue;
     }
 }

@@ -165,7 +165,7 @@ public class ShopManagerUI : MonoBehaviour
             if (resource == null)
                 continue;
 
-            Transform t = ((GameObject)Instantiate(shopPrefab, container.position, Quaternion.identity)).transform;
+            Transform t = Instantiate(shopPrefab, container.position, Quaternion.identity).transform;
             t.SetParent(container);
             t.localScale = Vector3.one;
             t.rotation = Quaternion.identity;

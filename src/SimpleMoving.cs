@@ -25,7 +25,7 @@ public class SimpleMoving : MonoBehaviour
     {
         var inputs = Vector2.zero;
         // On the first frame the old position is still zero, so this velocity is inflated once.
-        Vector3 changedPos = (_selfTrans.position - _oldPos) / Time.deltaTime; ;
+        Vector3 changedPos = (_selfTrans.position - _oldPos) / Time.deltaTime;
         Vector3 localChangedPos = _selfTrans.InverseTransformDirection(changedPos);
         _oldPos = _selfTrans.position;
         

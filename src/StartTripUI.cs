@@ -67,7 +67,7 @@ public class StartTripUI : MonoBehaviour
     private TravelManager _travelManager;
     
     private AreaIsland _currentIsland;
-    private ConcreteSharedLogic.src.Items.Route _currentRoute;
+    private Route _currentRoute;
     private Island _currentIslandConfig;
     private IslandType _currentIslandType;
     
@@ -96,7 +96,7 @@ public class StartTripUI : MonoBehaviour
         _randomIslandsGeneratorModule = UnitySharedLogic.Instance.SharedLogic.Get<RandomIslandsGeneratorModule>(); 
     }
     
-    public void ShowStartTripPanel(AreaIsland island, ConcreteSharedLogic.src.Items.Route route, Island islandConfig)
+    public void ShowStartTripPanel(AreaIsland island, Route route, Island islandConfig)
     {
         // No panel while a trip is running; the previous island state stays as it was.
         if(UnitySharedLogic.Instance.SharedLogic.Get<RaftTravelModule>().GetIsTravel()) return;
@@ -122,7 +122,7 @@ public class StartTripUI : MonoBehaviour
     private void SetImageNameAndDescription()
     {
         _islandName.text = GameLocalization.Localize(_currentIslandConfig.GetNameKey());
-        _neededTextKey.text = $"{GameLocalization.Localize(_currentIslandType == IslandType.RegularIsland ? "needed_key" : "trader_needed_key")}";
+        _neededTextKey.text = GameLocalization.Localize(_currentIslandType == IslandType.RegularIsland ? "needed_key" : "trader_needed_key");
         _islandDescription.text = GameLocalization.Localize(_currentIslandConfig.GetDescriptionKey());
         _islandImage.sprite = _currentIslandConfig.LoadIslandSprite();
     }
@@ -137,8 +137,8 @@ public class StartTripUI : MonoBehaviour
         
         // Minutes are taken modulo 60, so hours are dropped: 3725 seconds shows as 2 minutes 5
         // seconds.
-        _travelTime.text = $"{raftTime / (60)%60}{GameLocalization.Localize("minute")} {raftTime % 60}{GameLocalization.Localize("second")}";
-        _energyTravelTime.text = $"{energyTime / (60)%60}{GameLocalization.Localize("minute")} {energyTime % 60}{GameLocalization.Localize("second")}";
+        _travelTime.text = $"{raftTime / 60 % 60}{GameLocalization.Localize("minute")} {raftTime % 60}{GameLocalization.Localize("second")}";
+        _energyTravelTime.text = $"{energyTime / 60 % 60}{GameLocalization.Localize("minute")} {energyTime % 60}{GameLocalization.Localize("second")}";
         _energyCounter.text = $"{_currentRoute.EnergyNeeded}";
     }
 
@@ -297,7 +297,7 @@ public class StartTripUI : MonoBehaviour
     /// Order of checks sets which reason is reported: resources first, then random island activity
     /// and time, then energy for fast trips only.
     /// </summary>
-    private TravelCases CanTravel(ConcreteSharedLogic.src.Items.Route route, Island islandConfig, bool isFastTravel)
+    private TravelCases CanTravel(Route route, Island islandConfig, bool isFastTravel)
     {
         foreach (var resource in islandConfig.Requirements)
         {

@@ -277,8 +277,7 @@ public class UIGameItemTouchHandler : MonoBehaviour,
                 _dragStarted = true;    
             }
             HideThis(true);
-            var currentMousePos = eventData.position;
-            _draggerObj.transform.position = currentMousePos;    
+            _draggerObj.transform.position = eventData.position;    
         }
     }
     /// <summary>
@@ -289,7 +288,7 @@ public class UIGameItemTouchHandler : MonoBehaviour,
     {
         if (_draggerObj != null)
         {
-            Destroy(_draggerObj.gameObject);
+            Destroy(_draggerObj);
             _dragInited = false;
             HideThis(false);
 
@@ -311,7 +310,7 @@ public class UIGameItemTouchHandler : MonoBehaviour,
     {
         if (_draggerObj != null)
         {
-            Destroy(_draggerObj.gameObject);    
+            Destroy(_draggerObj);    
         }
         // A press that was handed to scrolling ends the scroll rect's drag instead of dropping the
         // item.
