@@ -44,7 +44,7 @@ namespace UI
         {
             get
             {
-                return string.IsNullOrEmpty(SceneNames.CurrentScene) || SceneNames.CurrentScene == "SceneLoader" || SceneNames.CurrentScene == "PrivacyPolicy";
+                return string.IsNullOrEmpty(SceneNames.CurrentScene) || SceneNames.CurrentScene == ScenePathConfig.SceneLoader || SceneNames.CurrentScene == "PrivacyPolicy";
             }
         }
 

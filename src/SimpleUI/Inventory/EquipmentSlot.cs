@@ -313,17 +313,17 @@ namespace SimpleUI.Inventory
             {
                 if (equipmentSlot._type == EquipType.weapon)
                 {
-                    // The equip calls here pass storage 0 and the free stack index, the same
+                    // The equip calls here pass the player storage and the free stack index, the same
                     // argument order used when equipping from an inventory element.
-                    _equipmentModule.EquipWeapon(0, indexOfFreeSlot);
+                    _equipmentModule.EquipWeapon(PlayerInventoryModule.PlayerInventoryId, indexOfFreeSlot);
                 }
                 else if (equipmentSlot._type == EquipType.fastslot)
                 {
-                    _equipmentModule.EquipFastUsageSlot(0, indexOfFreeSlot);
+                    _equipmentModule.EquipFastUsageSlot(PlayerInventoryModule.PlayerInventoryId, indexOfFreeSlot);
                 }
                 else
                 {
-                    _equipmentModule.EquipArmor(0, indexOfFreeSlot, equipmentSlot._type);
+                    _equipmentModule.EquipArmor(PlayerInventoryModule.PlayerInventoryId, indexOfFreeSlot, equipmentSlot._type);
                 }
             }
         }

@@ -117,11 +117,11 @@ namespace SimpleUI.Inventory
             // Pocket storage uses id 0, the same id ProccedDoubleClick treats as the player side
             // when moving items to or from another storage.
             _pocketInventory.Init(
-                new InventoryStorage(0, 0, () => pocketModule.GetPocketElements()),
+                new InventoryStorage(ConcreteSharedLogic.src.Modules.PlayerInventoryModule.PlayerInventoryId, 0, () => pocketModule.GetPocketElements()),
                 _proxyTransform.transform, this);
 
             _bugInventory.Init(
-                new InventoryStorage(0, 10, () => pocketModule.GetBagElements()),
+                new InventoryStorage(ConcreteSharedLogic.src.Modules.PlayerInventoryModule.PlayerInventoryId, ConcreteSharedLogic.src.Modules.PlayerInventoryModule.PocketSize, () => pocketModule.GetBagElements()),
                 _proxyTransform.transform, this, 15);
 
             _inited = true;
@@ -582,7 +582,7 @@ namespace SimpleUI.Inventory
                     var from = storageSlot.Storage.StorageId;
                     // Moves the item across: from the player storage (0) to the open container, or
                     // from any other storage back to storage 0.
-                    var to = from == 0 ? _otherInventory.StorageId : 0;
+                    var to = from == ConcreteSharedLogic.src.Modules.PlayerInventoryModule.PlayerInventoryId ? _otherInventory.StorageId : ConcreteSharedLogic.src.Modules.PlayerInventoryModule.PlayerInventoryId;
                     storageModule.AddFrom(from, to, storageSlot.IndexOfStack);
                     break;
                 case InventoryViewContext.CommonTrade:
@@ -602,7 +602,7 @@ namespace SimpleUI.Inventory
                         // Puts the chosen stack into stack 0 of the fabrique's own storage by
                         // swapping it with what is already there.
                         storageModule.Swap(storageElement.StorageIndex,
-                        inventoryStorageFabrique, storageElement.IndexOfStack, 0);
+                        inventoryStorageFabrique, storageElement.IndexOfStack, FabriquesModule.IngredientsStack);
                     }
                     else if(sender is FabriqueSlot fabriqueSlot)
                     {

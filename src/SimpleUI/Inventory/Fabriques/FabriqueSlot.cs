@@ -44,11 +44,11 @@ namespace SimpleUI.Inventory.Fabriques
                 switch (SlotType)
                 {
                    case FabriqueSlotType.Fire:
-                       return 1;
+                       return FabriquesModule.FuelStack;
                     case FabriqueSlotType.Item:
-                        return 0;
+                        return FabriquesModule.IngredientsStack;
                     case FabriqueSlotType.Result:
-                        return 2;
+                        return FabriquesModule.ProductStack;
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
@@ -79,13 +79,13 @@ namespace SimpleUI.Inventory.Fabriques
             switch (SlotType)
             {
                 case FabriqueSlotType.Fire:
-                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[1];
+                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[FabriquesModule.FuelStack];
                     break;
                 case FabriqueSlotType.Item:
-                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[0];
+                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[FabriquesModule.IngredientsStack];
                     break;
                 case FabriqueSlotType.Result:
-                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[2];
+                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[FabriquesModule.ProductStack];
                     break;
             }
             _currItem = StorageStack.ItemId;
@@ -288,13 +288,13 @@ namespace SimpleUI.Inventory.Fabriques
             switch (SlotType)
             {
                 case FabriqueSlotType.Fire:
-                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[1];
+                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[FabriquesModule.FuelStack];
                     break;
                 case FabriqueSlotType.Item:
-                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[0];
+                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[FabriquesModule.IngredientsStack];
                     break;
                 case FabriqueSlotType.Result:
-                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[2];
+                    StorageStack = _storagesModule.GetAllElements(_fabriqueState.InventoryId)[FabriquesModule.ProductStack];
                     break;
             }
             
