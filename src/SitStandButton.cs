@@ -43,7 +43,7 @@ public class SitStandButton : MonoBehaviour
         }
 
         // Toggles between run and crouch; walk is treated like crouch and moves to run.
-        if (CustomInput.CustomButton.AllButtons1["Sit"].GetButtonUp() == true)
+        if (CustomInput.CustomButton.AllButtons["Sit"].GetButtonUp() == true)
         {
             switch (_firstPersonControl.CurrentMoveStyle)
             {

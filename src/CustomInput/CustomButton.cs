@@ -5,11 +5,11 @@ using UnityEngine.EventSystems;
 namespace CustomInput
 {
 	/// <summary>
-	/// An on-screen button read like an input button, by its object's name in AllButtons1.
+	/// An on-screen button read like an input button, by its object's name in AllButtons.
 	/// </summary>
 	public class CustomButton : MonoBehaviour, IPointerUpHandler
 	{
-		public static readonly Dictionary<string, CustomButton> AllButtons1 = new Dictionary<string, CustomButton>();
+		public static readonly Dictionary<string, CustomButton> AllButtons = new Dictionary<string, CustomButton>();
 
 		private int _upFrame = -1;
 
@@ -25,14 +25,14 @@ namespace CustomInput
 
 		private void OnEnable()
 		{
-			AllButtons1[name] = this;
+			AllButtons[name] = this;
 		}
 
 		private void OnDisable()
 		{
-			if (AllButtons1.TryGetValue(name, out var button) && button == this)
+			if (AllButtons.TryGetValue(name, out var button) && button == this)
 			{
-				AllButtons1.Remove(name);
+				AllButtons.Remove(name);
 			}
 		}
 	}

@@ -43,7 +43,7 @@ namespace SimpleUI
 
         public bool ShowsAny
         {
-            get { return _notifications.Any(obj => obj.IsShowing); }
+            get { return _notifications.Any(view => view.IsShowing); }
         }
 
 

@@ -64,9 +64,9 @@ namespace SimpleUI
             return rectTransform.transform.position + (Vector3)rectTransform.rect.center * _scaleFactor;
         }
 
-        public Vector2 RectTransformToScreenSpace(RectTransform transform)
+        public Vector2 RectTransformToScreenSpace(RectTransform rectTransform)
         {
-            Vector2 pos = transform.position;
+            Vector2 pos = rectTransform.position;
             // Moves the origin to the screen center and divides by the canvas scale, giving canvas
             // units from the center.
             pos.x -= Screen.width/2f;

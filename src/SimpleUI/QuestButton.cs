@@ -80,11 +80,11 @@ namespace SimpleUI
 
             // Adds one to the badge while a daily reward is available, meaning the time until the
             // next reward is zero.
-            var wheelRewardsCounter =
+            var dailyRewardCounter =
                 UnitySharedLogic.Instance.SharedLogic.Get<DailyRewardsModule>().TimeToNextReward() == 0
                     ? 1
                     : 0;
-            notifCounter += wheelRewardsCounter;
+            notifCounter += dailyRewardCounter;
             
             if (_countOfNotif != null && _notifyGameObject != null)
             {

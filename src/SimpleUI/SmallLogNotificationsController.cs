@@ -32,7 +32,7 @@ namespace SimpleUI
         {
             // True while any pooled view is still animating, which blocks other controllers in the
             // manager.
-            get { return _notificationViews.Any(obj => obj.IsShowing); }
+            get { return _notificationViews.Any(view => view.IsShowing); }
         }
 
         private void SetupNotifications()

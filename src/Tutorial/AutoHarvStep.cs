@@ -87,7 +87,7 @@ namespace Tutorial
             {
                 _entity.GetButtonsManager().ActiveButtonOff();
 
-                if (CustomInput.CustomButton.AllButtons1["AutoHarvest"].GetButtonUp() == true || Mathf.Abs(CustomInput.CustomAxis.AllAxis["Horizontal"].GetAxisValue()) > 0.1f || Mathf.Abs(CustomInput.CustomAxis.AllAxis["Vertical"].GetAxisValue()) > 0.1f)
+                if (CustomInput.CustomButton.AllButtons["AutoHarvest"].GetButtonUp() == true || Mathf.Abs(CustomInput.CustomAxis.AllAxis["Horizontal"].GetAxisValue()) > 0.1f || Mathf.Abs(CustomInput.CustomAxis.AllAxis["Vertical"].GetAxisValue()) > 0.1f)
                 {
                     Deactivate();
                     return;

@@ -127,7 +127,7 @@ namespace Tutorial
     [Serializable]
     public class EyeControl : FSMState<TutorialManager, TutorialStep>
     {
-        float _tempSumOfMovement;
+        float _sumOfMovement;
 
         CanvasGroup _simpleUICanvasGroup;
 
@@ -212,12 +212,12 @@ namespace Tutorial
             // Mouse deltas are scaled by frame time and summed as absolute values, so looking back
             // and forth still counts toward the threshold; e.g. an axis value of 2 held for 0.2 s
             // on X adds 0.4.
-            _tempSumOfMovement += Mathf.Abs(CustomAxis.AllAxis["Mouse X"].GetAxisValue() * Time.deltaTime);
-            _tempSumOfMovement += Mathf.Abs(CustomAxis.AllAxis["Mouse Y"].GetAxisValue() * Time.deltaTime);
+            _sumOfMovement += Mathf.Abs(CustomAxis.AllAxis["Mouse X"].GetAxisValue() * Time.deltaTime);
+            _sumOfMovement += Mathf.Abs(CustomAxis.AllAxis["Mouse Y"].GetAxisValue() * Time.deltaTime);
 
             // The step only advances once the combined X and Y travel exceeds 0.635, so a single
             // small nudge is not enough.
-            if (_tempSumOfMovement > _neededSumOfMovement)
+            if (_sumOfMovement > _neededSumOfMovement)
             {
                 _entity.ChangeStep(TutorialStep.MoveControl);
             }

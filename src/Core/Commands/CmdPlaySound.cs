@@ -14,15 +14,14 @@ namespace Core.Commands
 		}
 
 		public static CmdPlaySound Get(Vector3 soundPos, AudioClip audioClip, bool oneShot, bool loop,
-			bool autoDestroy, bool isStereo)
+			bool autoDestroy, bool is3D)
 		{
 			var gameObject = new GameObject("SoundPlayer");
 			var cmd = gameObject.AddComponent<CmdPlaySound>();
 			var source = gameObject.AddComponent<AudioSource>();
 			gameObject.transform.position = soundPos;
-			// Despite the flag's name, true gives a fully 3D positioned sound (blend 1) and false
-			// gives flat 2D.
-			source.spatialBlend = (isStereo ? 1 : 0);
+			// True gives a fully 3D positioned sound (blend 1) and false gives flat 2D.
+			source.spatialBlend = (is3D ? 1 : 0);
 			cmd.Init(audioClip, source, oneShot, loop, autoDestroy);
 			return cmd;
 		}

@@ -52,18 +52,18 @@ namespace Core.Commands
 
 		public float EstimateInSeconds
 		{
-			get { return _executionTime - _tempExec; }
+			get { return _executionTime - _executedTime; }
 		}
 
 		public float ExecutedTime
 		{
-			get { return _tempExec; }
+			get { return _executedTime; }
 		}
 
 		public float Progress
 		{
 			// With an execution time of zero this divides 0 by 0 and gives NaN.
-			get { return Mathf.Clamp01(_tempExec / _executionTime); }
+			get { return Mathf.Clamp01(_executedTime / _executionTime); }
 		}
 
 		public CMDState CurrentState { get; private set; }
@@ -77,7 +77,7 @@ namespace Core.Commands
 			FailCondition = _data.FailCondition;
 			_executionTime = _data.ExecutionTime;
 			_destroyAfterComplete = _data.DestroyAfterComplete;
-			_tempExec = 0;
+			_executedTime = 0;
 			CurrentState = CMDState.Inited;
 		}
 
@@ -110,14 +110,14 @@ namespace Core.Commands
 
 		public void SetExecutedTime(float time)
 		{
-			_tempExec = time;
+			_executedTime = time;
 		}
 
 		private IEnumerator WaitCoroutine()
 		{
 			CurrentState = CMDState.Running;
 			// FailCondition is checked before OnExecute on every frame, including the first one.
-			while (_tempExec < _executionTime)
+			while (_executedTime < _executionTime)
 			{
 				if (FailCondition != null)
 				{
@@ -135,7 +135,7 @@ namespace Core.Commands
 
 				// Elapsed time grows by one frame's delta, so completion lands on the first frame
 				// at or past the target, e.g. 1.0s at 60fps is about 60 frames.
-				SetExecutedTime(_tempExec + Time.deltaTime);
+				SetExecutedTime(_executedTime + Time.deltaTime);
 				yield return null;
 			}
 
@@ -159,7 +159,7 @@ namespace Core.Commands
 		{
 			StopAllCoroutines();
 			CurrentState = CMDState.Inited;
-			_tempExec = 0;
+			_executedTime = 0;
 		}
 
 		#region StaticConstructor
@@ -184,7 +184,7 @@ namespace Core.Commands
 		private Action OnFail;
 		private Func<bool> FailCondition;
 		private float _executionTime;
-		private float _tempExec;
+		private float _executedTime;
 		private bool _destroyAfterComplete;
 	}
 }

@@ -69,7 +69,7 @@ namespace SimpleUI.Inventory
             var attackComparer = attack.CompareTo(_cachedAttack);
             if (attackComparer != 0)
             {
-                DoThings(attackComparer, _attackImage, _attack);
+                PulseChange(attackComparer, _attackImage, _attack);
             }
 
             // The cache is updated every frame, so each change pulses once rather than
@@ -79,7 +79,7 @@ namespace SimpleUI.Inventory
             var armorComparer = armor.CompareTo(_cachedArmor);
             if (armorComparer != 0)
             {
-                DoThings(armorComparer, _armorImage, _armor);
+                PulseChange(armorComparer, _armorImage, _armor);
             }
 
             _cachedArmor = armor;
@@ -87,7 +87,7 @@ namespace SimpleUI.Inventory
             var playetSpeedComparer = playerSpeed.CompareTo(_cachedPlayerSpeed);
             if (playetSpeedComparer != 0)
             {
-                DoThings(playetSpeedComparer, _playerSpeedImage, _playerSpeed);
+                PulseChange(playetSpeedComparer, _playerSpeedImage, _playerSpeed);
             }
 
             _cachedPlayerSpeed = playerSpeed;
@@ -95,7 +95,7 @@ namespace SimpleUI.Inventory
             var attackSpeedComparer = attackSpeed.CompareTo(_cachedAttackSpeed);
             if (attackSpeedComparer != 0)
             {
-                DoThings(attackSpeedComparer, _attackSpeedImage, _attackSpeed);
+                PulseChange(attackSpeedComparer, _attackSpeedImage, _attackSpeed);
             }
 
             _cachedAttackSpeed = attackSpeed;
@@ -106,7 +106,7 @@ namespace SimpleUI.Inventory
             _attackSpeed.text = FloaToStringCacher.GetString(attackSpeed);
         }
 
-        private void DoThings(int comparer, Image image, TextMeshProUGUI text)
+        private void PulseChange(int comparer, Image image, TextMeshProUGUI text)
         {
             var localColor = comparer > 0 ? RaftColors.Green : RaftColors.Red;
 

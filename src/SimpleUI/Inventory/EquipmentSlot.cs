@@ -250,12 +250,12 @@ namespace SimpleUI.Inventory
             }
         }
 
-        private void UnColorise(IGameItemReciever item)
+        private void UnColorise(IGameItemReciever sender)
         {
             _inventoryView.DeselectAll(false);
         }
 
-        private void ColoriseIfCan(IGameItemReciever sende, GameItem item)
+        private void ColoriseIfCan(IGameItemReciever sender, GameItem item)
         {
             var type = GetEquipTypeOfSlot();
 
@@ -266,7 +266,7 @@ namespace SimpleUI.Inventory
                 return;
             }
 
-            _inventoryView.ColoriseRecievers(sende);
+            _inventoryView.ColoriseRecievers(sender);
         }
 
         private void ProceedOneClick(IGameItemReciever sender, GameItem item)
@@ -336,7 +336,7 @@ namespace SimpleUI.Inventory
             }
         }
 
-        private void DeselectInventory(IGameItemReciever sende, GameItem item)
+        private void DeselectInventory(IGameItemReciever sender, GameItem item)
         {
             SingletonMonoBehaviour<SimpleUI>.Instance.Get<InventoryView>().DeselectAll(false);
         }
@@ -392,16 +392,16 @@ namespace SimpleUI.Inventory
                 return;
             }
 
-            var calType = _getDurability();
+            var durability = _getDurability();
 
             // Colour thresholds: above 0.5 is green, 0.25 to 0.5 inclusive is yellow, and below
             // 0.25 is red. For example, 0.5 is yellow and 0.24 is red.
             Color localColor;
-            if (calType > 0.5f)
+            if (durability > 0.5f)
             {
                 localColor = RaftColors.Green;
             }
-            else if (calType >= 0.25f)
+            else if (durability >= 0.25f)
             {
                 localColor = RaftColors.Yellow;
             }
@@ -412,7 +412,7 @@ namespace SimpleUI.Inventory
 
             _durabilityImage.color = localColor;
 
-            _durabilityImage.fillAmount = calType;
+            _durabilityImage.fillAmount = durability;
         }
 
         public void SetImage(Sprite sprite)

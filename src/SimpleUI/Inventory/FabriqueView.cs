@@ -53,13 +53,13 @@ namespace SimpleUI.Inventory
         /// </summary>
         private void Awake()
         {
-           var items = Definitions.GetAll<FabriqueReciepes>();
+           var recipes = Definitions.GetAll<FabriqueReciepes>();
 
            _cachedReciepes = new Dictionary<string, FabriqueReciepes>();
            
-           foreach (var item in items)
+           foreach (var recipe in recipes)
            {
-               _cachedReciepes.Add(item.RecipeId, item);
+               _cachedReciepes.Add(recipe.RecipeId, recipe);
            }
            
 	        // Registers a repeating module update; the lambda reads _fabriqueModule when it runs,
@@ -92,11 +92,11 @@ namespace SimpleUI.Inventory
         /// </summary>
         private void SpeedUp()
         {
-            var p = _fabriqueState.CurrentReciepeInProgress;
+            var recipeId = _fabriqueState.CurrentReciepeInProgress;
             int price = _fabriqueModule.SpeedUpCurReciepe( Fabriqueindex);
             if (price >= 0)
             {
-                Anal.AnalManager.InAppPurchase("RecipeSpeedUp", p, 1, price, "coin");
+                Anal.AnalManager.InAppPurchase("RecipeSpeedUp", recipeId, 1, price, "coin");
             }
         }
 
@@ -196,11 +196,10 @@ namespace SimpleUI.Inventory
 	                // ms gives 0.75.
 	                var factoryFill = 1-(float) factoryRemainingTime / (_fabriqueState.EndTimeStamp - _fabriqueState.StartTimeStamp);
                     _progressImage.fillAmount = factoryFill;
-                    // Despite the name this holds whole seconds; 125000 ms gives 2 minutes and 5
-                    // seconds.
-                    var facmilliseconds = factoryRemainingTime / 1000;
-                    var facminutes = facmilliseconds / 60;
-                    var facseconds = facmilliseconds % 60;
+                    // Whole seconds; 125000 ms gives 2 minutes and 5 seconds.
+                    var factoryTotalSeconds = factoryRemainingTime / 1000;
+                    var facminutes = factoryTotalSeconds / 60;
+                    var facseconds = factoryTotalSeconds % 60;
                     _remainingTimeText.text = String.Format(GameLocalization.Localize(TimeFormatText), IntToStringCacher.GetString(facminutes),IntToStringCacher.GetString(facseconds));
                     break;
                 case FurnitureType.oven:
@@ -218,9 +217,9 @@ namespace SimpleUI.Inventory
                     // 30 s with 6000 ms left gives 0.8.
                     var value = 1-(float) time / ((_cachedReciepes[_fabriqueState.CurrentReciepeInProgress].CraftTimeInSeconds)*1000);
                     _progressImage.fillAmount = value;
-                    var milliseconds = time / 1000;
-                    var minutes = milliseconds / 60;
-                    var seconds = milliseconds % 60;
+                    var totalSeconds = time / 1000;
+                    var minutes = totalSeconds / 60;
+                    var seconds = totalSeconds % 60;
                     _remainingTimeText.text = String.Format(GameLocalization.Localize(TimeFormatText), IntToStringCacher.GetString(minutes),IntToStringCacher.GetString(seconds));
                     break;
             }

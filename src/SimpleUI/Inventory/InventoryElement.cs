@@ -64,13 +64,13 @@ namespace SimpleUI.Inventory
                     _durabilityGo.SetActive(true);
                     // Durability ratio picks the colour: above 0.5 green, 0.25 to 0.5 yellow,
                     // below 0.25 red; e.g. 30 of 100 gives 0.3, yellow.
-                    float d = (float) stack.Durability / (float) ((IDurabityble) Item as IDurabityble).GetDurability();
+                    float durability = (float) stack.Durability / (float) ((IDurabityble) Item as IDurabityble).GetDurability();
                     Color durableColor;
-                    if (d > 0.5f)
+                    if (durability > 0.5f)
                     {
                         durableColor = RaftColors.Green;
                     }
-                    else if (d >= 0.25f)
+                    else if (durability >= 0.25f)
                     {
                         durableColor = RaftColors.Yellow;
                     }
@@ -79,7 +79,7 @@ namespace SimpleUI.Inventory
                         durableColor = RaftColors.Red;
                     }
                     _durabilityImage.color = durableColor;
-                    _durabilityImage.fillAmount = d;
+                    _durabilityImage.fillAmount = durability;
                 }
                 else
                 {
@@ -200,16 +200,16 @@ namespace SimpleUI.Inventory
                     case EquipType.bag:
                         var inventoryModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<PlayerInventoryModule>();
                         var bagElements = inventoryModule.GetBagElements();
-                        var containsBagElementsInBag = true;
+                        var bagIsEmpty = true;
                         foreach (var bagElement in bagElements)
                         {
                             if (!bagElement.IsEmpty())
                             {
-                                containsBagElementsInBag = false;
+                                bagIsEmpty = false;
                                 break;
                             }
                         }
-                        if (!containsBagElementsInBag)
+                        if (!bagIsEmpty)
                             break;
                         SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<EquipmentModule>().EquipBug(Storage.StorageId, IndexOfStack);
                         break;

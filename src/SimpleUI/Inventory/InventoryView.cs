@@ -271,12 +271,12 @@ namespace SimpleUI.Inventory
         {
             Start();
             
-            var TargetToMove = new Dictionary<string, Vector3>();
-            TargetToMove.Add("weapon_machete_iron",
+            var targetsToMove = new Dictionary<string, Vector3>();
+            targetsToMove.Add("weapon_machete_iron",
                 _equipmentSlots.Single(c => c.GetEquipTypeOfSlot() == EquipType.weapon)
                     .transform.position);
 
-            _pocketInventory.MoveItemImageTo(TargetToMove);
+            _pocketInventory.MoveItemImageTo(targetsToMove);
 
         }
         
@@ -326,9 +326,9 @@ namespace SimpleUI.Inventory
             // plays the drink sound, a tie plays the eat sound.
             if (selectedItemIsConsumable)
             {
-                var conc = _selected.Item as ConcreteSharedLogic.src.Items.Consumables;
+                var consumable = _selected.Item as ConcreteSharedLogic.src.Items.Consumables;
 
-                if (conc.Thirst > conc.Hunger)
+                if (consumable.Thirst > consumable.Hunger)
                 {
                     MasterAudio.PlaySound( "Using_Drink");
                 }
@@ -597,12 +597,12 @@ namespace SimpleUI.Inventory
                 case InventoryViewContext.Fabrique:
                     if(sender is InventoryElement storageElement)
                     {
-                        var inventoryStorageFabrique = SingletonMonoBehaviour<ConcreteSharedLogic.src.UnitySharedLogic>.Instance.SharedLogic
+                        var fabriqueStorageId = SingletonMonoBehaviour<ConcreteSharedLogic.src.UnitySharedLogic>.Instance.SharedLogic
                            .Get<FabriquesModule>().GetConcreteFabriqueinfo(_fabriqueView.Fabriqueindex).InventoryId;
                         // Puts the chosen stack into stack 0 of the fabrique's own storage by
                         // swapping it with what is already there.
                         storageModule.Swap(storageElement.StorageIndex,
-                        inventoryStorageFabrique, storageElement.IndexOfStack, FabriquesModule.IngredientsStack);
+                        fabriqueStorageId, storageElement.IndexOfStack, FabriquesModule.IngredientsStack);
                     }
                     else if(sender is FabriqueSlot fabriqueSlot)
                     {

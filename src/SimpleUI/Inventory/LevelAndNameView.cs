@@ -11,11 +11,11 @@ namespace SimpleUI.Inventory
         [SerializeField] private TextMeshProUGUI _level;
         [SerializeField] private TextMeshProUGUI _playerName;
 
-        private ConcreteSharedLogic.Modules.ExperienceModule _playerStats;
+        private ConcreteSharedLogic.Modules.ExperienceModule _experienceModule;
 
         private void Start()
         {
-            _playerStats = SingletonMonoBehaviour<ConcreteSharedLogic.src.UnitySharedLogic>.Instance.SharedLogic
+            _experienceModule = SingletonMonoBehaviour<ConcreteSharedLogic.src.UnitySharedLogic>.Instance.SharedLogic
                 .Get<ConcreteSharedLogic.Modules.ExperienceModule>();
         }
 
@@ -23,7 +23,7 @@ namespace SimpleUI.Inventory
         {
             // Uses a cached int-to-string conversion so the per-frame update does not allocate a
             // new string each time.
-            _level.text = IntToStringCacher.GetString(_playerStats.GetLvl());
+            _level.text = IntToStringCacher.GetString(_experienceModule.GetLvl());
         }
     }
 }

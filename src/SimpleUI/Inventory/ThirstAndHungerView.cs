@@ -31,7 +31,7 @@ namespace SimpleUI.Inventory
         /// Flashes the text green when the value rose and red when it fell, scales it up and back,
         /// then restores its original color.
         /// </summary>
-        private void DoThings(int comparer, TextMeshProUGUI text)
+        private void PulseChange(int comparer, TextMeshProUGUI text)
         {
             Color comparerColor = comparer > 0 ? RaftColors.Green : RaftColors.Red;
             text.color = comparerColor;
@@ -48,31 +48,31 @@ namespace SimpleUI.Inventory
 
         private void Update()
         {
-            float t = _playerStats.GetThirst();
-            float h = _playerStats.GetHunger();
+            float thirst = _playerStats.GetThirst();
+            float hunger = _playerStats.GetHunger();
 
             // Compares with the value from the previous frame; any float change, however small,
             // starts the flash again.
-            int thirstComParer = t.CompareTo(_cachedThirst);
-            if (thirstComParer != 0)
+            int thirstComparer = thirst.CompareTo(_cachedThirst);
+            if (thirstComparer != 0)
             {
-                DoThings(thirstComParer, _thirst);
+                PulseChange(thirstComparer, _thirst);
             }
 
-            int hungerComParer = h.CompareTo(_cachedHunger);
+            int hungerComparer = hunger.CompareTo(_cachedHunger);
             
             
-            if (hungerComParer != 0)
+            if (hungerComparer != 0)
             {
-                DoThings(hungerComParer, _hunger);
+                PulseChange(hungerComparer, _hunger);
             }
 
-            _cachedHunger = h;
-            _cachedThirst = t;
+            _cachedHunger = hunger;
+            _cachedThirst = thirst;
             // Values are shown through the int string cache, so only whole numbers are displayed
             // even though the stats are floats.
-            _thirst.text = IntToStringCacher.GetString(t);
-            _hunger.text = IntToStringCacher.GetString(h);
+            _thirst.text = IntToStringCacher.GetString(thirst);
+            _hunger.text = IntToStringCacher.GetString(hunger);
         }
     }
 }

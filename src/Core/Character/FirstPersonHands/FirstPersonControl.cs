@@ -95,7 +95,7 @@ namespace Core.Character.FirstPersonHands
 
 		private static bool Pressed(string buttonName)
 		{
-			return CustomButton.AllButtons1.TryGetValue(buttonName, out var button) && button.GetButtonUp();
+			return CustomButton.AllButtons.TryGetValue(buttonName, out var button) && button.GetButtonUp();
 		}
 	}
 }

@@ -68,13 +68,13 @@ namespace SimpleUI.Inventory.Fabriques
         /// earlier Configure are dropped before new ones are added, otherwise each call would stack
         /// another subscription.
         /// </summary>
-        public void Configure(ConcreteFabriqueState fabriqueId)
+        public void Configure(ConcreteFabriqueState fabriqueState)
         {
             Clear();
             Item = null;
             _storagesModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<StoragesModule>();
-            _fabriqueState = fabriqueId;
-            StorageIndex = fabriqueId.InventoryId;
+            _fabriqueState = fabriqueState;
+            StorageIndex = fabriqueState.InventoryId;
             
             switch (SlotType)
             {
