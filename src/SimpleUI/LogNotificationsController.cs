@@ -36,8 +36,7 @@ namespace SimpleUI
             for (int i = _notificationsCacheCount; i > 0; i--)
             {
                 var instance = Instantiate(_viewPrefab, _root);
-                var nv = instance.GetComponent<NotificationView>();
-                _notifications.Add(nv);
+                _notifications.Add(instance.GetComponent<NotificationView>());
             }
         }
 

@@ -1,4 +1,5 @@
 using ConcreteSharedLogic.src;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,32 +10,32 @@ namespace SimpleUI
         [SerializeField] private Image _imageCircle;
         [SerializeField] private Image _weaponImage;
         
-        private SharedLogic.ConcreteSharedLogic.src.Modules.EquipmentModule _equipModule;
+        private EquipmentModule _equipModule;
 
         private void Awake()
         {
-            _equipModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<SharedLogic.ConcreteSharedLogic.src.Modules.EquipmentModule>();
+            _equipModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<EquipmentModule>();
         }
         
         private void OnEnable()
         {
             UpdateWeaponImage();
             
-            SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.EventManager.SubscribeTo<SharedLogic.ConcreteSharedLogic.src.Modules.WeaponChangeEvent>(WeaponChangeHandler);
+            SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.EventManager.SubscribeTo<WeaponChangeEvent>(WeaponChangeHandler);
         }
 
         void UpdateWeaponImage()
         {
-            _imageCircle.enabled = !_equipModule.GetInfo().GetEquip(SharedLogic.ConcreteSharedLogic.src.Modules.EquipType.weapon).IsEmpty();
+            _imageCircle.enabled = !_equipModule.GetInfo().GetEquip(EquipType.weapon).IsEmpty();
             _weaponImage.sprite = _equipModule.GetWeaponInfo().LoadIcon();
         }
 
         private void OnDisable()
         {
-            SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.EventManager.UnSubscribeTo<SharedLogic.ConcreteSharedLogic.src.Modules.WeaponChangeEvent>(WeaponChangeHandler);
+            SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.EventManager.UnSubscribeTo<WeaponChangeEvent>(WeaponChangeHandler);
         }
 
-        private void WeaponChangeHandler(SharedLogic.ConcreteSharedLogic.src.Modules.WeaponChangeEvent eventData)
+        private void WeaponChangeHandler(WeaponChangeEvent eventData)
         {
             UpdateWeaponImage();
         }

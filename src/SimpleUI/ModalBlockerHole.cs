@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SimpleUI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -1,4 +1,3 @@
-using SimpleUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -65,20 +65,20 @@ namespace SimpleUI
             _transformToMove.localPosition = data.MovementStartPos;
             
             DOTween.ToAlpha(() => _label.color, color => _label.color = color, _labelShowedAlpha, data.ShowTime)
-                .SetId<Tweener>(gameObject);
+                .SetId(gameObject);
             DOTween.ToAlpha(() => _bgImage.color, color => _bgImage.color = color, _bgImageShowedAlpha, data.ShowTime)
-                .SetId<Tweener>(gameObject);
+                .SetId(gameObject);
             DOTween.ToAlpha(() => _icon.color, color => _icon.color = color, _iconShowedAlpha, data.ShowTime)
-                .SetId<Tweener>(gameObject);
+                .SetId(gameObject);
             
             DOTween.ToAlpha(() => _label.color, color => _label.color = color, 0f, data.HideTime)
-                .SetDelay<Tweener>(data.DelayTime).SetId<Tweener>(gameObject);
+                .SetDelay(data.DelayTime).SetId(gameObject);
             DOTween.ToAlpha(() => _icon.color, color => _icon.color = color, 0f, data.HideTime)
-                .SetDelay<Tweener>(data.DelayTime).SetId<Tweener>(gameObject);
+                .SetDelay(data.DelayTime).SetId(gameObject);
             // Only the background tween signals the end, so its HideTime ends IsShowing; the
             // object stays active, faded out.
             DOTween.ToAlpha(() => _bgImage.color, color => _bgImage.color = color, 0f, data.HideTime).
-                SetDelay<Tweener>(data.DelayTime).SetId<Tweener>(gameObject).OnComplete(() => { IsShowing = false; gameObject.SetActive(true);});
+                SetDelay(data.DelayTime).SetId(gameObject).OnComplete(() => { IsShowing = false; gameObject.SetActive(true);});
 
             // Uses MovementTime, not ShowTime, and has no hide movement, so the view stays at the
             // origin until the next Show.

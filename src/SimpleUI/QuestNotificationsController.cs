@@ -26,8 +26,7 @@ namespace SimpleUI
 
         private void SetupNotifications()
         {
-            var notifView = Object.Instantiate(_viewPrefab, _root);
-            _questNotification = notifView.GetComponent<QuestNotification>();
+            _questNotification = Object.Instantiate(_viewPrefab, _root).GetComponent<QuestNotification>();
         }
 
         public bool ShowsAny
@@ -38,7 +37,7 @@ namespace SimpleUI
         public bool Show(UI.NotifSettings settings)
         {
             // Non-quest settings give null here, and then the Show call below throws.
-            UI.NotifSettingsHIDQuest newSettings = (settings as UI.NotifSettingsHIDQuest);
+            UI.NotifSettingsHIDQuest newSettings = settings as UI.NotifSettingsHIDQuest;
             if(_questNotification.IsShowing)
                 return false;
             // Refuses while the root is inactive, so the manager keeps the item queued and

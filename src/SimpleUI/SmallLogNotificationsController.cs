@@ -41,8 +41,7 @@ namespace SimpleUI
             for (int i = 0; i < _notificationsCacheCount; i++)
             {
                 var notifView = UnityEngine.Object.Instantiate(_notificationViewPrefab, _notificationContentRoot);
-                var notificationView = notifView.GetComponent<NotificationView>();
-                _notificationViews.Add(notificationView);
+                _notificationViews.Add(notifView.GetComponent<NotificationView>());
             }
         }
 

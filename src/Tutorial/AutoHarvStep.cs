@@ -16,7 +16,7 @@ namespace Tutorial
     public class AutoHarvStep : FSMState<TutorialManager, TutorialStep>
     {
         private PlayerAutoHarvester _playerHarvester;
-        private UnityEngine.CanvasGroup _simpleUICanvasGroup;
+        private CanvasGroup _simpleUICanvasGroup;
         private bool _isDialogShowed;
         private IEnumerator _openDialogAfterDelay;
         private bool _isDeactivated;
@@ -38,7 +38,7 @@ namespace Tutorial
 
         private IEnumerator InitDialogsAfterFrame() {
             yield return null;
-            _simpleUICanvasGroup = SimpleUI.SimpleUI.Instance.gameObject.AddComponent<UnityEngine.CanvasGroup>();
+            _simpleUICanvasGroup = SimpleUI.SimpleUI.Instance.gameObject.AddComponent<CanvasGroup>();
 
             string title = GameLocalization.Localize("tutorial_mentor_name2");
             string text = GameLocalization.Localize("tutorial_mentor_craftchest_after");
@@ -49,7 +49,7 @@ namespace Tutorial
 
         private IEnumerator OpenDialogAfterDelay(float delay)
         {
-            yield return new UnityEngine.WaitForSeconds(delay);
+            yield return new WaitForSeconds(delay);
             DialogOpen();
         }
 
@@ -123,7 +123,7 @@ namespace Tutorial
             PickupInteraction.OnTutorPickup = delegate () { };
 
             if (_openDialogAfterDelay != null) _entity.StopCoroutine(_openDialogAfterDelay);
-            UnityEngine.Object.Destroy(_simpleUICanvasGroup);
+            Object.Destroy(_simpleUICanvasGroup);
         }
 
         private void ShowLastDialog() {

@@ -63,13 +63,13 @@ namespace Tutorial
 
         private IEnumerator InitDialogsAfterFrame() {
             yield return null;
-            _simpleUICanvasGroup = SimpleUI.SimpleUI.Instance.gameObject.AddComponent<UnityEngine.CanvasGroup>();
+            _simpleUICanvasGroup = SimpleUI.SimpleUI.Instance.gameObject.AddComponent<CanvasGroup>();
             DialogOpen();
         }
 
         private IEnumerator OpenDialogAfterDelay(float delay)
         {
-            yield return new UnityEngine.WaitForSeconds(delay);
+            yield return new WaitForSeconds(delay);
             DialogOpen();
         }
 

@@ -131,7 +131,7 @@ namespace Tutorial
 
         CanvasGroup _simpleUICanvasGroup;
 
-        System.Collections.IEnumerator _openDialogAfterDelay;
+        IEnumerator _openDialogAfterDelay;
 
         float _neededSumOfMovement = .635f;
 
@@ -172,7 +172,7 @@ namespace Tutorial
             DialogOpen();
         }
 
-        System.Collections.IEnumerator OpenDialogAfterDelay()
+        IEnumerator OpenDialogAfterDelay()
         {
             // If the player has not looked around within 40 seconds of closing the dialog, the
             // intro dialog is shown again.

@@ -74,8 +74,8 @@ namespace UI
             if (_tutorialModule.IsTutorialCompleted())
             {
                 Notifications.Add(new NotifSettings(string.Format(
-                    (string) GameLocalization.Localize("new_quest_added_notif"),
-                    (string) GameLocalization.Localize(quest.QuestKeyName).ToUpper()),
+                    GameLocalization.Localize("new_quest_added_notif"),
+                    GameLocalization.Localize(quest.QuestKeyName).ToUpper()),
                     null, NotifType.Default));
             }
         }

@@ -21,7 +21,7 @@ namespace Core.Commands
 			var source = gameObject.AddComponent<AudioSource>();
 			gameObject.transform.position = soundPos;
 			// True gives a fully 3D positioned sound (blend 1) and false gives flat 2D.
-			source.spatialBlend = (is3D ? 1 : 0);
+			source.spatialBlend = is3D ? 1 : 0;
 			cmd.Init(audioClip, source, oneShot, loop, autoDestroy);
 			return cmd;
 		}

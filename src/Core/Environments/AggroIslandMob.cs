@@ -91,12 +91,11 @@ namespace Core.Environments
 
 			// Armor is a fraction of the hit: with Armor 0.25, a hit of 40 deals 30.
 			value -= Armor * value;
-			var actualValue = value;
 			// Health never drops below zero.
 			Health = Mathf.Clamp(Health - value, 0, float.MaxValue);
 
 			SimpleUI.DamageShower.Notify(GameLocalization.Localize(_def.GetNameKey()),
-				Health, _def.HP, actualValue,
+				Health, _def.HP, value,
 				_def.DMG > 0
 					  ? SimpleUI.EnemyType.Aggressive
 					  : SimpleUI.EnemyType.Default);
@@ -107,8 +106,8 @@ namespace Core.Environments
 			{
 				IsDead = true;
 
-				UnitySharedLogic.Instance.SharedLogic.Get<SharedLogic.ConcreteSharedLogic.src.Modules.StatisticModule>()
-								.StoreStatitic(SharedLogic.ConcreteSharedLogic.src.Modules.ActionType.Kill, _def.Id, 1);
+				UnitySharedLogic.Instance.SharedLogic.Get<StatisticModule>()
+								.StoreStatitic(ActionType.Kill, _def.Id, 1);
 
 				var dieController = GetComponent<IDieController>();
 

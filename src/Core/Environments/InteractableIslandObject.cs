@@ -58,7 +58,7 @@ namespace Core.Environments
 			return _chopCount;
 		}
 		
-		public void SetState(IslandObjectConfig config, SharedLogic.ConcreteSharedLogic.src.Modules.IslandObject objec)
+		public void SetState(IslandObjectConfig config, IslandObject objec)
 		{
 			IslandPrefabs prefab = Definitions.GetIIslandSpawnable(config.ConfigID) as IslandPrefabs;
 
@@ -75,7 +75,7 @@ namespace Core.Environments
 			// time has passed; it is then saved as alive and kept.
 			if (_isRenewable && !objec.IsAlive)
 			{
-				SharedLogic.ConcreteSharedLogic.src.Modules.IslandState islandInfo = UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>()
+				IslandState islandInfo = UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>()
 					.GetIslandInfo(SceneNames.CurrentScene);
 				
 				if (islandInfo?.RenewableObjectsTimestamps is not null)
@@ -111,7 +111,7 @@ namespace Core.Environments
 		
 		private void RegisterRenew()
 		{
-			UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>().UpdateObjectInfo(SceneNames.CurrentScene, _index, new SharedLogic.ConcreteSharedLogic.src.Modules.IslandObject()
+			UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>().UpdateObjectInfo(SceneNames.CurrentScene, _index, new IslandObject()
 			{
 				Id = _index, IsAlive = true, Hash = _objectHash
 			}, _isRenewable);
@@ -119,7 +119,7 @@ namespace Core.Environments
 		
 		private void RegisterDeath()
 		{
-			UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>().UpdateObjectInfo(SceneNames.CurrentScene, _index, new SharedLogic.ConcreteSharedLogic.src.Modules.IslandObject()
+			UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>().UpdateObjectInfo(SceneNames.CurrentScene, _index, new IslandObject()
 			{
 				Id = _index, IsAlive = false, Hash = _objectHash
 			}, _isRenewable);

@@ -23,7 +23,7 @@ namespace Core.Environments
 		private IslandChests _def;
 		private IslandObject _currentObject;
 
-		public void SetState(IslandObjectConfig data, SharedLogic.ConcreteSharedLogic.src.Modules.IslandObject objec)
+		public void SetState(IslandObjectConfig data, IslandObject objec)
 		{
 			if (!objec.IsAlive)
 			{

@@ -273,7 +273,7 @@ namespace SimpleUI.Inventory
         {
             // A second click from the same sender clears selection on pointer up, so repeated
             // clicks toggle the selection.
-            _canSelect = !(_sender == sender);
+            _canSelect = _sender != sender;
 
             _sender = sender;
 
@@ -355,7 +355,7 @@ namespace SimpleUI.Inventory
             Item = null;
             _isEmpty = true;
             _isDurable = false;
-            _durabilityGo.gameObject.SetActive(false);
+            _durabilityGo.SetActive(false);
             _icon.enabled = false;
             _defaultImage.enabled = true;
             ClearEvents();
@@ -478,7 +478,7 @@ namespace SimpleUI.Inventory
         {
             // Any drop from another equipment slot becomes UseFastUsageSlot, whichever slot is
             // involved.
-            if (sender is EquipmentSlot _)
+            if (sender is EquipmentSlot)
             {
                 _equipmentModule.UseFastUsageSlot();
                 return;

@@ -215,7 +215,7 @@ namespace SimpleUI.Inventory
                     remaim = time;
                     // Oven fill uses the recipe's craft time in seconds × 1000 as the total; e.g.
                     // 30 s with 6000 ms left gives 0.8.
-                    var value = 1-(float) time / ((_cachedReciepes[_fabriqueState.CurrentReciepeInProgress].CraftTimeInSeconds)*1000);
+                    var value = 1-(float) time / (_cachedReciepes[_fabriqueState.CurrentReciepeInProgress].CraftTimeInSeconds*1000);
                     _progressImage.fillAmount = value;
                     var totalSeconds = time / 1000;
                     var minutes = totalSeconds / 60;

@@ -51,8 +51,8 @@ namespace SimpleUI.Inventory
             IndexOfStack = index;
             if (stack.ItemId != null)
             {
-                _inActiveState.gameObject.SetActive(false);
-                _activeState.gameObject.SetActive(true);
+                _inActiveState.SetActive(false);
+                _activeState.SetActive(true);
                 _stateImage = _activeState.GetComponent<Image>();
                 Item = Definitions.Get<GameItem>(stack.ItemId);
                 _icon.sprite = Item.LoadIcon();
@@ -64,7 +64,7 @@ namespace SimpleUI.Inventory
                     _durabilityGo.SetActive(true);
                     // Durability ratio picks the colour: above 0.5 green, 0.25 to 0.5 yellow,
                     // below 0.25 red; e.g. 30 of 100 gives 0.3, yellow.
-                    float durability = (float) stack.Durability / (float) ((IDurabityble) Item as IDurabityble).GetDurability();
+                    float durability = (float) stack.Durability / ((IDurabityble) Item).GetDurability();
                     Color durableColor;
                     if (durability > 0.5f)
                     {
@@ -90,8 +90,8 @@ namespace SimpleUI.Inventory
             }
             else
             {
-                _inActiveState.gameObject.SetActive(true);
-                _activeState.gameObject.SetActive(false);
+                _inActiveState.SetActive(true);
+                _activeState.SetActive(false);
                 _stateImage = null;
                 IsEmpty = true;
             }
@@ -101,8 +101,8 @@ namespace SimpleUI.Inventory
 
         public void SetEmpty()
         {
-            _inActiveState.gameObject.SetActive(true);
-            _activeState.gameObject.SetActive(false);
+            _inActiveState.SetActive(true);
+            _activeState.SetActive(false);
             _stateImage = null;
             ClearEvents();
             IsEmpty = true;

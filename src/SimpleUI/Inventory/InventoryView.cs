@@ -179,7 +179,7 @@ namespace SimpleUI.Inventory
             CurrentContext = InventoryViewContext.PlayerDoll;
             gameObject.SetActive(true);
             SetAllDisabled();
-            _playerDollGameObject.gameObject.SetActive(true);
+            _playerDollGameObject.SetActive(true);
             // Moves the screen to the end of its parent so it draws above sibling UI.
             this.transform.SetAsLastSibling();
         }

@@ -33,8 +33,7 @@ namespace SimpleUI.Inventory
         /// </summary>
         private void PulseChange(int comparer, TextMeshProUGUI text)
         {
-            Color comparerColor = comparer > 0 ? RaftColors.Green : RaftColors.Red;
-            text.color = comparerColor;
+            text.color = comparer > 0 ? RaftColors.Green : RaftColors.Red;
             // Kills any tweens still on the transform so a new change begins from a clean state.
             text.transform.DOKill();
             text.transform.DOScale(ScaleValue, TimeToScale).OnComplete(() =>

@@ -154,7 +154,7 @@ namespace SimpleUI.Inventory.Fabriques
         private void ProceedOneClick(IGameItemReciever sender, GameItem item)
         {
             Debug.Log("one click slot fabrique");
-            _canSelect = (_sender != sender);
+            _canSelect = _sender != sender;
             _sender = sender;
             _inventoryView.DeselectAll();
         }
@@ -178,9 +178,9 @@ namespace SimpleUI.Inventory.Fabriques
         {
             if (reciever == sender)
                 return;
-            if (((IGameItemReciever)reciever).CanRecieve(sender))
+            if (reciever.CanRecieve(sender))
             {
-                ((IGameItemReciever)reciever).RecieveGameItem(sender);
+                reciever.RecieveGameItem(sender);
             }
         }
         
@@ -197,8 +197,7 @@ namespace SimpleUI.Inventory.Fabriques
 
             var inventoryElement = sender as InventoryElement;
             var anyCookingCell = sender as FabriqueSlot;
-            var checkSuccess = inventoryElement != null || (anyCookingCell != null && anyCookingCell !=this );
-            return checkSuccess;
+            return inventoryElement != null || (anyCookingCell != null && anyCookingCell !=this );
         }
 		/// <summary>
 		/// Both branches swap storage stacks by index; a product-slot sender is skipped, though
@@ -320,7 +319,7 @@ namespace SimpleUI.Inventory.Fabriques
                 _image.sprite = StorageStack.Item.LoadIcon();
             }
 
-            if (!(_fabriqueState == null))
+            if (_fabriqueState != null)
             {
                 if ( SlotType == FabriqueSlotType.Fire)
                 {
@@ -339,7 +338,7 @@ namespace SimpleUI.Inventory.Fabriques
                     // Burn start is taken as end minus full length, so elapsed counts from that
                     // start; the bar shows the remaining share, 1 at ignition and 0 when burnt
                     // out.
-                    var elapsed = SharedTime.GetTimestamp(true) - (_fabriqueState.EndFuelTime - (firetimeValue));
+                    var elapsed = SharedTime.GetTimestamp(true) - (_fabriqueState.EndFuelTime - firetimeValue);
                     var value = 1 - Mathf.Clamp01((float)elapsed / firetimeValue);
                     
                     // Asks the module to update once, on the frame the bar first reaches zero, so
